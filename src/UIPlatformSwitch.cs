@@ -1,0 +1,13 @@
+using UnityEngine;
+using Solralin;
+
+public class UIPlatformSwitch : MonoBehaviour
+{
+    [SerializeField]
+    RuntimePlatform m_platform;
+
+    void Awake()
+	{
+        gameObject.SetActive(m_platform == RuntimePlatform.Android);
+	}
+}

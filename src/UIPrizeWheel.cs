@@ -1,0 +1,7 @@
+using UnityEngine;
+using Solralin;
+using UnityEngine.UI;
+
+public class UIPrizeWheel : MonoBehaviour
+{
+}
