@@ -31,8 +31,8 @@ public class CharacterDefines {
 	{
 		// The modulo already keeps the value below ALL_TYPES, so the check that follows never
 		// picks NONE.
-		long hatInt = (rawScore & 0xf) % (long)HatDefines.HatId.ALL_TYPES;
-		if(hatInt >= (int)HatDefines.HatId.ALL_TYPES)
+		long hatInt = (rawScore & 0xf) % (long)HatDefines.HatId.TOTAL;
+		if(hatInt >= (int)HatDefines.HatId.TOTAL)
 		{
 			hat = HatDefines.HatId.NONE;
 		}
