@@ -5,7 +5,6 @@ using UnityEngine;
 using PlayFab.ClientModels;
 using PlayFab;
 using Facebook.MiniJSON;
-using GameServicesPlayfab;
 using PlayFab.SharedModels;
 using Facebook.Unity;
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using UnityEngine.SocialPlatforms;
-using GameServices;
+using static GameServices;
 
 /// <summary>
 /// Owns the daily challenge state: the server's current and next challenge, lives, best score,

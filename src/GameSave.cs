@@ -96,7 +96,8 @@ public class GameSave
         UNREQUESTED,
         ACCEPTED,
         DECLINED_NEVER_REQUESTED,
-        DECLINED_REQUESTED
+        DECLINED_REQUESTED,
+        NOTIFICATIONS_OFF
     };
 
     private FirstTimeEventControl m_firstTimeEvents = new FirstTimeEventControl();

@@ -502,7 +502,7 @@ public class Inventory : MonoBehaviour {
 	/// added bits come from HatDefines.CalcAddedBits. When nothing is new, it returns 0 and nothing
 	/// is saved or sent.
 	/// </summary>
-	public int UnlockCharacter(CharacterTemplate cha, bool fromCloud, int unlockBits = 1) {
+	public int UnlockCharacter(CharacterTemplate cha, bool fromCloud = false, int unlockBits = 1) {
 		if(cha.NotNull()) {
 			var oldBits = cha.GetUnlockBits();
 			cha.AddUnlockBits(unlockBits);
@@ -537,7 +537,7 @@ public class Inventory : MonoBehaviour {
 		return 0;
 	}
 
-	public int UnlockCharacter(String charId, bool fromCloud, int unlockBits = 1) {
+	public int UnlockCharacter(String charId, bool fromCloud = false, int unlockBits = 1) {
 		var cha = GetCharacterById(charId);
 		return UnlockCharacter(cha, fromCloud, unlockBits);
 	}
@@ -663,7 +663,7 @@ public class Inventory : MonoBehaviour {
 	/// When the balance is too low, only an error is logged. The callback is not called, so a
 	/// caller that waits for it gets no answer; check CanAfford first.
 	/// </summary>
-	public void SpendCoins(int coins, Action<bool> completeCallback) {
+	public void SpendCoins(int coins, Action<bool> completeCallback = null) {
 			if(m_currencies["cn"].GetBalance() >= coins) {
 				ChangeCoins(-coins);
 				if(completeCallback != null) {
@@ -755,7 +755,7 @@ public class Inventory : MonoBehaviour {
 	/// Returns true only the first time a theme is unlocked. "themeChallenge" can never be
 	/// unlocked.
 	/// </summary>
-	public bool UnlockTheme(string themeId, bool fromCloud) {
+	public bool UnlockTheme(string themeId, bool fromCloud = false) {
 		if(themeId == "themeChallenge") {
 			return false;			
 		}

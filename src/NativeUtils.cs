@@ -156,7 +156,7 @@ public static class NativeUtils {
     /// Opens the second URL whenever it is given; the first is used only when the second is null or
     /// empty.
     /// </summary>
-    public static void OpenUrl(string url, string urlIfNotRegistered) {
+    public static void OpenUrl(string url, string urlIfNotRegistered = null) {
         NativeUtils.m_backupUrl = urlIfNotRegistered;
         if ( !String.IsNullOrEmpty(urlIfNotRegistered) ) {
             Application.OpenURL(urlIfNotRegistered);

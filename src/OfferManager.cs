@@ -832,7 +832,7 @@ public class OfferManager : MonoBehaviour
 		Game.Save.SetStringArray(GameSave.KeyString.DAILY_WINNABLE, m_dailyWinnableCharacters);
 	}
 	
-	public void RegisterPrizeWheelPlayed(DateTime? timePlayed)
+	public void RegisterPrizeWheelPlayed(DateTime? timePlayed = null)
 	{
 		if(timePlayed == null)
 			timePlayed = GetNow();

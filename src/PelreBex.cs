@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 
-using UI;
+using static UI;
 
 using UnityEngine;
 using UnityEngine.Analytics;
-using Game;
+using static Game;
 
 
 /// <summary>
@@ -141,7 +141,7 @@ public static class PelreBex
         m_sessionParams[PARAM_TIME] = time;
         m_sessionParams[PARAM_CHARACTER] = character;
 
-        m_sessionParams[PARAM_MUSIC] = MusicManager.MusicEnabled;
+        m_sessionParams[PARAM_MUSIC] = Game.MusicManager.MusicEnabled;
         m_sessionParams[PARAM_SOUND] = Sound.IsSFXEnabled();
 
 

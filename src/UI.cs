@@ -244,7 +244,7 @@ public class UI : MonoBehaviour
 
 	void OnClickedQuit (UIDialog.ButtonPressed button)
 	{
-		if(button == UIDialog.ButtonPressed.YES)
+		if(button == UIDialog.ButtonPressed.BUTTON_0)
 		{
             Debug.Log("Back Button Quit");
             Game.Instance.Quit();
@@ -435,7 +435,7 @@ public class UI : MonoBehaviour
 		ShowPurchases(true);
 	}
 
-	public void ShowPurchases(bool promptIfNotReady)
+	public void ShowPurchases(bool promptIfNotReady = false)
 	{
 		// Needs both a ready store and some network reachability. Otherwise a message is shown
 		// only when promptIfNotReady is set, and the call is silently ignored when it is not.

@@ -22,7 +22,7 @@ public class UIArrows : MonoBehaviour
 		canvasGroup = GetComponent<CanvasGroup>();
 	}
 
-	public void StartFlashing(float cycleTime, bool includeOffStep)
+	public void StartFlashing(float cycleTime, bool includeOffStep = false)
 	{
 		gameObject.SetActive(true);
 

@@ -13,6 +13,10 @@ public class UIDotNavigation : MonoBehaviour
 		UNAVAILABLE,
         RARE,
 		HIDDEN,    
+		LOCKED = AVAILABLE,
+		UNLOCKED = AVAILABLE_COMPLETED,
+		FUTURE = UNAVAILABLE,
+		FUTURE_RARE = UNAVAILABLE,
 	}
 
 	[SerializeField] Color m_colorSelected = Color.white;
