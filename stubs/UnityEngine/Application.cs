@@ -1,0 +1,34 @@
+// Stand-in for UnityEngine.Application: the running player's facts (Android), OpenURL and Quit recorded in StubEngine.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
+	public static partial class Application
+	{
+		public static string version { get; set; } = "1.0";
+		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
+		public static bool isEditor { get { return false; } }
+		public static bool isPlaying { get { return true; } }
+		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+		public static int targetFrameRate { get; set; } = -1;
+		public static string persistentDataPath { get { return StubEngine.DataPath; } }
+
+		public static void OpenURL(string url)
+		{
+			Debug.Log("OpenURL: " + url);
+			StubEngine.OpenedUrls.Add(url);
+		}
+
+		public static void Quit()
+		{
+			Debug.Log("Application.Quit");
+			StubEngine.QuitRequested = true;
+		}
+
+		public static void CaptureScreenshot(string filename) { StubEngine.CaptureScreenshot(filename); }
+	}
+}

@@ -1,0 +1,29 @@
+// Stand-in for UnityEngine.Rect (Unity engine math type): an axis-aligned rectangle.
+using System;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public partial struct Rect
+	{
+		float m_x, m_y, m_width, m_height;
+
+		public Rect(float x, float y, float width, float height) { m_x = x; m_y = y; m_width = width; m_height = height; }
+		public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
+
+		public float x { get { return m_x; } set { m_x = value; } }
+		public float y { get { return m_y; } set { m_y = value; } }
+		public float width { get { return m_width; } set { m_width = value; } }
+		public float height { get { return m_height; } set { m_height = value; } }
+		public Vector2 position { get { return new Vector2(m_x, m_y); } }
+		public Vector2 size { get { return new Vector2(m_width, m_height); } }
+		public Vector2 center { get { return new Vector2(m_x + m_width / 2f, m_y + m_height / 2f); } }
+		public float xMin { get { return m_x; } }
+		public float yMin { get { return m_y; } }
+		public float xMax { get { return m_x + m_width; } }
+		public float yMax { get { return m_y + m_height; } }
+		public bool Contains(Vector2 p) { return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax; }
+
+		public override string ToString() { return string.Format("(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", m_x, m_y, m_width, m_height); }
+	}
+}
