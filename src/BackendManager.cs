@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using PlayFab.ClientModels;
 using PlayFab;
-using Facebook.MiniJSON;
 using GameServicesPlayfab;
 using PlayFab.SharedModels;
 using Facebook.Unity;

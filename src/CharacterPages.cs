@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using System.Linq;
 using System;
 using HeavyDutyInspector;
-using Prototyping;
 
 /// <summary>
 /// Scrolls a ring of three reusable pages across the list of available character sets, so only

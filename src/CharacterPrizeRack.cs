@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using HeavyDutyInspector;
-using Prototyping;
 
 /// <summary>
 /// A row of five prize nodes, each holding the character currently offered as that pachinko prize.

@@ -1,5 +1,3 @@
-using P31;
-
 public static class CurrencyCodes
 {
     public const string COINS = "cn";

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ArabicSupport;
 
 /// <summary>
 /// Thin wrapper over PlayerPrefs; each enum key is stored under its member name.

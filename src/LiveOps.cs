@@ -1,15 +1,8 @@
 using System;
-using HedgehogTeam.EasyTouch;
 using UnityEngine;
-using BehaviorDesigner.Runtime;
-using Prime31;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using P31RestKit.MiniJSON;
-using P31RestKit;
-using P31RestKitOpenWebBrowser;
 using System.Linq;
-using StuckPixel;
 using I2.Loc;
 
 /// <summary>

@@ -1,13 +1,6 @@
-using HedgehogTeam.EasyTouch;
 using UnityEngine;
-using BehaviorDesigner.Runtime;
-using Prime31;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using P31RestKit.MiniJSON;
-using P31RestKit;
-using P31RestKitOpenWebBrowser;
-using StuckPixel;
 using I2.Loc;
 
 /// <summary>

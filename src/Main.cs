@@ -1,16 +1,7 @@
 using UnityEngine;
-using HedgehogTeam.EasyTouch;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using Kongregate;
-using BehaviorDesigner.Runtime;
-using MadLevelManager;
-using JeffTween;
-using DG.Tweening;
 using I2.Loc;
-using I2.Loc.SimpleJSON;
-using P31RestKit.MiniJSON;
-using P31RestKit;
 
 /// <summary>
 /// Bootstrap object: creates the Game prefab once, then removes itself.

@@ -1,16 +1,9 @@
 using System;
-using HedgehogTeam.EasyTouch;
 using UnityEngine;
-using BehaviorDesigner.Runtime;
-using Prime31;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using P31RestKit.MiniJSON;
-using P31RestKit;
 using System.Collections.Generic;
-using P31RestKitOpenWebBrowser;
 using System.Linq;
-using StuckPixel;
 using I2.Loc;
 
 /// <summary>

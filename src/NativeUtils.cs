@@ -1,9 +1,5 @@
 using I2.Loc;
-using NowsoTween;
-using P31RestKit;
 using Prime31;
-using Smaato.Unity;
-using StuckPixel;
 using System;
 using UnityEngine;
 using Object = UnityEngine.Object;

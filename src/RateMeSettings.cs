@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using P31RestKit;
 
 /// <summary>
 /// Texts are localisation keys for the rating dialog, not literal text.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Solralin;
 
 public class UIPlatformSwitch : MonoBehaviour
 {

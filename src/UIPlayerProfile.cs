@@ -1,5 +1,4 @@
 using UnityEngine;
-using Solralin;
 using DarkTonic.MasterAudio;
 using UnityEngine.UI;
 

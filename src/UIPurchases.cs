@@ -1,5 +1,4 @@
 using UnityEngine;
-using Solralin;
 using UnityEngine.UI;
 
 public class UIPurchases : UIScreen
