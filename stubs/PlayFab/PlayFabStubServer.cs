@@ -1,0 +1,233 @@
+// Stand-in for the game's PlayFab title (the server side): accounts with their inventory, virtual currency, user data,
+// statistics and friends kept in memory; title data read from StubData/PlayFabTitleData.json; the cloud script.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using PlayFab.ClientModels;
+using PlayFab.Json;
+
+namespace PlayFab
+{
+	public static class PlayFabStubServer
+	{
+		public class Account
+		{
+			public string PlayFabId;
+			public string CustomId;
+			public string FacebookId;
+			public string FacebookName;
+			public DateTime? LastLogin;
+			public List<ItemInstance> Inventory = new List<ItemInstance>();
+			public Dictionary<string, int> VirtualCurrency = new Dictionary<string, int>();
+			public Dictionary<string, string> UserData = new Dictionary<string, string>();
+			public Dictionary<string, int> Statistics = new Dictionary<string, int>();
+			public List<string> Friends = new List<string>();
+
+			internal UserFacebookInfo FacebookInfo()
+			{
+				return FacebookId == null ? null : new UserFacebookInfo { FacebookId = FacebookId, FullName = FacebookName };
+			}
+
+			internal List<StatisticValue> StatisticValues(List<string> names)
+			{
+				var values = new List<StatisticValue>();
+				foreach (var pair in Statistics)
+				{
+					if (names == null || names.Contains(pair.Key))
+					{
+						values.Add(new StatisticValue { StatisticName = pair.Key, Value = pair.Value });
+					}
+				}
+				return values;
+			}
+
+			internal GetPlayerCombinedInfoResultPayload CombinedInfo(GetPlayerCombinedInfoRequestParams info)
+			{
+				var payload = new GetPlayerCombinedInfoResultPayload();
+				if (info.GetUserAccountInfo)
+				{
+					payload.AccountInfo = new UserAccountInfo
+					{
+						PlayFabId = PlayFabId,
+						CustomIdInfo = CustomId == null ? null : new UserCustomIdInfo { CustomId = CustomId },
+						FacebookInfo = FacebookInfo(),
+					};
+				}
+				if (info.GetUserInventory)
+				{
+					payload.UserInventory = new List<ItemInstance>(Inventory);
+				}
+				if (info.GetUserVirtualCurrency)
+				{
+					payload.UserVirtualCurrency = new Dictionary<string, int>(VirtualCurrency);
+				}
+				if (info.GetUserData)
+				{
+					payload.UserData = new Dictionary<string, UserDataRecord>();
+					foreach (var pair in UserData)
+					{
+						if (info.UserDataKeys == null || info.UserDataKeys.Contains(pair.Key))
+						{
+							payload.UserData[pair.Key] = new UserDataRecord { Value = pair.Value, LastUpdated = LastLogin ?? UtcNow() };
+						}
+					}
+				}
+				if (info.GetPlayerStatistics)
+				{
+					payload.PlayerStatistics = StatisticValues(info.PlayerStatisticNames);
+				}
+				return payload;
+			}
+		}
+
+		/// One cloud-script call as the server got it: the function and its parameter as JSON.
+		public class CloudScriptCall
+		{
+			public string FunctionName;
+			public string FunctionParameter;
+		}
+
+		internal class Failure : Exception
+		{
+			public readonly PlayFabErrorCode Code;
+
+			public Failure(PlayFabErrorCode code, string message) : base(message)
+			{
+				Code = code;
+			}
+		}
+
+		/// Tests: every call fails as offline (ServiceUnavailable) while set.
+		public static bool Offline;
+
+		/// Every cloud-script call, in order.
+		public static readonly List<CloudScriptCall> CloudScriptCalls = new List<CloudScriptCall>();
+
+		public static readonly List<Account> Accounts = new List<Account>();
+
+		/// The account the client is logged in as, null before a login.
+		public static Account Session;
+
+		/// The server clock.
+		public static Func<DateTime> UtcNow = () => DateTime.UtcNow;
+
+		public static string TitleDataPath = Path.Combine(AppContext.BaseDirectory, "StubData", "PlayFabTitleData.json");
+
+		static Dictionary<string, string> s_titleData;
+
+		/// Title data: each key to its value as JSON text (a string value as it is). Read from TitleDataPath at first use.
+		public static Dictionary<string, string> TitleData
+		{
+			get
+			{
+				if (s_titleData == null)
+				{
+					s_titleData = new Dictionary<string, string>();
+					if (File.Exists(TitleDataPath))
+					{
+						foreach (var property in JObject.Parse(File.ReadAllText(TitleDataPath)).Properties())
+						{
+							var value = property.Value;
+							s_titleData[property.Name] = value.Type == JTokenType.String ? (string)value : value.ToString(Formatting.None);
+						}
+					}
+				}
+				return s_titleData;
+			}
+		}
+
+		public static void Reset()
+		{
+			Offline = false;
+			CloudScriptCalls.Clear();
+			Accounts.Clear();
+			Session = null;
+			UtcNow = () => DateTime.UtcNow;
+			s_titleData = null;
+		}
+
+		public static Account CreateAccount()
+		{
+			var account = new Account { PlayFabId = Guid.NewGuid().ToString("N").Substring(0, 16).ToUpperInvariant() };
+			Accounts.Add(account);
+			return account;
+		}
+
+		public static Account FindByPlayFabId(string playFabId)
+		{
+			return Accounts.Find(a => a.PlayFabId == playFabId);
+		}
+
+		public static Account FindByCustomId(string customId)
+		{
+			return customId == null ? null : Accounts.Find(a => a.CustomId == customId);
+		}
+
+		public static Account FindByFacebookId(string facebookId)
+		{
+			return facebookId == null ? null : Accounts.Find(a => a.FacebookId == facebookId);
+		}
+
+		const long DAY_MS = 24L * 60 * 60 * 1000;
+
+		/// FetchTitleData answers the server time and the title data; any other function answers nothing.
+		internal static object RunCloudScript(ExecuteCloudScriptRequest request)
+		{
+			CloudScriptCalls.Add(new CloudScriptCall { FunctionName = request.FunctionName, FunctionParameter = JsonWrapper.SerializeObject(request.FunctionParameter) });
+			if (request.FunctionName != "FetchTitleData")
+			{
+				return null;
+			}
+
+			long now = new DateTimeOffset(UtcNow()).ToUnixTimeMilliseconds();
+			long day = now / DAY_MS;
+			var result = new JsonObject();
+			result["timestamp"] = now;
+
+			string text;
+			if (TitleData.TryGetValue("dailyChallenges", out text))
+			{
+				var challenges = JArray.Parse(text);
+				if (challenges.Count > 0)
+				{
+					result["dailyChallenge"] = DailyChallenge(challenges, day);
+					result["dailyChallengeNext"] = DailyChallenge(challenges, day + 1);
+				}
+			}
+			if (TitleData.TryGetValue("news", out text))
+			{
+				result["news"] = text;
+			}
+			if (TitleData.TryGetValue("gameParams", out text))
+			{
+				result["gameParams"] = text;
+			}
+			if (TitleData.TryGetValue("liveEvent", out text))
+			{
+				// A live event without a start date starts on the day of the fetch.
+				var liveEvent = JObject.Parse(text);
+				if ((long?)liveEvent["dateStart"] == null || (long)liveEvent["dateStart"] == 0)
+				{
+					liveEvent["dateStart"] = day * DAY_MS;
+				}
+				result["liveEvent"] = liveEvent.ToString(Formatting.None);
+			}
+			return result;
+		}
+
+		/// The challenges take turns a day each; a challenge ends at the UTC midnight closing its day, and one without a seed
+		/// takes its day's number.
+		static string DailyChallenge(JArray challenges, long day)
+		{
+			var challenge = (JObject)challenges[(int)(day % challenges.Count)].DeepClone();
+			if ((int?)challenge["seed"] == null || (int)challenge["seed"] == 0)
+			{
+				challenge["seed"] = (int)day;
+			}
+			challenge["endTime"] = (day + 1) * DAY_MS;
+			return challenge.ToString(Formatting.None);
+		}
+	}
+}
