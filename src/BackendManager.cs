@@ -1664,6 +1664,7 @@ public class BackendManager {
 				m_isFetchingFriends = false;
 
 				FetchFriendPics();
+				FetchFacebookRequests();
 			}, 
 			(PlayFabError result) => 
 			{ 

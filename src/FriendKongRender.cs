@@ -20,7 +20,6 @@ public class FriendKongRender : MonoBehaviour
 
 	public void Show(string kongId, HatDefines.HatId hat = HatDefines.HatId.NONE)
 	{
-		gameObject.SetActive(true);
 		m_kongId = kongId;
 		m_hat = hat;
 		
@@ -29,6 +28,7 @@ public class FriendKongRender : MonoBehaviour
 		{
 			Release();
 		}
+		gameObject.SetActive(true);
 
 		// A null kongId spawns nothing.
 		if(m_kongId != null)

@@ -389,8 +389,18 @@ public class Game : MonoBehaviour
 
 	private void			InitGameServices()
 	{
-		m_gameServicesNative = new GameServicesGPGS();
-		m_gameServicesNative.Init();
+		DebugOptions debugOptions = FindObjectOfType<DebugOptions>();
+		if (debugOptions != null && debugOptions.m_forceProtoNet)
+		{
+			ProtoNet protoNet = new ProtoNet();
+			protoNet.Init(m_protonetSettings);
+			m_gameServicesNative = protoNet;
+		}
+		else
+		{
+			m_gameServicesNative = new GameServicesGPGS();
+			m_gameServicesNative.Init();
+		}
 		m_gameServicesPlayfab = new GameServicesPlayfab();
 		m_gameServicesPlayfab.Init();
 

@@ -61,7 +61,7 @@ public class ResultsRender : MonoBehaviour
         m_outlineColor = m_scoreText.GetComponent<Outline>();
     }
 
-    public Character Character { get { return m_char; } }
+    public Character Character { get { return m_character; } }
 
     public void Show()
     {
@@ -121,10 +121,10 @@ public class ResultsRender : MonoBehaviour
     {
             m_screenieCam.Release();
 
-        if (m_char.NotNullOrDespawned())
+        if (m_character.NotNullOrDespawned())
         {
-            m_char.Despawn();
-            m_char = null;
+            m_character.Despawn();
+            m_character = null;
         }
         if (m_node.NotNullOrDespawned())
         {

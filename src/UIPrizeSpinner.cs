@@ -20,7 +20,7 @@ public class UIPrizeSpinner : MonoBehaviour
 	float m_spinTime = 0.3f;
 	int m_ticks = 20;
 
-	void OnEnabled()
+	void OnEnable()
 	{
 		m_text.transform.SetLocalScale(1f);
 	}
