@@ -56,11 +56,6 @@ namespace UnityEngine
 			foreach (Component c in m_components) if (type.IsInstanceOfType(c)) return c;
 			return null;
 		}
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in m_components) if (c.GetType().Name == type) return c;
-			return null;
-		}
 		public T[] GetComponents<T>() { return GetComponentsList(typeof(T)).ConvertAll(c => (T)(object)c).ToArray(); }
 		public Component[] GetComponents(Type type) { return GetComponentsList(type).ToArray(); }
 		List<Component> GetComponentsList(Type type) { return m_components.FindAll(c => type.IsInstanceOfType(c)); }

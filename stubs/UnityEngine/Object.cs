@@ -45,10 +45,8 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) { if (Alive(obj)) StubEngine.MarkDestroy(obj, t); }
-		public static void DestroyImmediate(Object obj) { if (Alive(obj)) StubEngine.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target) { }
 
 		public static Object FindObjectOfType(Type type) { return StubEngine.FindObjectOfType(type); }
-		public static T FindObjectOfType<T>() where T : Object { return (T)StubEngine.FindObjectOfType(typeof(T)); }
 	}
 }

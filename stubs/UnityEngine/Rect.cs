@@ -17,12 +17,6 @@ namespace UnityEngine
 		public float height { get { return m_height; } set { m_height = value; } }
 		public Vector2 position { get { return new Vector2(m_x, m_y); } }
 		public Vector2 size { get { return new Vector2(m_width, m_height); } }
-		public Vector2 center { get { return new Vector2(m_x + m_width / 2f, m_y + m_height / 2f); } }
-		public float xMin { get { return m_x; } }
-		public float yMin { get { return m_y; } }
-		public float xMax { get { return m_x + m_width; } }
-		public float yMax { get { return m_y + m_height; } }
-		public bool Contains(Vector2 p) { return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax; }
 
 		public override string ToString() { return string.Format("(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", m_x, m_y, m_width, m_height); }
 	}

@@ -29,6 +29,9 @@ namespace UnityEngine
 		static partial void PhysicsFixedStep();
 		static partial void PointerStep();
 		static partial void OnReset();
+		static partial void PhysicsReset();
+		static partial void UiReset();
+		static partial void PluginsReset();
 
 		public static void Post(Action action) { s_posted.Add(action); }
 
@@ -100,6 +103,9 @@ namespace UnityEngine
 			Exceptions.Clear();
 			QuitRequested = false;
 			OnReset();
+			PhysicsReset();
+			UiReset();
+			PluginsReset();
 		}
 
 		/// <summary>The pointer (mouse or first touch) at a screen position, pressed or not; a change shows as Down/Up on the next frame.</summary>

@@ -16,7 +16,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
 		public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; } }
 		public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
-		public Vector3 localEulerAngles { get { return m_localRotation.eulerAngles; } set { m_localRotation = Quaternion.Euler(value); } }
 
 		public Vector3 position
 		{
@@ -80,19 +79,6 @@ namespace UnityEngine
 			m_parent.m_children.Remove(this);
 			m_parent.m_children.Insert(Math.Max(0, Math.Min(index, m_parent.m_children.Count)), this);
 		}
-		public int GetSiblingIndex() { return ReferenceEquals(m_parent, null) ? 0 : m_parent.m_children.IndexOf(this); }
-
-		public Transform Find(string n)
-		{
-			string[] parts = n.Split('/');
-			Transform t = this;
-			foreach (string part in parts)
-			{
-				t = t.m_children.Find(c => c.name == part);
-				if (ReferenceEquals(t, null)) return null;
-			}
-			return t;
-		}
 	}
 
 	public partial class RectTransform : Transform
@@ -101,7 +87,6 @@ namespace UnityEngine
 
 		public Vector2 anchoredPosition { get { return new Vector2(m_localPosition.x, m_localPosition.y); } set { m_localPosition = new Vector3(value.x, value.y, m_localPosition.z); } }
 		public Vector2 sizeDelta { get { return m_sizeDelta; } set { m_sizeDelta = value; } }
-		public Vector2 pivot { get { return m_pivot; } set { m_pivot = value; } }
 		public Rect rect { get { return new Rect(-m_pivot.x * m_sizeDelta.x, -m_pivot.y * m_sizeDelta.y, m_sizeDelta.x, m_sizeDelta.y); } }
 	}
 }
