@@ -43,8 +43,13 @@ namespace UnityEngine
 			if (string.IsNullOrEmpty(json)) return null;
 			object o = Activator.CreateInstance(type, true);
 			JsonConvert.PopulateObject(json, o, s_settings);
+			StubEngine.SetSerializedDefaults(o);
 			return o;
 		}
-		public static void FromJsonOverwrite(string json, object objectToOverwrite) { JsonConvert.PopulateObject(json, objectToOverwrite, s_settings); }
+		public static void FromJsonOverwrite(string json, object objectToOverwrite)
+		{
+			JsonConvert.PopulateObject(json, objectToOverwrite, s_settings);
+			StubEngine.SetSerializedDefaults(objectToOverwrite);
+		}
 	}
 }

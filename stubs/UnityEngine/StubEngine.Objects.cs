@@ -40,7 +40,7 @@ namespace UnityEngine
 			var list = new List<FieldInfo>();
 			for (Type t = type; t != null && t != typeof(object) && t != typeof(Object) && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && IsSerializableType(f.FieldType))
+					if (!f.IsInitOnly && !(f.Attributes & FieldAttributes.NotSerialized) != 0 && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && IsSerializableType(f.FieldType))
 						list.Add(f);
 			return s_serializedFields[type] = list.ToArray();
 		}
@@ -48,7 +48,7 @@ namespace UnityEngine
 		// ---- serialization defaults ----
 
 		/// <summary>As Unity's serializer leaves a new object: serialized plain-class fields hold an instance, arrays and lists an empty one, strings "".</summary>
-		internal static void SetSerializedDefaults(object o) { SetSerializedDefaults(o, 0); }
+		internal static void SetSerializedDefaults(object o) { if (o != null) SetSerializedDefaults(o, 0); }
 
 		static void SetSerializedDefaults(object o, int depth)
 		{
@@ -65,6 +65,8 @@ namespace UnityEngine
 					if (v != null) f.SetValue(o, v);
 				}
 				if (v != null && IsPlainClass(t) && depth < MAX_DEPTH) SetSerializedDefaults(v, depth + 1);
+				else if (v is IList list && depth < MAX_DEPTH)
+					foreach (object e in list) if (e != null && IsPlainClass(e.GetType())) SetSerializedDefaults(e, depth + 1);
 			}
 		}
 
@@ -86,6 +88,11 @@ namespace UnityEngine
 				Object copy = CreateAsset(original.GetType());
 				CopyFields(original, copy, map);
 				copy.name = original.name + "(Clone)";
+				if (copy is ScriptableObject)
+				{
+					SendMessage(copy, "Awake");
+					SendMessage(copy, "OnEnable");
+				}
 				return copy;
 			}
 			var pairs = new List<KeyValuePair<Component, Component>>();
@@ -150,7 +157,7 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (t == typeof(Transform) && (f.Name == "m_parent" || f.Name == "m_children")) continue;
-					if (engine ? f.IsInitOnly : Array.IndexOf(SerializedFields(src.GetType()), f) < 0) continue;
+					if (engine ? f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0 : Array.IndexOf(SerializedFields(src.GetType()), f) < 0) continue;
 					f.SetValue(dst, CloneValue(f.GetValue(src), map, 0));
 				}
 			}

@@ -60,13 +60,13 @@ namespace UnityEngine
 			{
 				s_fixedAccumulator -= Time.fixedDeltaTime;
 				Time.deltaTime = Time.fixedDeltaTime;
-				Broadcast("FixedUpdate");
+				Broadcast(true, "FixedUpdate");
 				PhysicsFixedStep();
 			}
 			Time.deltaTime = dt;
 			RunStarts();
-			Broadcast("Update");
-			Broadcast("LateUpdate");
+			Broadcast(true, "Update");
+			Broadcast(true, "LateUpdate");
 
 			var due = s_toDestroy.FindAll(p => p.Value <= Time.time);
 			s_toDestroy.RemoveAll(p => p.Value <= Time.time);
@@ -120,9 +120,9 @@ namespace UnityEngine
 		/// <summary>A key (e.g. KeyCode.Escape, the Android back key) pressed: GetKeyDown answers true for the next frame.</summary>
 		public static void PressKey(KeyCode key) { Input.s_pendingKeys.Add(key); }
 
-		public static void SendApplicationFocus(bool focus) { Broadcast("OnApplicationFocus", focus); }
-		public static void SendApplicationPause(bool pause) { Broadcast("OnApplicationPause", pause); }
-		public static void SendApplicationQuit() { Broadcast("OnApplicationQuit"); }
+		public static void SendApplicationFocus(bool focus) { Broadcast(false, "OnApplicationFocus", focus); }
+		public static void SendApplicationPause(bool pause) { Broadcast(false, "OnApplicationPause", pause); }
+		public static void SendApplicationQuit() { Broadcast(false, "OnApplicationQuit"); }
 
 		/// <summary>A GameObject made as a prefab: never in the scene, no messages until instantiated.</summary>
 		public static GameObject CreatePrefab(string name) { return CreatePrefab(name, false); }
@@ -163,10 +163,10 @@ namespace UnityEngine
 			catch (TargetInvocationException e) { Exceptions.Add(e.InnerException); Debug.LogException(e.InnerException); }
 		}
 
-		static void Broadcast(string name, params object[] args)
+		static void Broadcast(bool started, string name, params object[] args)
 		{
 			foreach (MonoBehaviour mb in s_behaviours.ToArray())
-				if (!mb.m_destroyed && mb.m_started && mb.m_onEnabled) SendMessage(mb, name, args);
+				if (!mb.m_destroyed && (mb.m_started || !started) && mb.m_onEnabled) SendMessage(mb, name, args);
 		}
 
 		static void RunStarts()
