@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 
+#pragma warning disable SYSLIB0050 // Type.IsSerializable and FieldInfo.IsNotSerialized read the [Serializable]/[NonSerialized] marks Unity's serializer honours
+
 namespace UnityEngine
 {
 	public static partial class StubEngine
@@ -40,7 +42,7 @@ namespace UnityEngine
 			var list = new List<FieldInfo>();
 			for (Type t = type; t != null && t != typeof(object) && t != typeof(Object) && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (!f.IsInitOnly && !(f.Attributes & FieldAttributes.NotSerialized) != 0 && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && IsSerializableType(f.FieldType))
+					if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && IsSerializableType(f.FieldType))
 						list.Add(f);
 			return s_serializedFields[type] = list.ToArray();
 		}
@@ -157,7 +159,7 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (t == typeof(Transform) && (f.Name == "m_parent" || f.Name == "m_children")) continue;
-					if (engine ? f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0 : Array.IndexOf(SerializedFields(src.GetType()), f) < 0) continue;
+					if (engine ? f.IsInitOnly || f.IsNotSerialized : Array.IndexOf(SerializedFields(src.GetType()), f) < 0) continue;
 					f.SetValue(dst, CloneValue(f.GetValue(src), map, 0));
 				}
 			}
