@@ -48,5 +48,6 @@ namespace UnityEngine
 		public static void DontDestroyOnLoad(Object target) { }
 
 		public static Object FindObjectOfType(Type type) { return StubEngine.FindObjectOfType(type); }
+		public static T FindObjectOfType<T>() where T : Object { return (T)StubEngine.FindObjectOfType(typeof(T)); }
 	}
 }
