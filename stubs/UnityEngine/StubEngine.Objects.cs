@@ -238,7 +238,7 @@ namespace UnityEngine
 			if (!ReferenceEquals(reuse, null)) return reuse;
 			string name = CleanName(field);
 			bool prefab = ReferenceEquals(owner, null) || field.EndsWith("prefab", StringComparison.OrdinalIgnoreCase);
-			bool rect = !ReferenceEquals(owner, null) && owner.m_transform is RectTransform;
+			bool rect = !ReferenceEquals(owner, null) && owner.m_transform is RectTransform || InUi(t);
 			if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
 			{
 				GameObject go = prefab ? CreatePrefab(name, rect) : rect ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
@@ -264,6 +264,26 @@ namespace UnityEngine
 			Object asset = CreateAsset(t);
 			asset.name = name;
 			return asset;
+		}
+
+		// A placeholder sits in the UI (gets a RectTransform) when its component needs one or references UI elements.
+		static bool InUi(Type t)
+		{
+			if (NeedsRect(t)) return true;
+			foreach (FieldInfo f in SerializedFields(t))
+			{
+				Type ft = f.FieldType.IsArray ? f.FieldType.GetElementType() : IsList(f.FieldType) ? f.FieldType.GetGenericArguments()[0] : f.FieldType;
+				if (NeedsRect(ft)) return true;
+			}
+			return false;
+		}
+
+		static bool NeedsRect(Type t)
+		{
+			if (t == typeof(RectTransform)) return true;
+			foreach (RequireComponent rc in t.GetCustomAttributes(typeof(RequireComponent), true))
+				if (rc.m_Type0 == typeof(RectTransform) || rc.m_Type1 == typeof(RectTransform) || rc.m_Type2 == typeof(RectTransform)) return true;
+			return false;
 		}
 
 		/// <summary>A blank placeholder of the asked type (Resources.Load).</summary>
