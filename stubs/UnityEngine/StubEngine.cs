@@ -97,6 +97,7 @@ namespace UnityEngine
 			Input.s_pendingKeys.Clear();
 			Input.s_mousePosition = Vector3.zero;
 			PlayerPrefs.Clear();
+			Random.InitState(0);
 			Application.version = "1.0";
 			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			OpenedUrls.Clear();
@@ -265,9 +266,9 @@ namespace UnityEngine
 				if (!ReferenceEquals(go.m_transform.m_parent, null)) go.m_transform.m_parent.m_children.Remove(go.m_transform);
 				foreach (GameObject g in all)
 				{
+					s_gameObjects.Remove(g);
 					g.m_destroyed = true;
 					foreach (Component c in g.m_components) c.m_destroyed = true;
-					s_gameObjects.Remove(g);
 				}
 			}
 			else if (obj is Component c)
