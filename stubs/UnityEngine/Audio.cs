@@ -1,0 +1,42 @@
+// Stand-in for UnityEngine.AudioSource, AudioClip and AudioSettings: sources hold their clip, volume and play state;
+// no sound is output. The audio clock follows the stand-in's simulated time.
+namespace UnityEngine
+{
+	public partial class AudioClip : Object
+	{
+		/// <summary>A blank clip: one second of silence.</summary>
+		internal AudioClip()
+		{
+			frequency = 44100;
+			samples = 44100;
+		}
+
+		public int samples { get; internal set; }
+		public int frequency { get; internal set; }
+	}
+
+	public partial class AudioSource : Behaviour
+	{
+		public AudioClip clip;
+		public float volume = 1f;
+
+		bool m_playing;
+		double m_scheduledAt;
+
+		public void PlayScheduled(double time)
+		{
+			m_playing = true;
+			m_scheduledAt = time;
+		}
+
+		public void Stop()
+		{
+			m_playing = false;
+		}
+	}
+
+	public sealed partial class AudioSettings
+	{
+		public static double dspTime { get { return Time.realtimeSinceStartup; } }
+	}
+}
