@@ -1,5 +1,4 @@
 using UnityEngine;
-using ArabicSupport;
 
 /// <summary>
 /// Thin wrapper over PlayerPrefs; each enum key is stored under its member name.
@@ -96,7 +95,8 @@ public class GameSave
         UNREQUESTED,
         ACCEPTED,
         DECLINED_NEVER_REQUESTED,
-        DECLINED_REQUESTED
+        DECLINED_REQUESTED,
+        NOTIFICATIONS_OFF
     };
 
     private FirstTimeEventControl m_firstTimeEvents = new FirstTimeEventControl();

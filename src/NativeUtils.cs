@@ -1,9 +1,5 @@
 using I2.Loc;
-using NowsoTween;
-using P31RestKit;
 using Prime31;
-using Smaato.Unity;
-using StuckPixel;
 using System;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -156,7 +152,7 @@ public static class NativeUtils {
     /// Opens the second URL whenever it is given; the first is used only when the second is null or
     /// empty.
     /// </summary>
-    public static void OpenUrl(string url, string urlIfNotRegistered) {
+    public static void OpenUrl(string url, string urlIfNotRegistered = null) {
         NativeUtils.m_backupUrl = urlIfNotRegistered;
         if ( !String.IsNullOrEmpty(urlIfNotRegistered) ) {
             Application.OpenURL(urlIfNotRegistered);
