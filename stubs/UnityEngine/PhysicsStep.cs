@@ -31,6 +31,14 @@ namespace UnityEngine
 			UpdateContacts();
 		}
 
+		static partial void PhysicsReset()
+		{
+			s_contacts.Clear();
+			s_mouseTarget = null;
+			s_mouseWasDown = false;
+			Physics2D.ResetSettings();
+		}
+
 		static partial void PointerStep()
 		{
 			RenderCameras();
@@ -181,6 +189,17 @@ namespace UnityEngine
 				relativeVelocity = selfVel - otherVel,
 				contacts = contacts,
 			};
+		}
+
+		/// <summary>A message to the scripts of one object: the enabled ones, or all (contact messages reach disabled scripts too).</summary>
+		static void SendToScripts(GameObject go, string message, object arg, bool includeDisabled)
+		{
+			object[] args = arg == null ? new object[0] : new[] { arg };
+			foreach (Component c in go.m_components.ToArray())
+			{
+				if (c is MonoBehaviour mb && !mb.m_destroyed && mb.m_awoken && (includeDisabled || mb.m_onEnabled))
+					SendMessage(mb, message, args);
+			}
 		}
 
 		/// <summary>A contact message goes to the collider's object and to its body's object; disabled scripts get it too.</summary>
