@@ -116,7 +116,7 @@ namespace UnityEngine
 				{
 					Rigidbody2D ra = bodies[i];
 					Rigidbody2D rb = bodies[j];
-					if (ra == null && rb == null || ra != null && ra == rb)
+					if (ra == null && rb == null || ra != null && ra == rb || Jointed(ra, rb) || Jointed(rb, ra))
 						continue;
 					Collider2D a = live[i];
 					Collider2D b = live[j];
@@ -147,6 +147,19 @@ namespace UnityEngine
 				bool stay = before.TryGetValue(kv.Key, out old) && old.trigger == kv.Value.trigger;
 				SendContact(kv.Value, stay ? "Stay" : "Enter");
 			}
+		}
+
+		/// <summary>Bodies a joint connects do not collide with each other (Unity's joint default).</summary>
+		static bool Jointed(Rigidbody2D body, Rigidbody2D other)
+		{
+			if (body == null || other == null)
+				return false;
+			foreach (Joint2D joint in body.GetComponents<Joint2D>())
+			{
+				if (joint.enabled && joint.connectedBody == other)
+					return true;
+			}
+			return false;
 		}
 
 		static long PairKey(Collider2D a, Collider2D b)

@@ -114,9 +114,13 @@ namespace UnityEngine
 			return live;
 		}
 
-		/// <summary>One fixed step: gravity and drag for dynamic bodies, then velocity moves every body.</summary>
+		/// <summary>One fixed step: gravity and drag for dynamic bodies, then velocity moves every body. Joints are not
+		/// solved: a body held by an enabled joint keeps its place (relative to its parent).</summary>
 		internal void Step(float dt)
 		{
+			Joint2D joint = GetComponent<Joint2D>();
+			if (joint != null && joint.enabled)
+				return;
 			if (!isKinematic)
 			{
 				velocity += Physics2D.gravity * gravityScale * dt;
