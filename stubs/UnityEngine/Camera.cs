@@ -8,12 +8,9 @@ namespace UnityEngine
 	{
 		static readonly List<Camera> s_all = new List<Camera>();
 
-		public bool orthographic = true;
 		public float orthographicSize = 5f;
 		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public RenderTexture targetTexture;
-
-		float m_aspect = -1f;
 
 		public Camera()
 		{
@@ -45,17 +42,8 @@ namespace UnityEngine
 			return new List<Camera>(s_all);
 		}
 
-		/// <summary>Width over height of the target texture or the screen, unless set.</summary>
-		public float aspect
-		{
-			get
-			{
-				if (m_aspect > 0f)
-					return m_aspect;
-				return (float)pixelWidth / pixelHeight;
-			}
-			set { m_aspect = value; }
-		}
+		/// <summary>Width over height of the target texture or the screen.</summary>
+		public float aspect { get { return (float)pixelWidth / pixelHeight; } }
 
 		int pixelWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
 		int pixelHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }

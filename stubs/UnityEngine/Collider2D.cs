@@ -22,7 +22,7 @@ namespace UnityEngine
 			s_all.Add(this);
 		}
 
-		public Rigidbody2D attachedRigidbody
+		internal Rigidbody2D attachedRigidbody
 		{
 			get
 			{

@@ -13,8 +13,8 @@ namespace UnityEngine
 		public bool enableEmission = true;
 		public float startRotation;
 		public bool loop = true;
-		public float duration = 5f;
-		public bool playOnAwake = true;
+		float m_duration = 5f;
+		bool m_playOnAwake = true;
 
 		bool m_playing;
 		bool m_wasActive;
@@ -31,7 +31,7 @@ namespace UnityEngine
 
 			internal MainModule(ParticleSystem system) { m_system = system; }
 
-			public bool loop { get { return m_system.loop; } set { m_system.loop = value; } }
+			public bool loop { get { return m_system.loop; } }
 		}
 
 		public MainModule main { get { return new MainModule(this); } }
@@ -43,12 +43,6 @@ namespace UnityEngine
 				Poll();
 				return m_playing;
 			}
-		}
-
-		public void Play()
-		{
-			foreach (ParticleSystem ps in GetComponentsInChildren<ParticleSystem>())
-				ps.Start();
 		}
 
 		public void Stop()
@@ -67,10 +61,6 @@ namespace UnityEngine
 				ps.m_playing = false;
 		}
 
-		public void Clear()
-		{
-		}
-
 		void Start()
 		{
 			m_playing = true;
@@ -81,12 +71,12 @@ namespace UnityEngine
 		void Poll()
 		{
 			bool active = gameObject.activeInHierarchy;
-			if (active && !m_wasActive && playOnAwake)
+			if (active && !m_wasActive && m_playOnAwake)
 				Start();
 			if (!active)
 				m_playing = false;
 			m_wasActive = active;
-			if (m_playing && !loop && Time.time - m_startTime >= duration)
+			if (m_playing && !loop && Time.time - m_startTime >= m_duration)
 				m_playing = false;
 		}
 

@@ -20,11 +20,6 @@ namespace UnityEngine
 
 	public partial class PhysicsMaterial2D : Object
 	{
-		public float friction = 0.4f;
-		public float bounciness;
-
-		public PhysicsMaterial2D() { }
-		public PhysicsMaterial2D(string name) { this.name = name; }
 	}
 
 	public partial struct LayerMask
@@ -37,23 +32,11 @@ namespace UnityEngine
 			"", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "",
 		};
 
-		int m_mask;
-
-		public int value { get { return m_mask; } set { m_mask = value; } }
-
-		public static implicit operator int(LayerMask mask) { return mask.m_mask; }
-		public static implicit operator LayerMask(int intVal) { LayerMask m; m.m_mask = intVal; return m; }
-
 		public static int NameToLayer(string layerName)
 		{
 			if (string.IsNullOrEmpty(layerName))
 				return -1;
 			return Array.IndexOf(s_names, layerName);
-		}
-
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < 32 ? s_names[layer] : "";
 		}
 
 		public static int GetMask(params string[] layerNames)
@@ -73,21 +56,15 @@ namespace UnityEngine
 	{
 		public Vector2 point { get; internal set; }
 		public Vector2 normal { get; internal set; }
-		public Collider2D collider { get; internal set; }
-		public Collider2D otherCollider { get; internal set; }
 	}
 
 	/// <summary>What a collision message hands over: the other collider as seen from one side of the pair.</summary>
 	public partial class Collision2D
 	{
 		public Collider2D collider { get; internal set; }
-		public Collider2D otherCollider { get; internal set; }
-		public Rigidbody2D rigidbody { get; internal set; }
-		public Rigidbody2D otherRigidbody { get; internal set; }
 		public Vector2 relativeVelocity { get; internal set; }
 		public ContactPoint2D[] contacts { get; internal set; }
 		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 
 	public partial struct RaycastHit2D
@@ -96,20 +73,15 @@ namespace UnityEngine
 		public Vector2 point { get; internal set; }
 		public Vector2 normal { get; internal set; }
 		public float distance { get; internal set; }
-		public float fraction { get; internal set; }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 
 		public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
 	}
 
 	public static partial class Physics2D
 	{
-		public const int DefaultRaycastLayers = ~(1 << 2);
-		public const int AllLayers = -1;
+		const int DEFAULT_RAYCAST_LAYERS = ~(1 << 2);
 
 		public static Vector2 gravity = new Vector2(0f, -9.81f);
-		public static bool queriesHitTriggers = true;
-		public static bool queriesStartInColliders = true;
 
 		// Bit b of s_ignore[a] set: layers a and b do not collide.
 		static readonly int[] s_ignore = new int[32];
@@ -148,10 +120,10 @@ namespace UnityEngine
 
 		static bool Queryable(Collider2D c, int layerMask)
 		{
-			return (layerMask & (1 << c.gameObject.layer)) != 0 && (queriesHitTriggers || !c.isTrigger);
+			return (layerMask & (1 << c.gameObject.layer)) != 0;
 		}
 
-		public static int OverlapCircleNonAlloc(Vector2 point, float radius, Collider2D[] results, int layerMask = DefaultRaycastLayers)
+		public static int OverlapCircleNonAlloc(Vector2 point, float radius, Collider2D[] results, int layerMask = DEFAULT_RAYCAST_LAYERS)
 		{
 			Shape2D query = Shape2D.Circle(point, radius);
 			int count = 0;
@@ -165,7 +137,7 @@ namespace UnityEngine
 			return count;
 		}
 
-		public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers)
+		public static Collider2D OverlapPoint(Vector2 point, int layerMask = DEFAULT_RAYCAST_LAYERS)
 		{
 			foreach (Collider2D c in Collider2D.Live())
 			{
@@ -175,7 +147,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DEFAULT_RAYCAST_LAYERS)
 		{
 			RaycastHit2D best = new RaycastHit2D();
 			Vector2 dir = direction.normalized;
@@ -191,8 +163,7 @@ namespace UnityEngine
 				Vector2 normal;
 				if (shape.Contains(origin))
 				{
-					if (!queriesStartInColliders)
-						continue;
+					// A ray starting inside a collider hits it at once, as Unity's default has it.
 					t = 0f;
 					normal = -dir;
 				}
@@ -207,7 +178,6 @@ namespace UnityEngine
 					best.distance = t;
 					best.point = origin + dir * t;
 					best.normal = normal;
-					best.fraction = float.IsInfinity(distance) ? 0f : (distance > 0f ? t / distance : 0f);
 				}
 			}
 			return best;

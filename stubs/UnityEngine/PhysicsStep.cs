@@ -192,13 +192,10 @@ namespace UnityEngine
 			Vector2 otherVel = otherBody != null ? otherBody.velocity : Vector2.zero;
 			ContactPoint2D[] contacts = exit
 				? new ContactPoint2D[0]
-				: new[] { new ContactPoint2D { point = point, normal = normal, collider = other, otherCollider = self } };
+				: new[] { new ContactPoint2D { point = point, normal = normal } };
 			return new Collision2D
 			{
 				collider = other,
-				otherCollider = self,
-				rigidbody = otherBody,
-				otherRigidbody = selfBody,
 				relativeVelocity = selfVel - otherVel,
 				contacts = contacts,
 			};

@@ -62,12 +62,6 @@ namespace UnityEngine
 			set { m_inertia = value; }
 		}
 
-		public Vector2 position
-		{
-			get { return transform.position; }
-			set { transform.position = new Vector3(value.x, value.y, transform.position.z); }
-		}
-
 		public float rotation
 		{
 			get { return transform.eulerAngles.z; }
@@ -89,16 +83,10 @@ namespace UnityEngine
 
 		public void AddTorque(float torque)
 		{
-			AddTorque(torque, ForceMode2D.Force);
-		}
-
-		public void AddTorque(float torque, ForceMode2D mode)
-		{
 			float i = inertia;
 			if (isKinematic || i <= 0f)
 				return;
-			float dw = torque / i * Mathf.Rad2Deg;
-			angularVelocity += mode == ForceMode2D.Force ? dw * Time.fixedDeltaTime : dw;
+			angularVelocity += torque / i * Mathf.Rad2Deg * Time.fixedDeltaTime;
 		}
 
 		/// <summary>The live bodies on active scene objects.</summary>

@@ -8,8 +8,6 @@ namespace UnityEngine
 {
 	public enum TextureFormat
 	{
-		Alpha8 = 1,
-		ARGB32 = 5,
 		RGB24 = 3,
 		RGBA32 = 4,
 	}
@@ -23,16 +21,14 @@ namespace UnityEngine
 	public enum RenderTextureFormat
 	{
 		ARGB32 = 0,
-		Depth = 1,
-		Default = 7,
 	}
 
 	public partial class Texture : Object
 	{
 		public TextureWrapMode wrapMode;
 
-		public virtual int width { get; set; }
-		public virtual int height { get; set; }
+		public int width { get; internal set; }
+		public int height { get; internal set; }
 	}
 
 	public partial class Texture2D : Texture
@@ -286,15 +282,15 @@ namespace UnityEngine
 	{
 		public static RenderTexture active;
 
-		public RenderTextureFormat format;
-		public int depth;
+		RenderTextureFormat m_format;
+		int m_depth;
 
 		public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
 		{
 			this.width = width;
 			this.height = height;
-			this.depth = depth;
-			this.format = format;
+			m_depth = depth;
+			m_format = format;
 		}
 
 		internal Color GetPixel(int x, int y)
