@@ -29,6 +29,9 @@ namespace UnityEngine
 		static partial void PhysicsFixedStep();
 		static partial void PointerStep();
 		static partial void OnReset();
+		static partial void PhysicsReset();
+		static partial void UiReset();
+		static partial void PluginsReset();
 
 		public static void Post(Action action) { s_posted.Add(action); }
 
@@ -57,13 +60,13 @@ namespace UnityEngine
 			{
 				s_fixedAccumulator -= Time.fixedDeltaTime;
 				Time.deltaTime = Time.fixedDeltaTime;
-				Broadcast("FixedUpdate");
+				Broadcast(true, "FixedUpdate");
 				PhysicsFixedStep();
 			}
 			Time.deltaTime = dt;
 			RunStarts();
-			Broadcast("Update");
-			Broadcast("LateUpdate");
+			Broadcast(true, "Update");
+			Broadcast(true, "LateUpdate");
 
 			var due = s_toDestroy.FindAll(p => p.Value <= Time.time);
 			s_toDestroy.RemoveAll(p => p.Value <= Time.time);
@@ -100,6 +103,9 @@ namespace UnityEngine
 			Exceptions.Clear();
 			QuitRequested = false;
 			OnReset();
+			PhysicsReset();
+			UiReset();
+			PluginsReset();
 		}
 
 		/// <summary>The pointer (mouse or first touch) at a screen position, pressed or not; a change shows as Down/Up on the next frame.</summary>
@@ -114,9 +120,9 @@ namespace UnityEngine
 		/// <summary>A key (e.g. KeyCode.Escape, the Android back key) pressed: GetKeyDown answers true for the next frame.</summary>
 		public static void PressKey(KeyCode key) { Input.s_pendingKeys.Add(key); }
 
-		public static void SendApplicationFocus(bool focus) { Broadcast("OnApplicationFocus", focus); }
-		public static void SendApplicationPause(bool pause) { Broadcast("OnApplicationPause", pause); }
-		public static void SendApplicationQuit() { Broadcast("OnApplicationQuit"); }
+		public static void SendApplicationFocus(bool focus) { Broadcast(false, "OnApplicationFocus", focus); }
+		public static void SendApplicationPause(bool pause) { Broadcast(false, "OnApplicationPause", pause); }
+		public static void SendApplicationQuit() { Broadcast(false, "OnApplicationQuit"); }
 
 		/// <summary>A GameObject made as a prefab: never in the scene, no messages until instantiated.</summary>
 		public static GameObject CreatePrefab(string name) { return CreatePrefab(name, false); }
@@ -157,10 +163,10 @@ namespace UnityEngine
 			catch (TargetInvocationException e) { Exceptions.Add(e.InnerException); Debug.LogException(e.InnerException); }
 		}
 
-		static void Broadcast(string name, params object[] args)
+		static void Broadcast(bool started, string name, params object[] args)
 		{
 			foreach (MonoBehaviour mb in s_behaviours.ToArray())
-				if (!mb.m_destroyed && mb.m_started && mb.m_onEnabled) SendMessage(mb, name, args);
+				if (!mb.m_destroyed && (mb.m_started || !started) && mb.m_onEnabled) SendMessage(mb, name, args);
 		}
 
 		static void RunStarts()
