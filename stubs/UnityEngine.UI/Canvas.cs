@@ -9,7 +9,6 @@ namespace UnityEngine
 		public string sortingLayerName { get; set; } = "Default";
 	}
 
-	[RequireComponent(typeof(RectTransform))]
 	public sealed partial class CanvasGroup : Behaviour
 	{
 		[SerializeField] private float m_alpha = 1f;

@@ -9,7 +9,7 @@ namespace UnityEngine
 {
 	public partial class WWW
 	{
-		private static readonly List<KeyValuePair<string, Func<string, byte[], string>>> s_handlers = new List<KeyValuePair<string, Func<string, byte[], string>>>();
+		private static readonly List<KeyValuePair<string, Func<string, byte[], byte[]>>> s_handlers = new List<KeyValuePair<string, Func<string, byte[], byte[]>>>();
 
 		private readonly string m_url;
 		private readonly byte[] m_postData;
@@ -37,8 +37,14 @@ namespace UnityEngine
 		/// </summary>
 		public static void RegisterHandler(string urlPrefix, Func<string, byte[], string> handler)
 		{
+			RegisterHandler(urlPrefix, (url, postData) => Encoding.UTF8.GetBytes(handler(url, postData) ?? ""));
+		}
+
+		/// <summary>As above, for a server answering bytes (a picture, for WWW.texture).</summary>
+		public static void RegisterHandler(string urlPrefix, Func<string, byte[], byte[]> handler)
+		{
 			s_handlers.RemoveAll(h => h.Key == urlPrefix);
-			s_handlers.Add(new KeyValuePair<string, Func<string, byte[], string>>(urlPrefix, handler));
+			s_handlers.Add(new KeyValuePair<string, Func<string, byte[], byte[]>>(urlPrefix, handler));
 		}
 
 		public static void ClearHandlers()
@@ -63,7 +69,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				Texture2D tex = new Texture2D(2, 2);
+				Texture2D tex = new Texture2D(2, 2, TextureFormat.RGBA32, false);
 				tex.LoadImage(m_bytes);
 				return tex;
 			}
@@ -71,9 +77,9 @@ namespace UnityEngine
 
 		private void Answer()
 		{
-			Func<string, byte[], string> handler = null;
+			Func<string, byte[], byte[]> handler = null;
 			int matched = -1;
-			foreach (KeyValuePair<string, Func<string, byte[], string>> h in s_handlers)
+			foreach (KeyValuePair<string, Func<string, byte[], byte[]>> h in s_handlers)
 			{
 				if (m_url != null && m_url.StartsWith(h.Key, StringComparison.Ordinal) && h.Key.Length > matched)
 				{
@@ -89,7 +95,7 @@ namespace UnityEngine
 			{
 				try
 				{
-					m_bytes = Encoding.UTF8.GetBytes(handler(m_url, m_postData) ?? "");
+					m_bytes = handler(m_url, m_postData) ?? new byte[0];
 					responseHeaders["STATUS"] = "HTTP/1.1 200 OK";
 				}
 				catch (Exception e)
