@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.WWW (Unity's legacy web request): nothing goes over the network; a handler registered
-// for the URL (the stand-in of the game's web servers) answers on a later frame, else the request fails as offline.
+// for the URL (the stand-in of the game's web servers) answers on a later frame; without one, or with the device
+// offline (Application.internetReachability), the request fails as offline.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -87,7 +88,7 @@ namespace UnityEngine
 					matched = h.Key.Length;
 				}
 			}
-			if (handler == null)
+			if (handler == null || Application.internetReachability == NetworkReachability.NotReachable)
 			{
 				error = "Cannot resolve destination host";
 			}
