@@ -1,4 +1,4 @@
-// Stand-in engine hook for the plug-in stand-ins (MasterAudio): StubEngine.Reset clears what they hold, for a new test.
+// Stand-in engine hook for the plug-in stand-ins (LeanTween, MasterAudio): StubEngine.Reset clears what they hold, for a new test.
 using DarkTonic.MasterAudio;
 
 namespace UnityEngine
@@ -7,6 +7,7 @@ namespace UnityEngine
 	{
 		static partial void PluginsReset()
 		{
+			LeanTween.StubReset();
 			MasterAudio.StubReset();
 		}
 	}
