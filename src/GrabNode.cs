@@ -35,6 +35,7 @@ public class GrabNode : EntityTemplated<GrabNodeTemplate>
 	SetSortingType m_sortingType;
 	Vector2 m_origin;
 	float m_moveTime;
+	Color m_spriteColor;
 
 	/// <summary>
 	/// New on every spawn, so a reused node does not pass for the one it was before.
@@ -106,13 +107,18 @@ public class GrabNode : EntityTemplated<GrabNodeTemplate>
 		}
 	}
 
+	public override void OnAllocate()
+	{
+		m_spriteColor = m_sprite.color;
+	}
+
 	internal override bool InitFromTemplate(EntityTemplateBase template)
 	{
 		m_instanceId = ++s_nextInstanceId;
 		m_grabber = null;
 		m_extended = true;
 		m_transform.SetLocalScale(1f);
-		m_sprite.color = Color.white;
+		m_sprite.color = m_spriteColor;
 		m_origin = Position;
 		m_moveTime = 0f;
 		return base.InitFromTemplate(template);
