@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// A pooled particle effect, spawned by id (its prefab's name). It despawns itself m_lifeTime
-/// seconds after spawning, or, when looping, that long after it stopped playing.
+/// seconds after its particle system stopped playing: a one-shot at the end of its duration, a
+/// looping one once stopped.
 /// </summary>
 public class EntityParticle : EntityBase
 {
@@ -30,7 +31,7 @@ public class EntityParticle : EntityBase
 
 	void Update()
 	{
-		if (m_particle.NotNull() && m_particle.loop && m_particle.isPlaying)
+		if (m_particle.NotNull() && m_particle.isPlaying)
 		{
 			m_ticker = 0f;
 			return;
