@@ -56,7 +56,7 @@ public class LevelSpawnerChallenge : LevelSpawnerBase
 	/// </summary>
 	protected override bool SpawnChunk(float baseY)
 	{
-		if (m_finishSpawned)
+		if (m_challenge == null || m_finishSpawned)
 		{
 			return false;
 		}
