@@ -15,7 +15,8 @@ public static class ExtensionsText
 			localize = text.gameObject.AddComponent<Localize>();
 		}
 		localize.enabled = true;
-		localize.SetTerm(term);
+		localize.Term = term;
+		text.text = StringTable.GetString(term);
 	}
 
 	public static void SetTextNonLocalised(this Text text, string str)

@@ -157,13 +157,6 @@ public class ThemeTemplate : ScriptableObject
 
 	public void UnloadAssets()
 	{
-		if (m_loaded == null)
-		{
-			return;
-		}
-		Resources.UnloadAsset(m_loaded.m_logo);
-		Resources.UnloadAsset(m_loaded.m_logoLuckySling);
-		Resources.UnloadAsset(m_loaded.m_backgroundBlur);
 		m_loaded = null;
 	}
 }
