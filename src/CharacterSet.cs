@@ -127,7 +127,7 @@ public class CharacterSet
 		{
 			if (!m_characters[i].IsUnlocked())
 			{
-				lockedm_characters.Add(m_characters[i]);
+				lockedCharacters.Add(m_characters[i]);
 				added++;
 			}
 		}
