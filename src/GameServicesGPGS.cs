@@ -1,0 +1,191 @@
+using System.Collections.Generic;
+using Prime31;
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+
+/// <summary>
+/// Google Play Games: sign-in, leaderboards and achievements. Sign-in follows the saved preference.
+/// </summary>
+public class GameServicesGPGS : GameServices
+{
+	/// <summary>
+	/// Rows of the last scores Play Games loaded for this board.
+	/// </summary>
+	private class GPGSLeaderboard : LeaderboardInternal
+	{
+		private List<GameServicesLeaderboardRow> m_rows = new List<GameServicesLeaderboardRow>();
+
+		public GPGSLeaderboard(GameServices parent) : base(parent) { }
+
+		public void SetRows(List<GPGScore> scores)
+		{
+			m_rows.Clear();
+			for (int i = 0; i < scores.Count; i++)
+			{
+				GPGScore score = scores[i];
+				m_rows.Add(new GameServicesLeaderboardRow((int)score.rank, score.playerId, score.displayName, score.value, null));
+			}
+			BaseSetLoaded(false);
+		}
+
+		protected override GameServicesLeaderboardRow GetRowInternal(int index)
+		{
+			return m_rows[index];
+		}
+
+		protected override int GetNumRowsInternal()
+		{
+			return m_rows.Count;
+		}
+
+		protected override int GetPlayerIndexInternal()
+		{
+			for (int i = 0; i < m_rows.Count; i++)
+			{
+				if (m_rows[i].PlayerId == m_parentService.PlayerId)
+				{
+					return i;
+				}
+			}
+			return -1;
+		}
+	}
+
+	private string m_playerId;
+	private string m_playerName;
+
+	public GameServicesGPGS() : base()
+	{
+		m_provider = GameServicesProvider.GOOGLE_PLAY;
+	}
+
+	public override void Init()
+	{
+		base.Init();
+
+		GPGManager.authenticationSucceededEvent += OnAuthenticationSucceeded;
+		GPGManager.authenticationFailedEvent += OnAuthenticationFailed;
+		GPGManager.loadScoresSucceededEvent += OnLoadScoresSucceeded;
+		GPGManager.loadScoresFailedEvent += OnLoadScoresFailed;
+
+		if (EnabledPreference == GameServicesPreference.ENABLED)
+		{
+			LogIn();
+		}
+	}
+
+	public override void LogIn()
+	{
+		m_busy = true;
+		PlayGameServices.authenticate();
+	}
+
+	public override void LogOut()
+	{
+		PlayGameServices.signOut();
+		m_playerId = null;
+		m_playerName = null;
+		NotifyLoginChanged();
+	}
+
+	public override bool IsLoggedIn()
+	{
+		return PlayGameServices.isSignedIn();
+	}
+
+	public override string Username { get { return m_playerName; } }
+	public override string PlayerDisplayName { get { return m_playerName; } }
+	public override string PlayerId { get { return m_playerId; } }
+
+	void OnAuthenticationSucceeded(string playerId)
+	{
+		GPGPlayerInfo info = PlayGameServices.getLocalPlayerInfo();
+		m_playerId = info.playerId;
+		m_playerName = info.name;
+		NotifyLoginChanged();
+	}
+
+	void OnAuthenticationFailed(string error)
+	{
+		NotifyLoginError(error);
+	}
+
+	public override LeaderboardBase CreateLeaderboard()
+	{
+		return AllocateLeaderboard(new GPGSLeaderboard(this));
+	}
+
+	protected override void PlatformLoadScores(LeaderboardBase leaderboard)
+	{
+		GPGLeaderboardTimeScope timeScope = GPGLeaderboardTimeScope.AllTime;
+		if (leaderboard.TimeSpan == TimeScope.Today)
+		{
+			timeScope = GPGLeaderboardTimeScope.Today;
+		}
+		else if (leaderboard.TimeSpan == TimeScope.Week)
+		{
+			timeScope = GPGLeaderboardTimeScope.Week;
+		}
+
+		PlayGameServices.loadScores(leaderboard.PlatformLeaderboardId, timeScope, leaderboard.UserScope == UserScope.FriendsOnly, false);
+	}
+
+	void OnLoadScoresSucceeded(List<GPGScore> scores)
+	{
+		GPGSLeaderboard leaderboard = GetRequestingLeaderboard() as GPGSLeaderboard;
+		LoadScoresComplete();
+		if (leaderboard != null)
+		{
+			leaderboard.SetRows(scores);
+		}
+	}
+
+	void OnLoadScoresFailed(string leaderboardId, string error)
+	{
+		LeaderboardBase leaderboard = GetRequestingLeaderboard();
+		LoadScoresComplete();
+		if (leaderboard != null)
+		{
+			leaderboard.SetLoadState(LeaderboardBase.LoadResult.FAILED, false);
+		}
+	}
+
+	/// <summary>
+	/// Boards without a Play Games id (the daily ones) are not sent.
+	/// </summary>
+	protected override bool SubmitScoreInternal(long score, string boardId, ulong playerData = 0)
+	{
+		if (string.IsNullOrEmpty(boardId) || !IsLoggedIn())
+		{
+			return false;
+		}
+
+		PlayGameServices.submitScore(boardId, score);
+		return true;
+	}
+
+	public override void ShowNativeLeaderboardUI(string boardId = null)
+	{
+		if (string.IsNullOrEmpty(boardId))
+		{
+			PlayGameServices.showLeaderboards();
+		}
+		else
+		{
+			PlayGameServices.showLeaderboard(boardId);
+		}
+	}
+
+	public override void ShowNativeAchievementUI()
+	{
+		PlayGameServices.showAchievements();
+	}
+
+	protected override void ReportAchievement(string achievementId)
+	{
+		if (IsLoggedIn())
+		{
+			PlayGameServices.unlockAchievement(achievementId, true);
+		}
+	}
+}
