@@ -68,7 +68,6 @@ public class GameServicesPlayfab : GameServices
 
 	public override void LogIn()
 	{
-		m_busy = true;
 		Game.Backend.ConnectToPlayfab();
 	}
 
