@@ -62,6 +62,40 @@ namespace PlayFab.ClientModels
 		public bool? IncludeSteamFriends;
 	}
 
+	public class GetFriendLeaderboardRequest
+	{
+		public string StatisticName;
+		public int? StartPosition;
+		public int? MaxResultsCount;
+		public bool? IncludeFacebookFriends;
+	}
+
+	public class StatisticUpdate
+	{
+		public string StatisticName;
+		public int Value;
+	}
+
+	public class UpdatePlayerStatisticsRequest
+	{
+		public List<StatisticUpdate> Statistics;
+	}
+
+	public class PlayerLeaderboardEntry
+	{
+		public string PlayFabId;
+		public string DisplayName;
+		public int StatValue;
+		public int Position;
+	}
+
+	public class GetLeaderboardResult : PlayFabResultCommon
+	{
+		public List<PlayerLeaderboardEntry> Leaderboard;
+	}
+
+	public class UpdatePlayerStatisticsResult : PlayFabResultCommon { }
+
 	public class LoginResult : PlayFabResultCommon
 	{
 		public string PlayFabId;

@@ -199,6 +199,54 @@ namespace PlayFab
 			});
 		}
 
+		/// A value sent replaces the last one (the game sends only better scores).
+		public static void UpdatePlayerStatistics(UpdatePlayerStatisticsRequest request, Action<UpdatePlayerStatisticsResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+		{
+			Call(resultCallback, errorCallback, customData, true, () =>
+			{
+				foreach (var update in request.Statistics)
+				{
+					PlayFabStubServer.Session.Statistics[update.StatisticName] = update.Value;
+				}
+				return new UpdatePlayerStatisticsResult();
+			});
+		}
+
+		/// The player and its friends who have the statistic, highest value first, positions counted from 0.
+		public static void GetFriendLeaderboard(GetFriendLeaderboardRequest request, Action<GetLeaderboardResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+		{
+			Call(resultCallback, errorCallback, customData, true, () =>
+			{
+				var session = PlayFabStubServer.Session;
+				var players = new List<PlayFabStubServer.Account> { session };
+				foreach (var id in session.Friends)
+				{
+					var friend = PlayFabStubServer.FindByPlayFabId(id);
+					if (friend != null && !players.Contains(friend))
+					{
+						players.Add(friend);
+					}
+				}
+				players.RemoveAll(a => !a.Statistics.ContainsKey(request.StatisticName));
+				players.Sort((a, b) => b.Statistics[request.StatisticName].CompareTo(a.Statistics[request.StatisticName]));
+
+				var entries = new List<PlayerLeaderboardEntry>();
+				int start = request.StartPosition ?? 0;
+				int max = request.MaxResultsCount ?? 100;
+				for (int i = start; i < players.Count && entries.Count < max; i++)
+				{
+					entries.Add(new PlayerLeaderboardEntry
+					{
+						PlayFabId = players[i].PlayFabId,
+						DisplayName = players[i].FacebookName,
+						StatValue = players[i].Statistics[request.StatisticName],
+						Position = i,
+					});
+				}
+				return new GetLeaderboardResult { Leaderboard = entries };
+			});
+		}
+
 		static LoginResult Login(PlayFabStubServer.Account account, bool created, GetPlayerCombinedInfoRequestParams info)
 		{
 			DateTime? lastLogin = account.LastLogin;

@@ -1,5 +1,5 @@
-// Stand-in for Prime31's Play Game Services plug-in (PlayGameServices, GPGManager, GPGSnapshot): not signed in unless a
-// test signs in; snapshots are kept in memory; events are counted.
+// Stand-in for Prime31's Play Game Services plug-in (PlayGameServices, GPGManager, GPGSnapshot, GPGScore): not signed in
+// unless a test signs in; snapshots and scores are kept in memory; events are counted; achievements and shown UIs recorded.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -21,15 +21,37 @@ namespace Prime31
 		public byte[] snapshotData;
 	}
 
+	public enum GPGLeaderboardTimeScope { Today, Week, AllTime }
+
+	public class GPGPlayerInfo
+	{
+		public string playerId;
+		public string name;
+	}
+
+	public class GPGScore
+	{
+		public long rank;
+		public string playerId;
+		public string displayName;
+		public long value;
+	}
+
 	public static class GPGManager
 	{
 		public static event Action<string> authenticationSucceededEvent;
+		public static event Action<string> authenticationFailedEvent;
+		public static event Action<List<GPGScore>> loadScoresSucceededEvent;
+		public static event Action<string, string> loadScoresFailedEvent;
 		public static event Action<GPGSnapshot> loadSnapshotSucceededEvent;
 		public static event Action<string> loadSnapshotFailedEvent;
 		public static event Action saveSnapshotSucceededEvent;
 		public static event Action<string> saveSnapshotFailedEvent;
 
 		internal static void AuthenticationSucceeded(string playerId) { if (authenticationSucceededEvent != null) authenticationSucceededEvent(playerId); }
+		internal static void AuthenticationFailed(string error) { if (authenticationFailedEvent != null) authenticationFailedEvent(error); }
+		internal static void LoadScoresSucceeded(List<GPGScore> scores) { if (loadScoresSucceededEvent != null) loadScoresSucceededEvent(scores); }
+		internal static void LoadScoresFailed(string leaderboardId, string error) { if (loadScoresFailedEvent != null) loadScoresFailedEvent(leaderboardId, error); }
 		internal static void LoadSnapshotSucceeded(GPGSnapshot snapshot) { if (loadSnapshotSucceededEvent != null) loadSnapshotSucceededEvent(snapshot); }
 		internal static void LoadSnapshotFailed(string error) { if (loadSnapshotFailedEvent != null) loadSnapshotFailedEvent(error); }
 		internal static void SaveSnapshotSucceeded() { if (saveSnapshotSucceededEvent != null) saveSnapshotSucceededEvent(); }
@@ -38,6 +60,9 @@ namespace Prime31
 		internal static void Reset()
 		{
 			authenticationSucceededEvent = null;
+			authenticationFailedEvent = null;
+			loadScoresSucceededEvent = null;
+			loadScoresFailedEvent = null;
 			loadSnapshotSucceededEvent = null;
 			loadSnapshotFailedEvent = null;
 			saveSnapshotSucceededEvent = null;
@@ -54,9 +79,20 @@ namespace Prime31
 		public static readonly Dictionary<string, int> StubEvents = new Dictionary<string, int>();
 		public static int StubQuestListsShown;
 
+		/// The best score of each player on each board (rank unset), for tests to read or seed with other players.
+		public static readonly Dictionary<string, List<GPGScore>> StubScores = new Dictionary<string, List<GPGScore>>();
+		/// Achievements unlocked, and the UIs shown ("leaderboards", "leaderboard:ID", "achievements"), in order.
+		public static readonly List<string> StubUnlockedAchievements = new List<string>();
+		public static readonly List<string> StubShownUIs = new List<string>();
+
+		/// Tests: the Google account on the device (null: none); authenticate() signs in as it, else fails.
+		public static string StubAccountId;
+		public static string StubAccountName;
+
 		/// Tests: the player signs in; authentication succeeds on a later frame.
 		public static void StubSignIn(string playerId)
 		{
+			StubAccountId = playerId;
 			s_playerId = playerId;
 			StubEngine.Post(() => GPGManager.AuthenticationSucceeded(playerId));
 		}
@@ -64,10 +100,112 @@ namespace Prime31
 		public static void StubReset()
 		{
 			s_playerId = null;
+			StubAccountId = null;
+			StubAccountName = null;
 			StubSnapshots.Clear();
 			StubEvents.Clear();
 			StubQuestListsShown = 0;
+			StubScores.Clear();
+			StubUnlockedAchievements.Clear();
+			StubShownUIs.Clear();
 			GPGManager.Reset();
+		}
+
+		public static void authenticate()
+		{
+			StubEngine.Post(() =>
+			{
+				if (StubAccountId == null)
+				{
+					GPGManager.AuthenticationFailed("no account signed in");
+				}
+				else
+				{
+					s_playerId = StubAccountId;
+					GPGManager.AuthenticationSucceeded(s_playerId);
+				}
+			});
+		}
+
+		public static void signOut()
+		{
+			s_playerId = null;
+		}
+
+		public static GPGPlayerInfo getLocalPlayerInfo()
+		{
+			return s_playerId == null ? null : new GPGPlayerInfo { playerId = s_playerId, name = StubAccountName ?? s_playerId };
+		}
+
+		/// Google Play keeps each player's best; these boards all rank higher scores first. friendsOnly has no friends to
+		/// narrow to, and the time scopes answer the kept bests.
+		public static void submitScore(string leaderboardId, long score)
+		{
+			if (!isSignedIn())
+			{
+				return;
+			}
+			List<GPGScore> scores;
+			if (!StubScores.TryGetValue(leaderboardId, out scores))
+			{
+				StubScores[leaderboardId] = scores = new List<GPGScore>();
+			}
+			GPGScore mine = scores.Find(s => s.playerId == s_playerId);
+			if (mine == null)
+			{
+				scores.Add(new GPGScore { playerId = s_playerId, displayName = getLocalPlayerInfo().name, value = score });
+			}
+			else if (score > mine.value)
+			{
+				mine.value = score;
+			}
+		}
+
+		public static void loadScores(string leaderboardId, GPGLeaderboardTimeScope timeScope, bool friendsOnly, bool forceReload)
+		{
+			StubEngine.Post(() =>
+			{
+				if (!isSignedIn())
+				{
+					GPGManager.LoadScoresFailed(leaderboardId, "not signed in");
+					return;
+				}
+				List<GPGScore> kept;
+				var rows = new List<GPGScore>();
+				if (StubScores.TryGetValue(leaderboardId, out kept))
+				{
+					kept.ForEach(s => rows.Add(new GPGScore { playerId = s.playerId, displayName = s.displayName, value = s.value }));
+				}
+				rows.Sort((a, b) => b.value.CompareTo(a.value));
+				for (int i = 0; i < rows.Count; i++)
+				{
+					rows[i].rank = i > 0 && rows[i].value == rows[i - 1].value ? rows[i - 1].rank : i + 1;
+				}
+				GPGManager.LoadScoresSucceeded(rows);
+			});
+		}
+
+		public static void showLeaderboard(string leaderboardId)
+		{
+			StubShownUIs.Add("leaderboard:" + leaderboardId);
+		}
+
+		public static void showLeaderboards()
+		{
+			StubShownUIs.Add("leaderboards");
+		}
+
+		public static void showAchievements()
+		{
+			StubShownUIs.Add("achievements");
+		}
+
+		public static void unlockAchievement(string achievementId, bool showsCompletionNotification)
+		{
+			if (isSignedIn() && !StubUnlockedAchievements.Contains(achievementId))
+			{
+				StubUnlockedAchievements.Add(achievementId);
+			}
 		}
 
 		public static bool isSignedIn()
