@@ -26,7 +26,8 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void Clear() { s_values = new Dictionary<string, object>(); }
+		// Forgets the values held; the next use reads the file under persistentDataPath again (none: empty).
+		internal static void Clear() { s_values = null; }
 
 		public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
 		public static float GetFloat(string key, float defaultValue = 0f) { return Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
