@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using System.Text;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Base of the job tests: starts the player's own start scene with a fresh data folder and runs
+/// typed commands, as a person at the player would.
+/// </summary>
+public abstract class PlayerTest : IDisposable
+{
+	protected readonly string m_dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+	protected void Start()
+	{
+		Player.Start(m_dataDir);
+	}
+
+	/// <summary>Runs the commands in turn; returns all they printed.</summary>
+	protected string Run(params string[] lines)
+	{
+		var output = new StringBuilder();
+		foreach (string line in lines)
+		{
+			output.Append(Player.Run(line));
+		}
+		return output.ToString();
+	}
+
+	protected static void AssertNoExceptions()
+	{
+		Assert.True(StubEngine.Exceptions.Count == 0, string.Join("\n", StubEngine.Exceptions));
+	}
+
+	public void Dispose()
+	{
+		if (Directory.Exists(m_dataDir))
+		{
+			Directory.Delete(m_dataDir, true);
+		}
+	}
+}
