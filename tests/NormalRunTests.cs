@@ -1,32 +1,8 @@
-using System.Globalization;
-using UnityEngine;
 using Xunit;
 
-/// <summary>Runs of the normal game through the player: sling, climb, die, results.</summary>
-public class NormalRunTests : PlayerTest
+/// <summary>J3: the normal run through the player: sling, climb, coins, die, results, retry.</summary>
+public class NormalRunTests : RunTest
 {
-	/// <summary>Presses on the player, pulls by (dx, dy) and lets go.</summary>
-	protected string Sling(float dx, float dy)
-	{
-		Vector2 p = Game.Player.Position;
-		return Run(Drag(p.x, p.y), "wait 0.1", Drag(p.x + dx, p.y + dy), "wait 0.2", "release");
-	}
-
-	static string Drag(float x, float y)
-	{
-		return string.Format(CultureInfo.InvariantCulture, "drag {0} {1}", x, y);
-	}
-
-	/// <summary>From the title, a sling up to the first node, then one down: the player falls to its death.</summary>
-	protected string ClimbAndFall()
-	{
-		Run("wait 4");
-		Sling(0f, -2.2f);
-		Run("wait 1.5");
-		Sling(0f, 2.8f);
-		return Run("wait 4", "screen");
-	}
-
 	[Fact]
 	public void SlingClimbAndFallShowsResultsSavesBestAndRetries()
 	{
@@ -50,7 +26,7 @@ public class NormalRunTests : PlayerTest
 		Assert.Equal(height, Game.Stats.GetStatPersistent("totalDist"));
 
 		// Retry: the run's coins (and the new-best bonus) go to the bank; a new run waits on the start node.
-		Run("call results OnClickedRetry", "wait 3");
+		Run("call Results OnClickedRetry", "wait 3");
 		Assert.Equal(coins + sessionCoins + height, Game.Inventory.TotalCoins);
 		Assert.Equal("tplStart", Game.Player.Node.Template.Id);
 		Assert.Equal(0, Game.State.Score.Distance);
