@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 
 /// <summary>J3: the normal run through the player: sling, climb, coins, die, results, retry.</summary>
@@ -30,6 +31,27 @@ public class NormalRunTests : RunTest
 		Assert.Equal(coins + sessionCoins + height, Game.Inventory.TotalCoins);
 		Assert.Equal("tplStart", Game.Player.Node.Template.Id);
 		Assert.Equal(0, Game.State.Score.Distance);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void ReleaseWithoutPullAndFallFromTheStartStartNoRun()
+	{
+		Start();
+		Run("wait 4");
+		// Let go at the node itself: no sling, the player still hangs from the start node.
+		Vector2 node = Game.Player.Node.Position;
+		Run("drag 0 -0.3", "wait 0.1", "drag " + node.x + " " + (node.y - 0.1f).ToString(System.Globalization.CultureInfo.InvariantCulture), "wait 0.2", "release", "wait 0.5");
+		Assert.Equal("tplStart", Game.Player.Node.Template.Id);
+		Assert.False(Game.State.IsPlaying);
+
+		// Slung sideways past every node: falling before the run starts throws the player back up to the start node.
+		Sling(2.2f, 0f);
+		string screen = Run("wait 4", "screen");
+		Assert.Equal("tplStart", Game.Player.Node.Template.Id);
+		Assert.False(Game.State.IsPlaying);
+		Assert.DoesNotContain("NewBest", screen);
+		Assert.Equal(0f, Game.Stats.GetStatPersistent("sessions"));
 		AssertNoExceptions();
 	}
 }

@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>Base of the run tests: slings the player as a person at the player would.</summary>
@@ -24,5 +25,11 @@ public abstract class RunTest : PlayerTest
 		Run("wait 1.5");
 		Sling(0f, 2.8f);
 		return Run("wait 4", "screen");
+	}
+
+	/// <summary>Gives the player bonus items, as a prize would.</summary>
+	protected static void Award(NonCharacterPrizes prize, int count)
+	{
+		typeof(Inventory).GetMethod("AwardNonCharacterPrize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Game.Inventory, new object[] { prize, count, null });
 	}
 }
