@@ -200,6 +200,7 @@ namespace UnityEngine
 		{
 			foreach (Component c in go.m_components.ToArray())
 			{
+				if (c.GetType().Assembly == typeof(StubEngine).Assembly) continue;	// engine and plug-in parts keep their own defaults
 				chain.Add(c);
 				FillFields(c, go, chain, 0);
 				chain.RemoveAt(chain.Count - 1);
