@@ -41,7 +41,9 @@ namespace UnityEngine
 		public static object FromJson(string json, Type type)
 		{
 			if (string.IsNullOrEmpty(json)) return null;
-			object o = Activator.CreateInstance(type, true);
+			// As Unity's serializer, a class without a parameterless constructor is made without calling one.
+			object o = type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+				? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 			JsonConvert.PopulateObject(json, o, s_settings);
 			StubEngine.SetSerializedDefaults(o);
 			return o;
