@@ -2154,7 +2154,8 @@ public class OfferManager : MonoBehaviour
 		
 		public virtual void ApplyReward(bool AwardCoins = true)
 		{
-			ApplyRewardType(Reward, RewardAmount);
+			if (AwardCoins)
+				ApplyRewardType(Reward, RewardAmount);
 		}
 		
 		internal void ApplyRewardType(OfferRewardType reward, int amount)
