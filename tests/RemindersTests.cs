@@ -1,0 +1,67 @@
+using System;
+using System.Linq;
+using Prime31;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class RemindersTests : PlayerTest
+{
+	void Toggle(float value)
+	{
+		foreach (Slider s in Game.UI.Reminders.GetComponentsInChildren<Slider>(true))
+		{
+			s.value = value;
+		}
+		Run("call Reminders OnChangeNotifications");
+	}
+
+	void OpenReminders()
+	{
+		Run("wait 2", "call Title OnOptions", "wait 1", "call Options OnReminders", "wait 1");
+		Assert.True(Game.UI.Reminders.IsShowing());
+	}
+
+	[Fact]
+	public void RemindersOnLeavingTheAppSchedulesNotificationsInReasonableHours()
+	{
+		Start();
+		Game.Save.SetNotificationState(GameSave.NotificationState.DECLINED_NEVER_REQUESTED);	// the game's request was declined once
+		Game.Offers.RegisterPrizeWheelPlayed();	// after the first lucky sling
+		OpenReminders();
+		Toggle(1f);
+		Assert.Equal(GameSave.NotificationState.ACCEPTED, Game.Save.GetNotificationState());
+
+		Run("focus off");
+		Assert.Equal(new[] { 1, 2, 3 }, EtceteraAndroid.StubNotifications.Keys.OrderBy(k => k));
+		foreach (AndroidNotificationConfiguration n in EtceteraAndroid.StubNotifications.Values)
+		{
+			int hour = DateTime.Now.AddSeconds(n.secondsFromNow).Hour;
+			Assert.True(n.secondsFromNow > 0);
+			Assert.InRange(hour, 8, 21);
+		}
+		Assert.Equal("New prizes", EtceteraAndroid.StubNotifications[2].title);
+		Run("focus on", "wait 1");
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void RemindersOffScheduleNothingAndUnrequestedStaysUnrequested()
+	{
+		Start();
+		OpenReminders();
+		Toggle(1f);
+		Assert.Equal(GameSave.NotificationState.UNREQUESTED, Game.Save.GetNotificationState());
+
+		Game.Save.SetNotificationState(GameSave.NotificationState.ACCEPTED);
+		Toggle(0f);
+		Assert.Equal(GameSave.NotificationState.DECLINED_REQUESTED, Game.Save.GetNotificationState());
+		Run("focus off");
+		Assert.Empty(EtceteraAndroid.StubNotifications);
+		Assert.Equal(new[] { 1, 2, 3, 4, 5 }, EtceteraAndroid.StubCancelledNotifications);
+
+		Toggle(1f);
+		Assert.Equal(GameSave.NotificationState.ACCEPTED, Game.Save.GetNotificationState());
+		AssertNoExceptions();
+	}
+}
