@@ -135,18 +135,18 @@ public class Game : MonoBehaviour
 	public static LiveEventManager LiveEvents { get { return Game.s_instance.m_liveEvents; } }
 
 	/// <summary>
-	/// Feeds one direction input to the easter egg code for the character's template; only "alex"
-	/// and "sam" have a code, other templates return false with advance false.
+	/// Feeds one direction input to the easter egg code for the character's template; only "jordan"
+	/// and "casey" have a code, other templates return false with advance false.
 	/// </summary>
 	public bool				TestCode(Character c, MapDirection.Id cond, out bool advance)
 	{
 		EasterEggCode code = null;
 		advance = false;
-		if (c.Template.Id == "alex")
+		if (c.Template.Id == "jordan")
 		{
 			code = m_codeMatt;
 		}
-		else if (c.Template.Id == "sam")
+		else if (c.Template.Id == "casey")
 		{
 			code = m_codeDean;
 		}
@@ -174,11 +174,11 @@ public class Game : MonoBehaviour
 	/// </summary>
 	public bool				TestCodeComplete(string tpl)
 	{
-		if (tpl == "alex")
+		if (tpl == "jordan")
 		{
 			return m_codeMatt.IsComplete();
 		}
-		else if (tpl == "sam")
+		else if (tpl == "casey")
 		{
 			return m_codeDean.IsComplete();
 		}

@@ -12,7 +12,7 @@ public abstract class RunTest : PlayerTest
 		return Run(Drag(p.x, p.y), "wait 0.1", Drag(p.x + dx, p.y + dy), "wait 0.2", "release");
 	}
 
-	static string Drag(float x, float y)
+	protected static string Drag(float x, float y)
 	{
 		return string.Format(CultureInfo.InvariantCulture, "drag {0} {1}", x, y);
 	}
