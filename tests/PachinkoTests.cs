@@ -1,0 +1,62 @@
+using Xunit;
+
+public class PachinkoTests : PlayerTest
+{
+	/// <summary>Opens the prize machine from the title.</summary>
+	string OpenPrizeMachine()
+	{
+		Start();
+		return Run("wait 3", "call Title OnPachinko", "wait 1", "screen");
+	}
+
+	[Fact]
+	public void PayDropWinAndEquip()
+	{
+		Assert.Contains("PachinkoCost: 30", OpenPrizeMachine());
+		string prize = Game.Offers.GetPrize(1);
+		Assert.True(Game.Entities.GetTemplate<CharacterTemplate>("character", prize).IsPlayable);
+
+		Run("call Pachinko OnClickPlay", "wait 3");
+		Assert.Equal(120, Game.Inventory.TotalCoins);
+		Assert.Equal("monkey", Game.Player.Template.Id);
+		// Slung a little to the left, the player drops onto the second prize of the rack.
+		Run("drag 0 12.8", "wait 0.1", "drag 0.5 11", "wait 0.5", "release", "wait 4");
+		Assert.Equal(prize, Game.Offers.RecentPrizeUnlock);
+		Assert.True(Game.Inventory.IsCharacterUnlocked(prize));
+		Assert.Null(Game.Offers.GetPrize(1));
+		Assert.Contains("ResultText: You won!", Run("screen"));
+
+		Run("call Pachinko OnEquipCharacter", "wait 3");
+		Assert.Equal(GameStateNormalGame.ID, Game.State.CurrentStateID);
+		Assert.Equal(prize, Game.Save.GetStringValue(GameSave.KeyString.SELECTED_CHAR));
+		Assert.Equal(prize, Game.Player.Template.Id);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TooFewCoinsOpensTheShopAndHurryBuysNewPrizes()
+	{
+		OpenPrizeMachine();
+		Game.Inventory.DebugStealCoins();
+		Run("call Pachinko OnClickPlay", "wait 1");
+		Assert.True(Game.UI.Purchases.IsShowing());
+		Assert.False(Game.State.IsReady);
+		Assert.Equal(0, Game.Inventory.TotalCoins);
+
+		// Every prize won: the play button turns into a hurry for new prizes.
+		for (int slot = 0; slot < 5; slot++)
+		{
+			Game.Offers.WinPrize(Game.Offers.GetPrize(slot), slot);
+		}
+		Assert.Equal(0, Game.Offers.NumPrizesAvailable);
+		Game.Inventory.AddSessionCoins(600);
+		Game.Inventory.ApplySessionCoins();
+		Game.UI.Purchases.Hide();
+		Game.UI.PachinkoBack();
+		Assert.Contains("PachinkoCost: 500", Run("wait 2", "call Title OnPachinko", "wait 1", "screen"));
+		Run("call Pachinko OnClickPlay", "wait 1");
+		Assert.Equal(100, Game.Inventory.TotalCoins);
+		Assert.Equal(5, Game.Offers.NumPrizesAvailable);
+		AssertNoExceptions();
+	}
+}
