@@ -12,6 +12,11 @@ public class DailyChallengeTests : PlayerTest
 		return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(target, args);
 	}
 
+	static string F(string cmd, float x, float y)
+	{
+		return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1} {2}", cmd, x, y);
+	}
+
 	[Fact]
 	public void Explore()
 	{
@@ -30,6 +35,21 @@ public class DailyChallengeTests : PlayerTest
 		Console.WriteLine("DC " + Game.DailyChallengeManager.CurrentChallengeName + " lives " + Game.DailyChallengeManager.NumberOfLives);
 		Console.WriteLine("S3\n" + Run("call Title OnChallengeMode", "wait 3", "screen"));
 		Console.WriteLine("state " + Game.State.CurrentState.GetId() + " player " + Game.Player?.Position + " node " + Game.Player?.Node?.Template.Id);
+		for (int k = 0; k < 80 && Game.State.IsReady || Game.State.IsPlaying; k++)
+		{
+			Vector2 p = Game.Player.Position;
+			var nodes = StubEngine.ActiveObjects().SelectMany(g => g.GetComponents<GrabNode>()).ToList();
+			GrabNode next = nodes.FirstOrDefault(n => n.Template.Id == "tplFinish") ?? nodes.Where(n => n.transform.position.y > p.y + 2f).OrderBy(n => n.transform.position.y).FirstOrDefault();
+			if (next == null) { Run("wait 0.5"); continue; }
+			Call(Game.Player, "ForceAttach", next);
+			Run("wait 0.5");
+			Console.WriteLine("k " + k + " playing " + Game.State.IsPlaying + " pos " + Game.Player?.Position + " node " + Game.Player?.Node?.Template.Id + " time " + ((GameStateDailyChallenge)Game.State.CurrentState).Score.Time + " lives " + Game.DailyChallengeManager.NumberOfLives);
+			if (next.Template.Id == "tplFinish") break;
+		}
+		Console.WriteLine("S5\n" + Run("wait 0.5", "screen"));
+		Console.WriteLine("stat " + string.Join(",", PlayFabStubServer.Session.Statistics.Select(kv => kv.Key + "=" + kv.Value)) + " best " + Game.Save.GetIntValue(GameSave.KeyInt.DAILY_BEST_SCORE) + " stars " + Game.Save.GetIntValue(GameSave.KeyInt.DAILY_TOTAL_STARS));
+		Run("wait 5");
+		Console.WriteLine("S4\n" + Run("screen"));
 		foreach (var n in StubEngine.ActiveObjects().SelectMany(g => g.GetComponents<GrabNode>())) Console.WriteLine("node " + n.Template?.Id + " " + n.transform.position);
 		AssertNoExceptions();
 	}
