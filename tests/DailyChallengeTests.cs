@@ -1,56 +1,78 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using PlayFab;
 using UnityEngine;
 using Xunit;
 
+/// <summary>J7: the daily challenge, from the title data to the leaderboard.</summary>
 public class DailyChallengeTests : PlayerTest
 {
-	internal static object Call(object target, string method, params object[] args)
-	{
-		return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(target, args);
-	}
-
-	static string F(string cmd, float x, float y)
-	{
-		return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1} {2}", cmd, x, y);
-	}
-
-	[Fact]
-	public void Explore()
+	/// <summary>
+	/// A player with five characters who has seen the challenge tutorial, on the server's day of
+	/// "Quick Climb" (distance 80); logs in as a guest from the first-login prompt.
+	/// </summary>
+	internal void StartOnline(int dayOffset = 0)
 	{
 		Start();
+		long day = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 86400000L;
+		DateTime now = DateTime.UtcNow.AddDays(2 - day % 3 + dayOffset);
+		PlayFabStubServer.UtcNow = () => now;
 		foreach (string id in new[] { "alex", "sam", "jordan", "casey" })
 		{
 			Game.Inventory.UnlockCharacter((CharacterTemplate)Call(Game.Inventory, "GetCharacterTemplate", id));
 		}
 		Game.Save.FirstTimeEvents.RegisterTutorialEvent(HintDefines.SEEN_DAILY_TUTORIAL);
-		Console.WriteLine("S1\n" + Run("wait 3", "screen"));
-		Console.WriteLine("dialog " + Game.UI.Dialog.IsShowingDialog() + " " + Game.UI.Dialog.name + " act " + Game.UI.Dialog.gameObject.activeInHierarchy + " parent " + Game.UI.Dialog.transform.parent?.name);
-		var act = (Delegate)typeof(UIDialog).GetField("m_action", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Game.UI.Dialog);
-		Console.WriteLine("ACTION " + act?.Method.DeclaringType + "." + act?.Method.Name + " title " + ((UnityEngine.UI.Text)typeof(UIDialog).GetField("m_title", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Game.UI.Dialog)).text);
-		Console.WriteLine("S2\n" + Run("call Dialog OnClick BUTTON_1", "wait 2", "screen"));
-		Console.WriteLine("ACCOUNTS " + PlayFabStubServer.Accounts.Count + " CALLS " + string.Join(",", PlayFabStubServer.CloudScriptCalls.Select(c => c.FunctionName)));
-		Console.WriteLine("DC " + Game.DailyChallengeManager.CurrentChallengeName + " lives " + Game.DailyChallengeManager.NumberOfLives);
-		Console.WriteLine("S3\n" + Run("call Title OnChallengeMode", "wait 3", "screen"));
-		Console.WriteLine("state " + Game.State.CurrentState.GetId() + " player " + Game.Player?.Position + " node " + Game.Player?.Node?.Template.Id);
-		for (int k = 0; k < 80 && Game.State.IsReady || Game.State.IsPlaying; k++)
+		Run("wait 3", "call Dialog OnClick BUTTON_1", "wait 2");
+	}
+
+	internal static object Call(object target, string method, params object[] args)
+	{
+		return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(target, args);
+	}
+
+	/// <summary>Slings toward the next node above, as a person aiming at it would.</summary>
+	string SlingUp()
+	{
+		Vector2 p = Game.Player.Position;
+		GrabNode next = StubEngine.ActiveObjects().SelectMany(g => g.GetComponents<GrabNode>()).Where(n => n.transform.position.y > p.y + 2.5f)
+			.OrderBy(n => n.transform.position.y).FirstOrDefault();
+		Vector2 dir = next == null ? Vector2.up : ((Vector2)next.transform.position - p).normalized;
+		return Run(Drag(p.x, p.y), "wait 0.1", Drag(p.x - dir.x * 1.6f, p.y - dir.y * 1.6f), "wait 0.2", "release", "wait 1.2");
+	}
+
+	static string Drag(float x, float y)
+	{
+		return string.Format(CultureInfo.InvariantCulture, "drag {0} {1}", x, y);
+	}
+
+	[Fact]
+	public void ChallengeRunSubmitsTheEncodedTimeAndAwardsTheStar()
+	{
+		StartOnline();
+		string screen = Run("call Title OnChallengeMode", "wait 3", "screen");
+		Assert.Contains("ChallengeName: Quick Climb", screen);
+		Assert.Contains("Timer: Ends in ", screen);
+		Assert.Equal(3, Game.DailyChallengeManager.NumberOfLives);
+
+		SlingUp();
+		Assert.True(Game.State.IsPlaying);
+		Assert.Equal(2, Game.DailyChallengeManager.NumberOfLives);
+		for (int i = 0; i < 40 && Game.State.IsPlaying; i++)
 		{
-			Vector2 p = Game.Player.Position;
-			var nodes = StubEngine.ActiveObjects().SelectMany(g => g.GetComponents<GrabNode>()).ToList();
-			GrabNode next = nodes.FirstOrDefault(n => n.Template.Id == "tplFinish") ?? nodes.Where(n => n.transform.position.y > p.y + 2f).OrderBy(n => n.transform.position.y).FirstOrDefault();
-			if (next == null) { Run("wait 0.5"); continue; }
-			Call(Game.Player, "ForceAttach", next);
-			Run("wait 0.5");
-			Console.WriteLine("k " + k + " playing " + Game.State.IsPlaying + " pos " + Game.Player?.Position + " node " + Game.Player?.Node?.Template.Id + " time " + ((GameStateDailyChallenge)Game.State.CurrentState).Score.Time + " lives " + Game.DailyChallengeManager.NumberOfLives);
-			if (next.Template.Id == "tplFinish") break;
+			SlingUp();
 		}
-		Console.WriteLine("S5\n" + Run("wait 0.5", "screen"));
-		Console.WriteLine("stat " + string.Join(",", PlayFabStubServer.Session.Statistics.Select(kv => kv.Key + "=" + kv.Value)) + " best " + Game.Save.GetIntValue(GameSave.KeyInt.DAILY_BEST_SCORE) + " stars " + Game.Save.GetIntValue(GameSave.KeyInt.DAILY_TOTAL_STARS));
-		Run("wait 5");
-		Console.WriteLine("S4\n" + Run("screen"));
-		foreach (var n in StubEngine.ActiveObjects().SelectMany(g => g.GetComponents<GrabNode>())) Console.WriteLine("node " + n.Template?.Id + " " + n.transform.position);
+		int time = ((GameStateDailyChallenge)Game.State.CurrentState).Score.Time;
+		Assert.True(Game.DailyChallengeManager.IsCompleted());
+		Assert.Equal(3, Game.DailyChallengeManager.NumberOfLives);
+		long submitted = PlayFabStubServer.Session.Statistics["dailyChallenge"];
+		Assert.Equal(CharacterDefines.EncodeScore(time, 0, HatDefines.HatId.NONE), submitted);
+		Assert.Equal(submitted, Game.Save.GetIntValue(GameSave.KeyInt.DAILY_BEST_SCORE));
+
+		Run("wait 8");
+		Assert.Equal(1, Game.Save.GetIntValue(GameSave.KeyInt.DAILY_TOTAL_STARS));
+		Assert.True(Game.State.IsReady);
 		AssertNoExceptions();
 	}
 }
