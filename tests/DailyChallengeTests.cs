@@ -75,4 +75,53 @@ public class DailyChallengeTests : PlayerTest
 		Assert.True(Game.State.IsReady);
 		AssertNoExceptions();
 	}
+
+	[Fact]
+	public void DeathCostsALifeAndNoLivesNeedACoinRevive()
+	{
+		StartOnline();
+		Run("call Title OnChallengeMode", "wait 3");
+		for (int life = 2; life >= 0; life--)
+		{
+			SlingUp();
+			Assert.True(Game.State.IsPlaying);
+			Game.Player.ForceKill(false);
+			Run("wait 4");
+			Assert.Equal(life, Game.DailyChallengeManager.NumberOfLives);
+			Assert.False(Game.State.IsPlaying);
+			Assert.Equal("tplNormal", Game.Player.Node.Template.Id);
+		}
+		Assert.Contains("LivesText: Refill lives", Run("screen"));
+
+		string challenge = Game.UI.ChallengeTitle.name;
+		Run("call " + challenge + " OnRetryCoins", "wait 3");
+		Assert.Equal(125, Game.Inventory.TotalCoins);
+		Assert.Equal(3, Game.DailyChallengeManager.NumberOfLives);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void NextDayBringsTheNextChallengeAndOfflineNone()
+	{
+		StartOnline();
+		SlingUp();
+		Run("call Title OnChallengeMode", "wait 3");
+		SlingUp();
+		Game.Player.ForceKill(false);
+		Run("wait 4", "quit");
+		Assert.Equal(2, Game.Save.GetIntValue(GameSave.KeyInt.DAILY_NUM_LIVES));
+
+		StartOnline(1);
+		Assert.Equal("Tall Order", Game.DailyChallengeManager.CurrentChallengeName);
+		Assert.Equal(3, Game.DailyChallengeManager.NumberOfLives);
+		Run("quit");
+
+		Start();
+		PlayFabStubServer.Offline = true;
+		string screen = Run("wait 5", "call Title OnChallengeMode", "wait 3", "screen");
+		Assert.False(Game.DailyChallengeManager.IsModeReady());
+		Assert.DoesNotContain("Timer:", screen);
+		Assert.DoesNotContain("ChallengeName:", screen);
+		AssertNoExceptions();
+	}
 }
