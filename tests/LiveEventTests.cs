@@ -1,37 +1,85 @@
 using System;
-using System.Linq;
-using System.Reflection;
 using PlayFab;
-using UnityEngine;
 using Xunit;
 
+/// <summary>J16: a live event from the server's title data.</summary>
 public class LiveEventTests : PlayerTest
 {
-	internal static object Call(object target, string method, params object[] args)
+	const string EVENT = "{\"id\":\"spring\",\"dateStart\":0,\"announcePeriodSeconds\":86400,\"periodSeconds\":604800,\"txtTitle\":[\"en\",\"Spring Fling\"]," +
+		"\"txtIntro\":[\"en\",\"Collect 15 stars!\"],\"txtOutro\":[\"en\",\"Spring Fling is over.\"],\"endOnComplete\":ENDS,\"quest\":{\"collectible\":\"star\"," +
+		"\"amount\":15,\"txtWin\":[\"en\",\"You collected every star!\"],\"prizes\":[{\"prizeType\":\"currency\",\"id\":\"cn\",\"amount\":500}]}," +
+		"\"trialItems\":[{\"itemType\":\"kong\",\"id\":\"dragon\"}],\"collectibles\":[{\"template\":\"star\",\"distribution\":\"normal\",\"chance\":{\"maxChance\":0}}]}";
+
+	/// <summary>A returning player (third session, tutorials and wheel done, five characters) who logs in as a guest.</summary>
+	internal void StartReady(bool endsOnComplete = true)
 	{
-		return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(target, args);
+		Start();
+		PlayFabStubServer.TitleData["liveEvent"] = EVENT.Replace("ENDS", endsOnComplete ? "true" : "false");
+		foreach (string id in new[] { "alex", "sam", "jordan", "casey" })
+		{
+			Game.Inventory.UnlockCharacter((CharacterTemplate)DailyChallengeTests.Call(Game.Inventory, "GetCharacterTemplate", id));
+		}
+		Game.Stats.SetStat("sessions", 3);
+		DailyChallengeTests.Call(Game.Save.FirstTimeEvents, "SkipInitialTutorials");
+		Game.Offers.RegisterPrizeWheelPlayed();
+		Run("wait 3", "call Dialog OnClick BUTTON_1", "wait 2");
 	}
 
 	[Fact]
-	public void Explore()
+	public void EventStartsCountsItsQuestAndGrantsThePrize()
 	{
+		StartReady();
+		string screen = Run("call Title OnShowEvent", "wait 1", "screen");
+		Assert.Contains("Title: SPRING FLING", screen);
+		Assert.Contains("Collect 15 stars! |  | Event reward | 500 Coins", screen);
+		Assert.True(Game.Inventory.IsCharacterUnlocked("dragon", true));
+		Assert.False(Game.Inventory.IsCharacterUnlocked("dragon"));
+
+		screen = Run("call Dialog OnClick BUTTON_0", "wait 2", "screen");
+		Assert.True(Game.LiveEvents.IsEventLive());
+		Assert.Contains("TimerText: Event ends in", screen);
+		Assert.Contains("PrizeWheelTimer: 6:", screen);
+		Assert.Contains("CollectableCount: 0 / 15", screen);
+
+		DailyChallengeTests.Call(Game.LiveEvents, "AddSeasonalCollectible", "coin", 3);
+		DailyChallengeTests.Call(Game.LiveEvents, "AddSeasonalCollectible", "star", 4);
+		Assert.Contains("\"collectiblesCollected\":4", Game.Save.GetStringValue(GameSave.KeyString.EVENT_STATE));
+		DailyChallengeTests.Call(Game.LiveEvents, "AddSeasonalCollectible", "star", 20);
+		Assert.True(Game.LiveEvents.NeedsToAwardQuestPrize());
+
+		screen = Run("call Title OnShowEvent", "wait 1", "screen");
+		Assert.Contains("You collected every star!", screen);
+		Run("call Dialog OnClick BUTTON_0", "wait 2");
+		Assert.Equal(650, Game.Inventory.TotalCoins);
+		Assert.False(Game.LiveEvents.IsEventLive());
+		Assert.False(Game.Inventory.IsCharacterUnlocked("dragon", true));
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void EventEndsWithItsOutroAndBrokenOrPastEventsAreIgnored()
+	{
+		StartReady(false);
+		Run("call Title OnShowEvent", "wait 1", "call Dialog OnClick BUTTON_0", "wait 2", "quit");
+		Assert.True(Game.LiveEvents.IsEventLive());
+
 		Start();
-		foreach (string id in new[] { "alex", "sam", "jordan", "casey" })
-		{
-			Game.Inventory.UnlockCharacter((CharacterTemplate)Call(Game.Inventory, "GetCharacterTemplate", id));
-		}
-		Game.Stats.SetStat("sessions", 3);
-		Call(Game.Save.FirstTimeEvents, "SkipInitialTutorials");
-		Game.Offers.RegisterPrizeWheelPlayed();
-		PlayFabStubServer.TitleData["news"] = "{\"id\":2,\"important\":true,\"sticker\":\"stickerMonkeyProud\",\"image\":\"\",\"local\":[{\"lang\":\"en\",\"txt\":\"Big news!\",\"url\":\"sling:openPurchases\",\"url2\":\"\"}]}";
-		Console.WriteLine("S1\n" + Run("wait 3", "screen", "call Dialog OnClick BUTTON_1", "wait 2", "screen"));
-		Console.WriteLine("live " + Game.LiveEvents.IsEventLive() + " title " + Call(Game.LiveEvents, "GetTitle") + " count " + Call(Game.LiveEvents, "GetCollectibleCounterText") + " seq " + Game.Save.GetIntValue(GameSave.KeyInt.NEWS_SEQ));
-		var news = (NewsClient)typeof(Game).GetProperty("News", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Game.Instance);
-		Console.WriteLine("state " + Game.State.CurrentState.GetId() + " news " + news.IsImportantNewNews() + " ready " + Game.State.IsReady + " normal " + Game.State.NormalMode + " node " + Game.Player?.Node?.Template.Id + " dialog " + Game.UI.Dialog.IsShowingDialog() + " notif " + typeof(UITitle).GetField("m_newsNotification", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Game.UI.Title));
-		Console.WriteLine("S2\n" + Run("call Dialog OnClick BUTTON_0", "wait 2", "screen"));
-		Console.WriteLine("live " + Game.LiveEvents.IsEventLive() + " title " + Call(Game.LiveEvents, "GetTitle") + " count " + Call(Game.LiveEvents, "GetCollectibleCounterText") + " seq " + Game.Save.GetIntValue(GameSave.KeyInt.NEWS_SEQ));
-		Console.WriteLine("S3\n" + Run("call Dialog OnClick BUTTON_0", "wait 2", "screen"));
-		Console.WriteLine("live " + Game.LiveEvents.IsEventLive() + " title " + Call(Game.LiveEvents, "GetTitle") + " count " + Call(Game.LiveEvents, "GetCollectibleCounterText") + " seq " + Game.Save.GetIntValue(GameSave.KeyInt.NEWS_SEQ));
+		DateTime later = DateTime.UtcNow.AddDays(8);
+		PlayFabStubServer.UtcNow = () => later;
+		string screen = Run("wait 5", "screen");
+		Assert.False(Game.LiveEvents.IsEventLive());
+		Assert.Contains("Body: Spring Fling is over.", screen);
+		Assert.True(Game.Inventory.IsCharacterUnlocked("dragon", true));
+		Run("call Dialog OnClick BUTTON_0", "wait 2");
+		Assert.False(Game.Inventory.IsCharacterUnlocked("dragon", true));
+
+		Game.LiveEvents.ServerUpdate("{not json");
+		Assert.Equal("SPRING FLING", DailyChallengeTests.Call(Game.LiveEvents, "GetTitle"));
+		Game.LiveEvents.ServerUpdate(EVENT.Replace("\"spring\"", "\"old\"").Replace("\"dateStart\":0", "\"dateStart\":1000").Replace("Spring Fling\"]", "Old Fair\"]").Replace("ENDS", "true"));
+		Assert.Equal("OLD FAIR", DailyChallengeTests.Call(Game.LiveEvents, "GetTitle"));
+		Assert.False(Game.LiveEvents.IsEventLive());
+		Assert.False(Game.LiveEvents.NeedToShowIntro());
+		Assert.False(Game.LiveEvents.TriggerEventPrompts(false));
 		AssertNoExceptions();
 	}
 }
