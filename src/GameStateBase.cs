@@ -199,8 +199,12 @@ public abstract class GameStateBase : MonoBehaviour
 		player.InitSessionPlayer(node, location);
 	}
 
+	/// <summary>
+	/// The start node in every mode: in the daily challenge the player waits there, under the
+	/// challenge start node that extends once the challenge can be played.
+	/// </summary>
 	private GrabNode GetSessionStartNode()
 	{
-		return m_parent.DailyChallengeMode ? Game.Level.GetChallengeStartNode() : Game.Level.GetStartNode();
+		return Game.Level.GetStartNode();
 	}
 }

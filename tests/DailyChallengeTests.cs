@@ -86,10 +86,10 @@ public class DailyChallengeTests : PlayerTest
 			SlingUp();
 			Assert.True(Game.State.IsPlaying);
 			Game.Player.ForceKill(false);
-			Run("wait 4");
+			Run("wait 6");
 			Assert.Equal(life, Game.DailyChallengeManager.NumberOfLives);
 			Assert.False(Game.State.IsPlaying);
-			Assert.Equal("tplNormal", Game.Player.Node.Template.Id);
+			Assert.Equal("tplStart", Game.Player.Node.Template.Id);
 		}
 		Assert.Contains("LivesText: Refill lives", Run("screen"));
 
@@ -104,7 +104,6 @@ public class DailyChallengeTests : PlayerTest
 	public void NextDayBringsTheNextChallengeAndOfflineNone()
 	{
 		StartOnline();
-		SlingUp();
 		Run("call Title OnChallengeMode", "wait 3");
 		SlingUp();
 		Game.Player.ForceKill(false);
