@@ -1,52 +1,116 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using PlayFab;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J18: the PlayFab backend (guest account, sync, title data, offline).</summary>
-public class BackendTests : PlayerTest
+/// <summary>Base of the online jobs' tests: the first login prompt, the server kept across starts, the game's own calls.</summary>
+public abstract class OnlineTest : PlayerTest
 {
-	/// <summary>Unlocks characters until the first login prompt is due (four non-premium), then lets the title settle.</summary>
-	internal static void UnlockForLoginPrompt()
+	/// <summary>Starts the player; the PlayFab accounts given (a server outliving the app) are put back before the game connects.</summary>
+	protected void StartOnline(List<PlayFabStubServer.Account> server = null)
+	{
+		Start();
+		if (server != null)
+		{
+			PlayFabStubServer.Accounts.AddRange(server);
+		}
+		// Until the start scene has them: the dialog waits hidden and its buttons have labels.
+		Game.UI.Dialog.gameObject.SetActive(false);
+		foreach (string b in new[] { "0", "1", "2" })
+		{
+			typeof(UIDialog).GetField("m_txtButton" + b, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Game.UI.Dialog, new GameObject("label").AddComponent<UnityEngine.UI.Text>());
+		}
+	}
+
+	/// <summary>Four non-premium characters make the first login prompt due on the title; "no Facebook" makes a guest account.</summary>
+	protected void LoginAsGuest()
 	{
 		foreach (string id in new[] { "alex", "sam", "jordan", "casey" })
 		{
 			Game.Inventory.UnlockCharacter((CharacterTemplate)Call(Game.Inventory, "GetCharacterTemplate", id));
 		}
+		Run("wait 2", "call Dialog OnClick BUTTON_1", "wait 1");
 	}
 
-	/// <summary>Calls a (non-public) method of the game's code, as the game itself would.</summary>
-	internal static object Call(object target, string method, params object[] args)
+	protected static string DialogBody()
+	{
+		return Game.UI.Dialog.IsShowingDialog() ? ((UnityEngine.UI.Text)typeof(UIDialog).GetField("m_body", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Game.UI.Dialog)).text : null;
+	}
+
+	protected static string[] CloudScripts()
+	{
+		return PlayFabStubServer.CloudScriptCalls.Select(c => c.FunctionName).ToArray();
+	}
+
+	/// <summary>Calls or reads a (non-public) member of the game's code.</summary>
+	protected static object Call(object target, string method, params object[] args)
 	{
 		return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(target, args);
 	}
 
-	internal static object Get(object target, string property)
+	protected static object Get(object target, string member)
 	{
-		return target.GetType().GetProperty(property, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
+		const BindingFlags ANY = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+		PropertyInfo p = target.GetType().GetProperty(member, ANY);
+		return p != null ? p.GetValue(target) : target.GetType().GetField(member, ANY).GetValue(target);
+	}
+}
+
+/// <summary>J18: the PlayFab backend: guest account, sync both ways, title data, offline.</summary>
+public class BackendTests : OnlineTest
+{
+	[Fact]
+	public void GuestAccountIsCreatedThenSyncedAndTitleDataApplied()
+	{
+		StartOnline();
+		PlayFabStubServer.UtcNow = () => DateTime.UtcNow.AddHours(1);
+		LoginAsGuest();
+
+		PlayFabStubServer.Account account = Assert.Single(PlayFabStubServer.Accounts);
+		Assert.Contains(account.PlayFabId, Game.Save.GetStringValue(GameSave.KeyString.CURRENT_ACCOUNT));
+		Assert.Equal(new[] { "SyncInventory", "FetchTitleData" }, CloudScripts().Take(2));
+		Assert.InRange(Game.Save.GetIntValue(GameSave.KeyInt.NETWORK_TIME_OFFSET), 3590, 3610);
+		Assert.False(string.IsNullOrEmpty(Game.DailyChallengeManager.CurrentChallengeName));
+		Assert.Equal("New kongs have arrived in the prize machine!", ((NewsClient)Get(Game.Instance, "News")).GetNews().txt);
+		Assert.Equal("spring", Get(Get(Game.LiveEvents, "m_currentEvent"), "Id"));
+
+		// The server's better best score and stats come down on the next start, which logs in by itself.
+		account.Statistics["distance"] = 700;
+		account.Statistics["luckySlings"] = 9;
+		account.VirtualCurrency["cn"] = 900;
+		Run("quit");
+		StartOnline(new List<PlayFabStubServer.Account>(PlayFabStubServer.Accounts));
+		Run("wait 2");
+		Assert.Equal(700, Game.Scoreboard.GetMyBest());
+		Assert.Equal(9, (int)Game.Stats.GetStatPersistent("luckySessions"));
+		Assert.Equal(account.PlayFabId, Game.Backend.UserId);
+		AssertNoExceptions();
 	}
 
 	[Fact]
-	public void GuestAccountIsCreatedSyncedAndGetsTitleData()
+	public void OfflineStartKeepsPlayingAndReconnectsLater()
 	{
-		Start();
-		PlayFabStubServer.UtcNow = () => DateTime.UtcNow.AddHours(1);
-		UnlockForLoginPrompt();
-		Game.UI.Dialog.gameObject.SetActive(false); // EXPLORE
-		foreach (string b in new[] { "0", "1", "2" }) typeof(UIDialog).GetField("m_txtButton" + b, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Game.UI.Dialog, new GameObject("t").AddComponent<UnityEngine.UI.Text>()); // EXPLORE
-		string screen = Run("wait 2", "screen");
-		Console.WriteLine("SCREEN1\n" + screen);
-		Console.WriteLine("SETTLE " + typeof(UITitle).GetField("m_titleSettleCounter", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Game.UI.Title) + " dialog " + Game.UI.Dialog.IsShowingDialog() + " normal " + Game.State.NormalMode + " unlockedNP " + Game.Inventory.GetNumUnlockedNonPremium() + " prompt " + Call(Game.Backend, "IsTimeForFirstLoginPrompt"));
-		Console.WriteLine("TITLE " + ((UnityEngine.UI.Text)typeof(UIDialog).GetField("m_title", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Game.UI.Dialog)).text + " active " + Game.UI.Dialog.gameObject.activeInHierarchy + " name " + Game.UI.Dialog.name);
-		var act = (Delegate)typeof(UIDialog).GetField("m_action", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Game.UI.Dialog);
-		Console.WriteLine("ACTION " + act?.Method.DeclaringType + "." + act?.Method.Name + " body " + ((UnityEngine.UI.Text)typeof(UIDialog).GetField("m_body", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Game.UI.Dialog)).text);
-		Console.WriteLine("CALL " + Run("call Dialog OnClick BUTTON_1", "wait 1"));
-		Console.WriteLine("ACCOUNTS " + PlayFabStubServer.Accounts.Count + " CALLS " + string.Join(",", PlayFabStubServer.CloudScriptCalls.Select(c => c.FunctionName)));
-		Console.WriteLine("CURRENT " + Game.Save.GetStringValue(GameSave.KeyString.CURRENT_ACCOUNT));
-		Console.WriteLine("OFFSET " + Game.Save.GetIntValue(GameSave.KeyInt.NETWORK_TIME_OFFSET));
-		Console.WriteLine("DC " + Game.DailyChallengeManager.CurrentChallengeName + " NEWS " + ((NewsClient)Get(Game.Instance, "News")).GetNews()?.txt);
+		StartOnline();
+		LoginAsGuest();
+		Run("quit");
+		var server = new List<PlayFabStubServer.Account>(PlayFabStubServer.Accounts);
+
+		StartOnline(server);
+		PlayFabStubServer.Offline = true;
+		Run("wait 3");
+		Assert.False(Game.Backend.IsConnected());
+		Assert.Contains("Text: ", Run("screen"));
+
+		// A lower server best gets the local best sent up once the game is back online.
+		Call(Game.Scoreboard, "OnScored", 400);
+		server[0].Statistics["distance"] = 100;
+		PlayFabStubServer.Offline = false;
+		Run("wait 62");
+		Assert.True(Game.Backend.IsConnected());
+		Assert.Equal(400, server[0].Statistics["distance"]);
 		AssertNoExceptions();
 	}
 }
