@@ -664,15 +664,13 @@ public class BackendManager {
 
 	private void OnLinkFacebookToPlayfabError(PlayFabError error)
 	{
+		Connecting = false;
+
 		// The Facebook account already belongs to another PlayFab account, so log into that one
 		// instead.
 		if(error.Error == PlayFab.PlayFabErrorCode.LinkedAccountAlreadyClaimed)
 		{
 			PlayfabLoginWithFacebook();
-		}
-		else if (error.Error == PlayFabErrorCode.AccountAlreadyLinked)
-		{
-
 		}
 		else
 		{
@@ -730,6 +728,10 @@ public class BackendManager {
 											  UIDialog.LocaliseFlags.TITLE | UIDialog.LocaliseFlags.BUTTONS,
 											  false,
 											  UIResourceTextures.GetKongSprite(UIResourceTextures.KongSprites.stickerMonkeyHurt));
+				}
+				else
+				{
+					DoLoginCompleteCallback(FacebookLoginResult.ERROR);
 				}
 			}
 

@@ -1,33 +1,83 @@
-using System;
-using System.Linq;
-using System.Reflection;
 using Facebook.Unity;
 using PlayFab;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J19: Facebook from the options screen.</summary>
+/// <summary>J19: Facebook from the options screen: link, friends, challenges, friend profile, logout.</summary>
 public class FacebookTests : OnlineTest
 {
 	[Fact]
-	public void LoginLinksLoadsFriendsAndLogoutUnlinks()
+	public void LoginLinksThenFriendsChallengesAndProfileThenLogoutUnlinks()
 	{
 		StartOnline();
 		LoginAsGuest();
-		var friend = PlayFabStubServer.CreateAccount();
-		friend.FacebookId = "fb-friend"; friend.FacebookName = "Frieda Friend";
+		PlayFabStubServer.Account friend = PlayFabStubServer.CreateAccount();
+		friend.FacebookId = "fb-friend";
+		friend.FacebookName = "Frieda";
 		PlayFabStubServer.Session.Friends.Add(friend.PlayFabId);
-		FB.StubSetUser("fb-me", "Me Myself");
-		FB.StubSetGraphResult("/fb-friend/picture", "{\"data\":{\"url\":\"https://pics.example/frieda.png\"}}");
-		FB.StubSetGraphResult("/fb-me/picture", "{\"data\":{\"url\":\"https://pics.example/me.png\"}}");
-		WWW.RegisterHandler("https://pics.example/", (url, body) => new byte[0]);
-		Console.WriteLine("OPT " + Run("call Title OnOptions", "wait 1", "call Options OnFacebookButton", "wait 2", "screen"));
-		Console.WriteLine("LINKED " + PlayFabStubServer.Session.FacebookId + " CURRENT " + Game.Save.GetStringValue(GameSave.KeyString.CURRENT_ACCOUNT) + " onFB " + Game.Backend.IsLoggedInAndOnFacebook());
-		Console.WriteLine("FRIENDS " + BackendManager.m_friends.Count + " pics " + Game.Backend.m_friendPics.Count + " logging " + Game.Backend.IsLoggingIn() + " conn " + Game.Backend.IsConnecting());
-		Run("wait 70");
-		Console.WriteLine("FRIENDS2 " + BackendManager.m_friends.Count + " pics " + Game.Backend.m_friendPics.Count + " " + string.Join(",", Game.Backend.m_friendPics.Keys));
+		FB.StubSetUser("fb-me", "Me");
+		Assert.Contains("FacebookButtonText: Log out", Run("call Title OnOptions", "wait 1", "call Options OnFacebookButton", "wait 2", "screen"));
+		Assert.Equal("fb-me", PlayFabStubServer.Session.FacebookId);
+		Assert.Contains("\"m_facebookId\":\"fb-me\"", Game.Save.GetStringValue(GameSave.KeyString.CURRENT_ACCOUNT));
+
+		// The next start logs in again through Facebook: friends, then their requests.
+		Run("quit");
+		StartOnline(new System.Collections.Generic.List<PlayFabStubServer.Account>(PlayFabStubServer.Accounts));
+		FB.StubSetUser("fb-me", "Me");
+		FB.StubSetGraphResult("https://graph.facebook.com/me/apprequests",
+			"{\"data\":[{\"id\":\"req1\",\"from\":{\"id\":\"fb-friend\",\"name\":\"Frieda\"},\"data\":\"{}\",\"message\":\"Beat me\"}]}");
+		Run("wait 2", "focus off");
+		Assert.Equal(friend.PlayFabId, Assert.Single(BackendManager.m_friends).FriendPlayFabId);
+		Assert.Equal(BackendManager.FacebookChallengesNew.ChallengeState.CHALLENGED_BY_UNACKED, Game.Backend.FacebookChallenges.GetRecordByPlayfabId(friend.PlayFabId).state);
+		Assert.Contains("fb-friend", Game.Save.GetStringValue(GameSave.KeyString.DAILY_FRIEND_CHALLENGES));
+
+		// The friend's profile drops the friend's character (index 1: "alex"); a challenge goes to the friend.
+		Game.UI.ChallengeTitle.Leaderboard.ShowFriendProfile(friend.PlayFabId, (int)CharacterDefines.EncodeScore(9000, 1, HatDefines.HatId.NONE), UIFriendProfile.ModeType.NORMAL);
+		var profile = (UIFriendProfile)Get(Game.UI.ChallengeTitle.Leaderboard, "m_friendProfile");
+		Run("wait 1");
+		Assert.Equal("Frieda", ((UnityEngine.UI.Text)Get(profile, "m_profileName")).text);
+		Assert.Contains(Game.Entities.GetComponentsInChildren<Character>(), c => c.Template.Id == (string)Call(Game.Inventory, "GetCharacterByIndex", 1));
+		profile.OnChallengeFriend();
+		Run("wait 1");
+		Assert.Equal(new[] { "fb-friend" }, Assert.Single(FB.StubAppRequests).To);
+		Assert.Equal(BackendManager.FacebookChallengesNew.ChallengeState.CHALLENGING, Game.Backend.FacebookChallenges.GetRecordByPlayfabId(friend.PlayFabId).state);
+
+		Run("call Title OnOptions", "wait 1", "call Options OnFacebookButton", "wait 1");
+		Assert.False(FB.IsLoggedIn);
+		Assert.Contains("\"m_facebookId\":null", Game.Save.GetStringValue(GameSave.KeyString.CURRENT_ACCOUNT));
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void FailedFacebookLoginsEndTheAttempt()
+	{
+		StartOnline();
+		// A new Facebook user at the first login prompt: no account is made and the attempt ends.
+		foreach (string id in new[] { "alex", "sam", "jordan", "casey" })
+		{
+			Game.Inventory.UnlockCharacter((CharacterTemplate)Call(Game.Inventory, "GetCharacterTemplate", id));
+		}
+		FB.StubSetUser("fb-new", "Newbie");
+		Run("wait 2", "call Dialog OnClick BUTTON_0", "wait 2");
+		Assert.Empty(PlayFabStubServer.Accounts);
+		Assert.False(Game.Backend.IsLoggingIn());
+
+		// Cancelling the Facebook login (no user) shows the error; declining to retry goes on as a guest.
+		FB.StubSetUser(null, null);
+		FB.LogOut();
+		Run("call Title OnOptions", "wait 1", "call Options OnFacebookButton", "wait 1");
+		Assert.Contains("CANCELLED", DialogBody());
+		Run("call Dialog OnClick BUTTON_1", "wait 1");
+		Assert.Null(Assert.Single(PlayFabStubServer.Accounts).FacebookId);
+
+		// Linked, logged out, then another Facebook user: the server account keeps its link, so the login is refused and ends.
+		FB.StubSetUser("fb-me", "Me");
+		Run("call Options OnFacebookButton", "wait 2", "call Options OnFacebookButton", "wait 1");
+		FB.StubSetUser("fb-other", "Other");
 		Run("call Options OnFacebookButton", "wait 2");
-		Console.WriteLine("OUT CURRENT " + Game.Save.GetStringValue(GameSave.KeyString.CURRENT_ACCOUNT) + " onFB " + Game.Backend.IsLoggedInAndOnFacebook());
+		Assert.Equal("fb-me", PlayFabStubServer.Session.FacebookId);
+		Assert.False(FB.IsLoggedIn);
+		Assert.False(Game.Backend.IsConnecting() || Game.Backend.IsLoggingIn());
 		AssertNoExceptions();
 	}
 }
