@@ -21,8 +21,15 @@ public abstract class OnlineTest : PlayerTest
 		Game.UI.Dialog.gameObject.SetActive(false);
 		foreach (string b in new[] { "0", "1", "2" })
 		{
-			typeof(UIDialog).GetField("m_txtButton" + b, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Game.UI.Dialog, new GameObject("label").AddComponent<UnityEngine.UI.Text>());
+			typeof(UIDialog).GetField("m_txtButton" + b, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Game.UI.Dialog, Label());
 		}
+	}
+
+	static UnityEngine.UI.Text Label()
+	{
+		var label = new GameObject("label");
+		label.SetActive(false);
+		return label.AddComponent<UnityEngine.UI.Text>();
 	}
 
 	/// <summary>Four non-premium characters make the first login prompt due on the title; "no Facebook" makes a guest account.</summary>
