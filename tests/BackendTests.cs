@@ -17,19 +17,6 @@ public abstract class OnlineTest : PlayerTest
 		{
 			PlayFabStubServer.Accounts.AddRange(server);
 		}
-		// Until the start scene has them: the dialog waits hidden and its buttons have labels.
-		Game.UI.Dialog.gameObject.SetActive(false);
-		foreach (string b in new[] { "0", "1", "2" })
-		{
-			typeof(UIDialog).GetField("m_txtButton" + b, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Game.UI.Dialog, Label());
-		}
-	}
-
-	static UnityEngine.UI.Text Label()
-	{
-		var label = new GameObject("label");
-		label.SetActive(false);
-		return label.AddComponent<UnityEngine.UI.Text>();
 	}
 
 	/// <summary>Four non-premium characters make the first login prompt due on the title; "no Facebook" makes a guest account.</summary>
