@@ -1,5 +1,5 @@
-using System;
-using System.Linq;
+using System.Collections.Generic;
+using Facebook.Unity;
 using Prime31;
 using PlayFab;
 using UnityEngine;
@@ -8,26 +8,79 @@ using Xunit;
 /// <summary>J20: leaderboards and game services: Play Games, the PlayFab boards, the web leaderboard.</summary>
 public class GameServicesTests : OnlineTest
 {
+	const string PLAY_BOARD_DISTANCE = "CgkIkI2d8vcCEAIQBg";
+
 	[Fact]
 	public void ScoresAchievementsBoardRowsAndPlayGamesToggle()
 	{
 		StartOnline();
 		LoginAsGuest();
-		PlayFabStubServer.Account friend = PlayFabStubServer.CreateAccount();
-		friend.FacebookName = "Frieda";
-		friend.FacebookId = "fb-friend";
-		Facebook.Unity.FB.StubSetUser("fb-me", "Me");
-		Run("call Title OnOptions", "wait 1", "call Options OnFacebookButton", "wait 2", "call Options OnBack", "wait 1");
-		PlayFabStubServer.Session.Friends.Add(friend.PlayFabId);
-		friend.Statistics[Game.DailyChallengeManager.CurrentLeaderboardId] = (int)CharacterDefines.EncodeScore(12340, 1, HatDefines.HatId.NONE);
-		Console.WriteLine("BOARD " + Game.DailyChallengeManager.CurrentLeaderboardId);
-		Console.WriteLine("SCREEN " + Run("call Title OnChallengeMode", "wait 3", "screen"));
-		var sc = (GameServices.LeaderboardBase)Get(Game.UI.ChallengeTitle.Leaderboard, "m_scores");
-		Console.WriteLine("ID " + Game.DailyChallengeManager.CurrentLeaderboardId + " friends " + string.Join(",", PlayFabStubServer.Session.Friends) + " fr " + friend.PlayFabId + " stats " + string.Join(",", friend.Statistics.Keys) + " LOAD " + sc.Loadstate + " rows " + sc.GetNumRows() + " playing " + Game.State.IsPlaying);
-		PlayFabClientAPI.GetFriendLeaderboard(new PlayFab.ClientModels.GetFriendLeaderboardRequest { StatisticName = "dailyChallenge" }, r => Console.WriteLine("DIRECT " + r.Leaderboard.Count + " " + r.Leaderboard[0].DisplayName), e => Console.WriteLine("DIRECTERR " + e));
-		sc.RefreshScores();
+
+		// The services toggle on the title's game-services sheet signs in to Play Games with the device's account.
+		PlayGameServices.StubAccountId = "g-me";
+		Run("call Title OnShowGameServices", "wait 1");
+		((UnityEngine.UI.Slider)Get(Game.UI.Title.GameServicesScreen, "m_gameServiceToggle")).value = 1;
+		Run("call gameServices OnChangeGameService", "wait 1", "call gameServices ShowLeaderboards", "call gameServices ShowAchievements");
+		Assert.True(PlayGameServices.isSignedIn());
+		Assert.Equal(new[] { "leaderboards", "achievements" }, PlayGameServices.StubShownUIs);
+
+		// A run's score goes to both boards; a rare character's unlock reports its achievement and the character count.
+		Call(Game.Scoreboard, "OnScored", 321);
+		Game.Inventory.UnlockCharacter((CharacterTemplate)Call(Game.Inventory, "GetCharacterTemplate", "dragon"));
 		Run("wait 1");
-		Console.WriteLine("LOAD2 " + sc.Loadstate + " rows " + sc.GetNumRows());
+		Assert.Equal(321, PlayGameServices.StubScores[PLAY_BOARD_DISTANCE][0].value);
+		Assert.Equal(321, PlayFabStubServer.Session.Statistics["distance"]);
+		Assert.Contains("YOUR_ACHIEVEMENT_ID_COLLECT_RARE", PlayGameServices.StubUnlockedAchievements);
+
+		// The challenge board lists the Facebook friends' times, decoded.
+		PlayFabStubServer.Account friend = PlayFabStubServer.CreateAccount();
+		friend.FacebookId = "fb-friend";
+		friend.FacebookName = "Frieda";
+		friend.Statistics[Game.DailyChallengeManager.CurrentLeaderboardId] = (int)CharacterDefines.EncodeScore(12340, 1, HatDefines.HatId.NONE);
+		PlayFabStubServer.Session.Friends.Add(friend.PlayFabId);
+		FB.StubSetUser("fb-me", "Me");
+		Run("call Title OnOptions", "wait 1", "call Options OnFacebookButton", "wait 2", "call Options OnBack", "wait 1");
+		Game.UI.ChallengeTitle.Show();
+		Game.UI.ChallengeTitle.Leaderboard.SetUpScreen(true);
+		string screen = Run("wait 1", "screen");
+		Assert.Contains("PlayerName: Frieda\nScore: " + UILeaderboard.FormatTime(12340), screen);
 		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void WebLeaderboardTakesANameThenPostsAndListsScores()
+	{
+		var posts = new List<string>();
+		StartWithProtoNet();
+		WWW.RegisterHandler("https://scores.example/sling/", (url, body) =>
+		{
+			posts.Add(url + " " + System.Text.Encoding.UTF8.GetString(body));
+			return "[[\"ann\",300],[\"bob\",120]]";
+		});
+		Assert.True(Game.GameServices is ProtoNet);
+
+		// A name is asked for first; a score then goes to the server with it, and the list comes back.
+		Run("wait 1", "call NameEntry SetName bob", "wait 1");
+		Assert.Equal("bob", Game.Save.GetStringValue(GameSave.KeyString.USERNAME));
+		Assert.DoesNotContain("NameEntry", Run("screen"));
+		Call(Game.Scoreboard, "OnScored", 120);
+		Game.Scoreboard.RefreshScores();
+		Run("wait 1");
+		Assert.Contains("https://scores.example/sling/submit.php", posts[0]);
+		Assert.Contains("name=bob", posts[0]);
+		Assert.Contains("score=120", posts[0]);
+		var row = new GameServices.LeaderboardBase.GameServicesLeaderboardRow();
+		Assert.True(Game.Scoreboard.GetNextScore(ref row));
+		Assert.Equal(("ann", 300L, 1), (row.PlayerName, row.Score, row.Rank));
+		AssertNoExceptions();
+	}
+
+	/// <summary>The start scene with a DebugOptions object forcing the web leaderboard, as a debug build's scene carries it.</summary>
+	void StartWithProtoNet()
+	{
+		Start();
+		StubEngine.Reset();
+		new GameObject("debugOptions").AddComponent<DebugOptions>().m_forceProtoNet = true;
+		StartScene.Open();
 	}
 }
