@@ -16,14 +16,14 @@ public class CloudAccountRecords
 	[Serializable]
 	public class AccountRecord
 	{
-		[SerializeField] private string m_playfabId;
-		[SerializeField] private string m_customId;
-		[SerializeField] private string m_facebookId;
-		[SerializeField] private string m_name;
-		[SerializeField] private int m_kongs;
-		[SerializeField] private int m_coins;
+		public string m_playfabId;
+		public string m_customId;
+		public string m_facebookId;
+		public string m_name;
+		public int m_kongs;
+		public int m_coins;
 
-		private AccountRecord()
+		public AccountRecord()
 		{
 		}
 

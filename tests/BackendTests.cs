@@ -12,6 +12,12 @@ public abstract class OnlineTest : PlayerTest
 	/// <summary>Starts the player; the PlayFab accounts given (a server outliving the app) are put back before the game connects.</summary>
 	protected void StartOnline(List<PlayFabStubServer.Account> server = null)
 	{
+		// A new process: the cloud save's statics start over (earlier tests' games leave theirs set).
+		foreach (var (field, value) in new (string, object)[] { ("m_currentSave", null), ("m_saveTimeStamp", 0.0), ("m_newDataToSave", false),
+			("OnCloudAccountsLoaded", (Action<CloudAccountRecords>)(a => { })) })
+		{
+			typeof(GoogleSaveManager).GetField(field, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).SetValue(null, value);
+		}
 		Start();
 		if (server != null)
 		{
