@@ -92,10 +92,14 @@ public class DailyChallengeTests : PlayerTest
 			Assert.Equal("tplStart", Game.Player.Node.Template.Id);
 		}
 		Assert.Contains("LivesText: Refill lives", Run("screen"));
-
 		string challenge = Game.UI.ChallengeTitle.name;
+		Game.Inventory.SpendCoins(140);
 		Run("call " + challenge + " OnRetryCoins", "wait 3");
-		Assert.Equal(125, Game.Inventory.TotalCoins);
+		Assert.Equal(0, Game.DailyChallengeManager.NumberOfLives);
+		Assert.True(Game.UI.Purchases.gameObject.activeSelf);
+		Call(Game.Inventory, "CoinsWon", 115);
+		Run("call " + challenge + " OnRetryCoins", "wait 3");
+		Assert.Equal(100, Game.Inventory.TotalCoins);
 		Assert.Equal(3, Game.DailyChallengeManager.NumberOfLives);
 		AssertNoExceptions();
 	}
