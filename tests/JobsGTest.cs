@@ -1,5 +1,41 @@
-/// <summary>The jobs-g tests' base: the typed commands open to the shared sling helper.</summary>
-public abstract class JobsGTest : PlayerTest
+using System.Linq;
+using UnityEngine;
+
+/// <summary>Base of the ads, photo, music and analytics tests: climbs node to node and falls to the results.</summary>
+public abstract class JobsGTest : RunTest
 {
-	public string Commands(params string[] lines) { return Run(lines); }
+	/// <summary>Slings the player at the lowest grab node well above it, pulling 2 units away from it, and waits for the landing.</summary>
+	protected void SlingUp()
+	{
+		Vector2 p = Game.Player.Position;
+		Vector2 target = new Vector2(p.x, float.MaxValue);
+		foreach (GrabNode node in StubEngine.ActiveObjects().Select(g => g.GetComponent<GrabNode>()).Where(n => n != null))
+		{
+			Vector2 q = node.transform.position;
+			if (q.y > p.y + 2.5f && q.y < target.y)
+			{
+				target = q;
+			}
+		}
+		Vector2 pull = (p - target).normalized * 2f;
+		Sling(pull.x, pull.y);
+		Run("wait 1.5");
+	}
+
+	/// <summary>From the title, climbs until the height is reached (at most 30 slings).</summary>
+	protected void Climb(int distance)
+	{
+		Run("wait 4");
+		for (int i = 0; i < 30 && Game.State.Score.Distance < distance && Game.Player.IsAttached; i++)
+		{
+			SlingUp();
+		}
+	}
+
+	/// <summary>Slings down to a death and waits for the results.</summary>
+	protected string FallToResults()
+	{
+		Sling(0f, 2.8f);
+		return Run("wait 4", "screen");
+	}
 }

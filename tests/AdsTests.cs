@@ -1,0 +1,47 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>J17: a rewarded video for coins at the end of a run, music muted while it plays.</summary>
+public class AdsTests : JobsGTest
+{
+	/// <summary>Climbs, then, as a player past the first session and the first prize wheel, falls to the results and their offer.</summary>
+	void RunToOffer(int distance)
+	{
+		Climb(distance);
+		Game.Stats.SetStat("sessions", 5, true);
+		Game.Save.FirstTimeEvents.RegisterTutorialEvent("firstPrizeWheel");
+		FallToResults();
+		Run("wait 4");
+	}
+
+	[Fact]
+	public void AFilledVideoOfferPaysItsRewardWithTheMusicMutedMeanwhile()
+	{
+		Start();
+		MoPub.StubSetFill(true);
+		RunToOffer(45);
+		var offer = Game.Offers.GetCurrentOffer();
+		Assert.Equal(OfferManager.OfferCostType.WATCH_AD, offer.Cost);
+		int coins = Game.Inventory.TotalCoins + Game.Inventory.SessionCoins;
+		Run("call Results OnClickedOffer");
+		Player.Frames(1);
+		Assert.True(Game.MusicManager.Mute);
+		Run("wait 3");
+		Assert.False(Game.MusicManager.Mute);
+		Assert.Single(MoPub.StubShown);
+		Assert.True(Game.Offers.IsCurrentOfferCompleted);
+		Assert.Equal(coins + 50, Game.Inventory.TotalCoins + Game.Inventory.SessionCoins);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void WithNoFillTheVideoOfferIsNotShownAndNothingIsGiven()
+	{
+		Start();
+		RunToOffer(45);
+		Assert.False(Game.AdManager.IsReadyToShowRewardedVideo());
+		Assert.Null(Game.Offers.GetCurrentOffer());
+		Assert.Empty(MoPub.StubShown);
+		AssertNoExceptions();
+	}
+}
