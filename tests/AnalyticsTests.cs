@@ -9,7 +9,6 @@ public class AnalyticsTests : JobsGTest
 	public void ARunAndAnAcceptedVideoOfferSendTheirEvents()
 	{
 		Start();
-		Analytics.Sent.Clear();
 		MoPub.StubSetFill(true);
 		Climb(45);
 		Game.Stats.SetStat("sessions", 5, true);
