@@ -12,20 +12,17 @@ namespace Facebook.Unity
 	public delegate void HideUnityDelegate(bool isUnityShown);
 	public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
-	public enum HttpMethod { GET, POST, DELETE }
+	public enum HttpMethod { GET, DELETE }
 
 	public interface IResult
 	{
 		string Error { get; }
-		IDictionary<string, object> ResultDictionary { get; }
 		string RawResult { get; }
 		bool Cancelled { get; }
 	}
 
 	public interface IGraphResult : IResult
 	{
-		IList<object> ResultList { get; }
-		Texture2D Texture { get; }
 	}
 
 	public interface ILoginResult : IResult

@@ -18,12 +18,6 @@ namespace I2.Loc
 		/// Raised by LocalizeAll: each live Localize component applies its term.
 		internal static event Action s_localizeAll;
 
-		/// <summary>The current language's name; a name not in the data is ignored.</summary>
-		public static string CurrentLanguage
-		{
-			get { int language = Current(); return s_languageNames[language]; }
-			set { Load(); SetLanguage(s_languageNames.IndexOf(value)); }
-		}
 
 		/// <summary>The current language's code ("en", "fr"...); a code not in the data is ignored.</summary>
 		public static string CurrentLanguageCode

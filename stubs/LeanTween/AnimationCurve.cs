@@ -8,23 +8,12 @@ namespace UnityEngine
 	{
 		public float time;
 		public float value;
-
-		public Keyframe(float time, float value)
-		{
-			this.time = time;
-			this.value = value;
-		}
 	}
 
 	[Serializable]
 	public partial class AnimationCurve
 	{
 		public Keyframe[] keys = new Keyframe[0];
-
-		public AnimationCurve(params Keyframe[] keys)
-		{
-			this.keys = keys;
-		}
 
 		public float Evaluate(float time)
 		{

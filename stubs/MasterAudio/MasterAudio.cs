@@ -21,25 +21,6 @@ namespace DarkTonic.MasterAudio
 		private static MasterAudio s_instance;
 		private readonly List<SoundGroupVariation> m_variations = new List<SoundGroupVariation>();
 
-		/// <summary>The groups sounding now (started, not stopped, not yet at the end of their clip).</summary>
-		public static List<string> PlayingGroups
-		{
-			get
-			{
-				var groups = new List<string>();
-				if (s_instance != null)
-				{
-					foreach (var variation in s_instance.m_variations)
-					{
-						if (variation.IsPlaying)
-						{
-							groups.Add(variation.GroupName);
-						}
-					}
-				}
-				return groups;
-			}
-		}
 
 		private void Awake()
 		{

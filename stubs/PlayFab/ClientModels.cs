@@ -13,7 +13,7 @@ namespace PlayFab.SharedModels
 
 namespace PlayFab.ClientModels
 {
-	public enum CloudScriptRevisionOption { Live, Latest, Specific }
+	public enum CloudScriptRevisionOption { Live }
 
 	public class GetPlayerCombinedInfoRequestParams
 	{

@@ -67,12 +67,6 @@ namespace Prime31
 		public static int StubReviewPagesOpened;
 		static readonly HashSet<string> s_granted = new HashSet<string>();
 
-		/// Answers the oldest alert with one of its buttons, as the player pressing it.
-		public static void StubAnswerAlert(string button)
-		{
-			StubAlerts.RemoveAt(0);
-			EtceteraAndroidManager.AlertButtonClicked(button);
-		}
 
 		public static void StubReset()
 		{

@@ -9,7 +9,7 @@ namespace Prime31
 {
 	public class GooglePurchase
 	{
-		public enum GooglePurchaseState { Purchased, Cancelled, Refunded }
+		public enum GooglePurchaseState { Purchased, Cancelled }
 
 		public string productId;
 		public string orderId;

@@ -102,23 +102,6 @@ namespace UnityEngine.UI
 
 		public SubmitEvent onEndEdit { get { return m_onEndEdit; } }
 
-		/// <summary>
-		/// The player selects the field, types over its text and ends editing: each character goes through
-		/// onValidateInput (a '\0' answer drops it), then onEndEdit gets the text.
-		/// </summary>
-		public void EnterText(string typed)
-		{
-			m_text = "";
-			foreach (char c in typed ?? "")
-			{
-				char added = onValidateInput != null ? onValidateInput(m_text, m_text.Length, c) : c;
-				if (added != '\0')
-				{
-					m_text += added;
-				}
-			}
-			m_onEndEdit.Invoke(m_text);
-		}
 	}
 
 	[RequireComponent(typeof(RectTransform))]

@@ -48,10 +48,5 @@ namespace UnityEngine
 			StubEngine.SetSerializedDefaults(o);
 			return o;
 		}
-		public static void FromJsonOverwrite(string json, object objectToOverwrite)
-		{
-			JsonConvert.PopulateObject(json, objectToOverwrite, s_settings);
-			StubEngine.SetSerializedDefaults(objectToOverwrite);
-		}
 	}
 }

@@ -15,7 +15,6 @@ namespace UnityEngine
 	{
 		None = 0,
 		Interpolate = 1,
-		Extrapolate = 2,
 	}
 
 	public partial class PhysicsMaterial2D : Object
@@ -74,7 +73,6 @@ namespace UnityEngine
 		public Vector2 normal { get; internal set; }
 		public float distance { get; internal set; }
 
-		public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
 	}
 
 	public static partial class Physics2D
@@ -137,15 +135,6 @@ namespace UnityEngine
 			return count;
 		}
 
-		public static Collider2D OverlapPoint(Vector2 point, int layerMask = DEFAULT_RAYCAST_LAYERS)
-		{
-			foreach (Collider2D c in Collider2D.Live())
-			{
-				if (Queryable(c, layerMask) && c.WorldShape().Contains(point))
-					return c;
-			}
-			return null;
-		}
 
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DEFAULT_RAYCAST_LAYERS)
 		{

@@ -15,7 +15,6 @@ namespace UnityEngine
 		public float y { get { return m_y; } set { m_y = value; } }
 		public float width { get { return m_width; } set { m_width = value; } }
 		public float height { get { return m_height; } set { m_height = value; } }
-		public Vector2 position { get { return new Vector2(m_x, m_y); } }
 		public Vector2 size { get { return new Vector2(m_width, m_height); } }
 
 		public override string ToString() { return string.Format("(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", m_x, m_y, m_width, m_height); }

@@ -6,18 +6,11 @@ namespace UnityEngine
 {
 	public partial class Renderer : Component
 	{
-		Material m_sharedMaterial;
 		Material m_material;
 
 		public bool enabled = true;
 		public int sortingOrder;
 		public string sortingLayerName = "Default";
-
-		public Material sharedMaterial
-		{
-			get { return m_sharedMaterial; }
-			set { m_sharedMaterial = value; m_material = null; }
-		}
 
 		/// <summary>This renderer's own copy of the shared material, made on first use as in Unity.</summary>
 		public Material material
@@ -26,12 +19,11 @@ namespace UnityEngine
 			{
 				if (m_material == null)
 				{
-					m_material = m_sharedMaterial != null ? new Material(m_sharedMaterial) : new Material();
-					m_sharedMaterial = m_material;
+					m_material = new Material();
 				}
 				return m_material;
 			}
-			set { m_sharedMaterial = m_material = value; }
+			set { m_material = value; }
 		}
 	}
 

@@ -283,7 +283,7 @@ namespace UnityEngine
 		{
 			if (t == typeof(RectTransform)) return true;
 			foreach (RequireComponent rc in t.GetCustomAttributes(typeof(RequireComponent), true))
-				if (rc.m_Type0 == typeof(RectTransform) || rc.m_Type1 == typeof(RectTransform) || rc.m_Type2 == typeof(RectTransform)) return true;
+				if (rc.m_Type0 == typeof(RectTransform)) return true;
 			return false;
 		}
 

@@ -92,7 +92,7 @@ namespace UnityEngine
 			Time.time = Time.unscaledTime = Time.realtimeSinceStartup = Time.timeSinceLevelLoad = 0f;
 			Time.deltaTime = Time.unscaledDeltaTime = 1f / 60f;
 			Time.timeScale = 1f;
-			Input.s_held = Input.s_down = Input.s_up = Input.s_pendingDown = Input.s_pendingUp = false;
+			Input.s_held = Input.s_down = Input.s_pendingDown = false;
 			Input.s_keysDown.Clear();
 			Input.s_pendingKeys.Clear();
 			Input.s_mousePosition = Vector3.zero;
@@ -109,12 +109,11 @@ namespace UnityEngine
 			PluginsReset();
 		}
 
-		/// <summary>The pointer (mouse or first touch) at a screen position, pressed or not; a change shows as Down/Up on the next frame.</summary>
+		/// <summary>The pointer (mouse or first touch) at a screen position, pressed or not; a press shows as Down on the next frame.</summary>
 		public static void SetPointer(Vector2 screenPosition, bool down)
 		{
 			Input.s_mousePosition = screenPosition;
 			if (down && !Input.s_held) Input.s_pendingDown = true;
-			if (!down && Input.s_held) Input.s_pendingUp = true;
 			Input.s_held = down;
 		}
 
@@ -122,7 +121,6 @@ namespace UnityEngine
 		public static void PressKey(KeyCode key) { Input.s_pendingKeys.Add(key); }
 
 		public static void SendApplicationFocus(bool focus) { Broadcast(false, "OnApplicationFocus", focus); }
-		public static void SendApplicationPause(bool pause) { Broadcast(false, "OnApplicationPause", pause); }
 		public static void SendApplicationQuit() { Broadcast(false, "OnApplicationQuit"); }
 
 		/// <summary>A GameObject made as a prefab: never in the scene, no messages until instantiated.</summary>
@@ -185,8 +183,7 @@ namespace UnityEngine
 		internal static Component AddComponent(GameObject go, Type type, bool live)
 		{
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type t in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (t != null && ReferenceEquals(go.GetComponent(t), null)) AddComponent(go, t, live);
+				if (ReferenceEquals(go.GetComponent(rc.m_Type0), null)) AddComponent(go, rc.m_Type0, live);
 			if (type == typeof(RectTransform)) return MakeRect(go);
 			if (type == typeof(Transform)) return go.m_transform;
 			var c = (Component)Activator.CreateInstance(type, true);
