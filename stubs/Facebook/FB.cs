@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 namespace Facebook.Unity
@@ -53,36 +52,21 @@ namespace Facebook.Unity
 		class Result : IGraphResult, ILoginResult, IAppLinkResult, IAppInviteResult, IAppRequestResult
 		{
 			public string Error { get; set; }
-			public IDictionary<string, object> ResultDictionary { get; set; }
 			public string RawResult { get; set; }
 			public bool Cancelled { get; set; }
-			public IList<object> ResultList { get; set; }
-			public Texture2D Texture { get; set; }
 			public AccessToken AccessToken { get; set; }
 
 			public Result(string rawResult, string error = null)
 			{
 				RawResult = rawResult;
 				Error = error;
-				var json = rawResult == null ? null : JToken.Parse(rawResult);
-				if (json is JObject)
-				{
-					ResultDictionary = json.ToObject<Dictionary<string, object>>();
-				}
-				else if (json is JArray)
-				{
-					ResultList = json.ToObject<List<object>>();
-				}
 			}
 		}
 
-		/// An app request as sent: to whom, with what.
+		/// An app request as sent: to whom.
 		public class StubAppRequest
 		{
-			public string Message;
 			public List<string> To;
-			public string Data;
-			public string Title;
 		}
 
 		static string s_userId;
@@ -195,7 +179,7 @@ namespace Facebook.Unity
 				{
 					return new Result(null, "not logged in");
 				}
-				var request = new StubAppRequest { Message = message, To = to == null ? new List<string>() : new List<string>(to), Data = data, Title = title };
+				var request = new StubAppRequest { To = to == null ? new List<string>() : new List<string>(to) };
 				StubAppRequests.Add(request);
 				return new Result(JsonConvert.SerializeObject(new { request = StubAppRequests.Count.ToString(), to = request.To }));
 			});

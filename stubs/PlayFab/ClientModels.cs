@@ -139,7 +139,6 @@ namespace PlayFab.ClientModels
 	public class UserDataRecord
 	{
 		public string Value;
-		public DateTime LastUpdated;
 	}
 
 	public class StatisticValue
@@ -161,14 +160,12 @@ namespace PlayFab.ClientModels
 
 	public class ExecuteCloudScriptResult : PlayFabResultCommon
 	{
-		public string FunctionName;
 		public object FunctionResult;
 	}
 
 	public class GetUserInventoryResult : PlayFabResultCommon
 	{
 		public List<ItemInstance> Inventory;
-		public Dictionary<string, int> VirtualCurrency;
 	}
 
 	public class GetPlayerStatisticsResult : PlayFabResultCommon

@@ -160,7 +160,6 @@ namespace PlayFab
 		{
 			Call(resultCallback, errorCallback, customData, true, () => new ExecuteCloudScriptResult
 			{
-				FunctionName = request.FunctionName,
 				FunctionResult = PlayFabStubServer.RunCloudScript(request),
 			});
 		}
@@ -170,7 +169,6 @@ namespace PlayFab
 			Call(resultCallback, errorCallback, customData, true, () => new GetUserInventoryResult
 			{
 				Inventory = new List<ItemInstance>(PlayFabStubServer.Session.Inventory),
-				VirtualCurrency = new Dictionary<string, int>(PlayFabStubServer.Session.VirtualCurrency),
 			});
 		}
 

@@ -70,7 +70,7 @@ namespace PlayFab
 					{
 						if (info.UserDataKeys == null || info.UserDataKeys.Contains(pair.Key))
 						{
-							payload.UserData[pair.Key] = new UserDataRecord { Value = pair.Value, LastUpdated = LastLogin ?? UtcNow() };
+							payload.UserData[pair.Key] = new UserDataRecord { Value = pair.Value };
 						}
 					}
 				}
@@ -82,11 +82,10 @@ namespace PlayFab
 			}
 		}
 
-		/// One cloud-script call as the server got it: the function and its parameter as JSON.
+		/// One cloud-script call as the server got it: the function.
 		public class CloudScriptCall
 		{
 			public string FunctionName;
-			public string FunctionParameter;
 		}
 
 		internal class Failure : Exception
@@ -175,7 +174,7 @@ namespace PlayFab
 		/// FetchTitleData answers the server time and the title data; any other function answers nothing.
 		internal static object RunCloudScript(ExecuteCloudScriptRequest request)
 		{
-			CloudScriptCalls.Add(new CloudScriptCall { FunctionName = request.FunctionName, FunctionParameter = JsonWrapper.SerializeObject(request.FunctionParameter) });
+			CloudScriptCalls.Add(new CloudScriptCall { FunctionName = request.FunctionName });
 			if (request.FunctionName != "FetchTitleData")
 			{
 				return null;

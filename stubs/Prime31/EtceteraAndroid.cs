@@ -1,5 +1,5 @@
 // Stand-in for Prime31's Etcetera Android plug-in (EtceteraAndroid, EtceteraAndroidManager, AndroidNotificationConfiguration):
-// alerts, review pages and local notifications are recorded and logged; a test or the player answers an alert.
+// alerts, review pages and local notifications are recorded and logged.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -11,7 +11,6 @@ namespace Prime31
 		public long secondsFromNow;
 		public string title;
 		public string subtitle;
-		public string tickerText;
 		public string smallIcon;
 		public string largeIcon;
 		public int color;
@@ -25,7 +24,6 @@ namespace Prime31
 			this.secondsFromNow = secondsFromNow;
 			this.title = title;
 			this.subtitle = subtitle;
-			this.tickerText = tickerText;
 		}
 	}
 
@@ -33,14 +31,11 @@ namespace Prime31
 	{
 		public class PermissionsResult
 		{
-			public string[] permissions;
-			public bool[] granted;
 		}
 
 		public static event Action<string> alertButtonClickedEvent;
 		public static event Action<PermissionsResult> onRequestPermissionsResultEvent;
 
-		internal static void AlertButtonClicked(string button) { if (alertButtonClickedEvent != null) alertButtonClickedEvent(button); }
 		internal static void RequestPermissionsResult(PermissionsResult result) { if (onRequestPermissionsResultEvent != null) onRequestPermissionsResultEvent(result); }
 
 		internal static void Reset()
@@ -52,12 +47,11 @@ namespace Prime31
 
 	public static class EtceteraAndroid
 	{
-		/// An alert as shown: its texts and its buttons.
+		/// An alert as shown: its texts.
 		public class StubAlert
 		{
 			public string Title;
 			public string Message;
-			public string[] Buttons;
 		}
 
 		/// Recorded for tests: alerts not yet answered, notifications scheduled and not cancelled, ids cancelled, review pages opened.
@@ -66,7 +60,6 @@ namespace Prime31
 		public static readonly List<int> StubCancelledNotifications = new List<int>();
 		public static int StubReviewPagesOpened;
 		static readonly HashSet<string> s_granted = new HashSet<string>();
-
 
 		public static void StubReset()
 		{
@@ -81,7 +74,7 @@ namespace Prime31
 		public static void showAlert(string title, string message, string positiveButton)
 		{
 			Debug.Log("EtceteraAndroid alert: " + title + ": " + message + " [" + positiveButton + "]");
-			StubAlerts.Add(new StubAlert { Title = title, Message = message, Buttons = new[] { positiveButton } });
+			StubAlerts.Add(new StubAlert { Title = title, Message = message });
 		}
 
 		public static void openReviewPageInPlayStore(bool isAmazonStore)
@@ -118,13 +111,8 @@ namespace Prime31
 		{
 			StubEngine.Post(() =>
 			{
-				var granted = new bool[permissions.Length];
-				for (int i = 0; i < permissions.Length; i++)
-				{
-					s_granted.Add(permissions[i]);
-					granted[i] = true;
-				}
-				EtceteraAndroidManager.RequestPermissionsResult(new EtceteraAndroidManager.PermissionsResult { permissions = permissions, granted = granted });
+				s_granted.UnionWith(permissions);
+				EtceteraAndroidManager.RequestPermissionsResult(new EtceteraAndroidManager.PermissionsResult());
 			});
 		}
 	}

@@ -11,7 +11,6 @@ namespace Prime31
 	public class GPGSnapshotMetadata
 	{
 		public string name;
-		public string description;
 		public double lastModifiedTimestamp;
 	}
 
@@ -250,7 +249,7 @@ namespace Prime31
 					StubSnapshots[name] = new GPGSnapshot
 					{
 						snapshotData = (byte[])data.Clone(),
-						metadata = new GPGSnapshotMetadata { name = name, description = description, lastModifiedTimestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() },
+						metadata = new GPGSnapshotMetadata { name = name, lastModifiedTimestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() },
 					};
 					GPGManager.SaveSnapshotSucceeded();
 				}

@@ -9,7 +9,6 @@ public static class SPAndroidShare
 	{
 		public byte[] Image;
 		public string Text;
-		public string Subject;
 	}
 
 	/// Recorded for tests: every share, in order.
@@ -23,6 +22,6 @@ public static class SPAndroidShare
 	public static void ShareByteArray(byte[] image, string text, string subject)
 	{
 		Debug.Log("SPAndroidShare: " + text + " (" + image.Length + " bytes of image)");
-		StubShares.Add(new StubShare { Image = image, Text = text, Subject = subject });
+		StubShares.Add(new StubShare { Image = image, Text = text });
 	}
 }

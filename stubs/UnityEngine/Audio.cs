@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.AudioSource, AudioClip and AudioSettings: sources hold their clip, volume and play state;
+// Stand-in for UnityEngine.AudioSource, AudioClip and AudioSettings: sources hold their clip and volume;
 // no sound is output. The audio clock follows the stand-in's simulated time.
 namespace UnityEngine
 {
@@ -20,18 +20,12 @@ namespace UnityEngine
 		public AudioClip clip;
 		public float volume = 1f;
 
-		bool m_playing;
-		double m_scheduledAt;
-
 		public void PlayScheduled(double time)
 		{
-			m_playing = true;
-			m_scheduledAt = time;
 		}
 
 		public void Stop()
 		{
-			m_playing = false;
 		}
 	}
 

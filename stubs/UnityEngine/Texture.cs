@@ -276,20 +276,15 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>A render target: its size and format are kept; nothing is drawn, so its pixels stay blank.</summary>
+	/// <summary>A render target: its size is kept; nothing is drawn, so its pixels stay blank.</summary>
 	public partial class RenderTexture : Texture
 	{
 		public static RenderTexture active;
-
-		RenderTextureFormat m_format;
-		int m_depth;
 
 		public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
 		{
 			this.width = width;
 			this.height = height;
-			m_depth = depth;
-			m_format = format;
 		}
 
 		internal Color GetPixel(int x, int y)
