@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
 	public enum RuntimePlatform { Android = 11 }
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
 	public static partial class Application
 	{

@@ -57,12 +57,10 @@ namespace UnityEngine
 			return null;
 		}
 		public T[] GetComponents<T>() { return GetComponentsList(typeof(T)).ConvertAll(c => (T)(object)c).ToArray(); }
-		public Component[] GetComponents(Type type) { return GetComponentsList(type).ToArray(); }
 		List<Component> GetComponentsList(Type type) { return m_components.FindAll(c => type.IsInstanceOfType(c)); }
 
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
 			if (!includeInactive && !activeInHierarchy) return null;

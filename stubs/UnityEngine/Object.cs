@@ -32,11 +32,7 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 		public static implicit operator bool(Object o) { return Alive(o); }
 
-		public static Object Instantiate(Object original) { return StubEngine.Clone(original, null, false, null); }
-		public static Object Instantiate(Object original, Transform parent) { return StubEngine.Clone(original, parent, false, null); }
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return StubEngine.Clone(original, parent, instantiateInWorldSpace, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return StubEngine.Clone(original, null, false, Tuple.Create(position, rotation)); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return StubEngine.Clone(original, parent, false, Tuple.Create(position, rotation)); }
+		public static Object Instantiate(Object original) { return StubEngine.Clone(original); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }

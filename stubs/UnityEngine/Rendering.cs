@@ -45,17 +45,7 @@ namespace UnityEngine
 	{
 		readonly Dictionary<string, Color> m_colors = new Dictionary<string, Color>();
 
-		Shader shader;
-
 		internal Material() { }
-
-		internal Material(Material source)
-		{
-			shader = source.shader;
-			name = source.name;
-			foreach (KeyValuePair<string, Color> kv in source.m_colors)
-				m_colors[kv.Key] = kv.Value;
-		}
 
 		public Color color
 		{

@@ -80,7 +80,7 @@ namespace UnityEngine
 
 		// ---- Instantiate ----
 
-		internal static Object Clone(Object original, Transform parent, bool worldSpace, Tuple<Vector3, Quaternion> at)
+		internal static Object Clone(Object original)
 		{
 			if (!Object.Alive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
@@ -102,21 +102,8 @@ namespace UnityEngine
 			foreach (var p in pairs) CopyFields(p.Key, p.Value, map);
 			root.name = src.name + "(Clone)";
 			Transform rt = root.m_transform, st = src.m_transform;
-			if (!ReferenceEquals(parent, null))
-			{
-				rt.m_parent = parent;
-				parent.m_children.Add(rt);
-			}
-			if (at != null)
-			{
-				rt.position = at.Item1;
-				rt.rotation = at.Item2;
-			}
-			else if (ReferenceEquals(parent, null) || worldSpace)
-			{
-				rt.position = st.position;
-				rt.rotation = st.rotation;
-			}
+			rt.position = st.position;
+			rt.rotation = st.rotation;
 			if (root.activeInHierarchy) SetLive(root, true);
 			return (Object)map[original];
 		}
