@@ -167,6 +167,44 @@ public abstract class GameServices
 		}
 	}
 
+	/// <summary>
+	/// Rows of the last scores the service loaded for this board.
+	/// </summary>
+	protected class RowsLeaderboard : LeaderboardInternal
+	{
+		private List<GameServicesLeaderboardRow> m_rows = new List<GameServicesLeaderboardRow>();
+
+		public RowsLeaderboard(GameServices parent) : base(parent) { }
+
+		public void SetRows(List<GameServicesLeaderboardRow> rows)
+		{
+			m_rows = rows;
+			BaseSetLoaded(false);
+		}
+
+		protected override GameServicesLeaderboardRow GetRowInternal(int index)
+		{
+			return m_rows[index];
+		}
+
+		protected override int GetNumRowsInternal()
+		{
+			return m_rows.Count;
+		}
+
+		protected override int GetPlayerIndexInternal()
+		{
+			for (int i = 0; i < m_rows.Count; i++)
+			{
+				if (m_rows[i].PlayerId == m_parentService.PlayerId)
+				{
+					return i;
+				}
+			}
+			return -1;
+		}
+	}
+
 	private struct RecentScore
 	{
 		public long m_score;

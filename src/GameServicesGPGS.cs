@@ -8,49 +8,6 @@ using UnityEngine.SocialPlatforms;
 /// </summary>
 public class GameServicesGPGS : GameServices
 {
-	/// <summary>
-	/// Rows of the last scores Play Games loaded for this board.
-	/// </summary>
-	private class GPGSLeaderboard : LeaderboardInternal
-	{
-		private List<GameServicesLeaderboardRow> m_rows = new List<GameServicesLeaderboardRow>();
-
-		public GPGSLeaderboard(GameServices parent) : base(parent) { }
-
-		public void SetRows(List<GPGScore> scores)
-		{
-			m_rows.Clear();
-			for (int i = 0; i < scores.Count; i++)
-			{
-				GPGScore score = scores[i];
-				m_rows.Add(new GameServicesLeaderboardRow((int)score.rank, score.playerId, score.displayName, score.value, null));
-			}
-			BaseSetLoaded(false);
-		}
-
-		protected override GameServicesLeaderboardRow GetRowInternal(int index)
-		{
-			return m_rows[index];
-		}
-
-		protected override int GetNumRowsInternal()
-		{
-			return m_rows.Count;
-		}
-
-		protected override int GetPlayerIndexInternal()
-		{
-			for (int i = 0; i < m_rows.Count; i++)
-			{
-				if (m_rows[i].PlayerId == m_parentService.PlayerId)
-				{
-					return i;
-				}
-			}
-			return -1;
-		}
-	}
-
 	private string m_playerId;
 	private string m_playerName;
 
@@ -112,7 +69,7 @@ public class GameServicesGPGS : GameServices
 
 	public override LeaderboardBase CreateLeaderboard()
 	{
-		return AllocateLeaderboard(new GPGSLeaderboard(this));
+		return AllocateLeaderboard(new RowsLeaderboard(this));
 	}
 
 	protected override void PlatformLoadScores(LeaderboardBase leaderboard)
@@ -132,11 +89,11 @@ public class GameServicesGPGS : GameServices
 
 	void OnLoadScoresSucceeded(List<GPGScore> scores)
 	{
-		GPGSLeaderboard leaderboard = GetRequestingLeaderboard() as GPGSLeaderboard;
+		RowsLeaderboard leaderboard = GetRequestingLeaderboard() as RowsLeaderboard;
 		LoadScoresComplete();
 		if (leaderboard != null)
 		{
-			leaderboard.SetRows(scores);
+			leaderboard.SetRows(scores.ConvertAll(score => new LeaderboardBase.GameServicesLeaderboardRow((int)score.rank, score.playerId, score.displayName, score.value, null)));
 		}
 	}
 

@@ -9,49 +9,6 @@ using UnityEngine;
 /// </summary>
 public class GameServicesPlayfab : GameServices
 {
-	/// <summary>
-	/// Rows of the last friend leaderboard PlayFab sent for this board.
-	/// </summary>
-	private class PlayfabLeaderboard : LeaderboardInternal
-	{
-		private List<GameServicesLeaderboardRow> m_rows = new List<GameServicesLeaderboardRow>();
-
-		public PlayfabLeaderboard(GameServices parent) : base(parent) { }
-
-		public void SetRows(List<PlayerLeaderboardEntry> entries)
-		{
-			m_rows.Clear();
-			for (int i = 0; i < entries.Count; i++)
-			{
-				PlayerLeaderboardEntry entry = entries[i];
-				m_rows.Add(new GameServicesLeaderboardRow(entry.Position + 1, entry.PlayFabId, entry.DisplayName, entry.StatValue, Game.Backend.GetFriendPic(entry.PlayFabId)));
-			}
-			BaseSetLoaded(false);
-		}
-
-		protected override GameServicesLeaderboardRow GetRowInternal(int index)
-		{
-			return m_rows[index];
-		}
-
-		protected override int GetNumRowsInternal()
-		{
-			return m_rows.Count;
-		}
-
-		protected override int GetPlayerIndexInternal()
-		{
-			for (int i = 0; i < m_rows.Count; i++)
-			{
-				if (m_rows[i].PlayerId == m_parentService.PlayerId)
-				{
-					return i;
-				}
-			}
-			return -1;
-		}
-	}
-
 	private const int MAX_ROWS = 100;
 
 	public GameServicesPlayfab() : base()
@@ -92,7 +49,7 @@ public class GameServicesPlayfab : GameServices
 
 	public override LeaderboardBase CreateLeaderboard()
 	{
-		return AllocateLeaderboard(new PlayfabLeaderboard(this));
+		return AllocateLeaderboard(new RowsLeaderboard(this));
 	}
 
 	protected override void PlatformLoadScores(LeaderboardBase leaderboard)
@@ -110,11 +67,11 @@ public class GameServicesPlayfab : GameServices
 
 	void OnLoadScores(GetLeaderboardResult result)
 	{
-		PlayfabLeaderboard leaderboard = GetRequestingLeaderboard() as PlayfabLeaderboard;
+		RowsLeaderboard leaderboard = GetRequestingLeaderboard() as RowsLeaderboard;
 		LoadScoresComplete();
 		if (leaderboard != null)
 		{
-			leaderboard.SetRows(result.Leaderboard);
+			leaderboard.SetRows(result.Leaderboard.ConvertAll(entry => new LeaderboardBase.GameServicesLeaderboardRow(entry.Position + 1, entry.PlayFabId, entry.DisplayName, entry.StatValue, Game.Backend.GetFriendPic(entry.PlayFabId))));
 		}
 	}
 
