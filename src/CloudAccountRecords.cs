@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 
 /// <summary>
 /// The PlayFab accounts this player has used, kept locally and in the cloud save so one can be

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// An entity made from a template. InitTemplate runs on every spawn and every SwitchTemplate, so it
 /// must set everything the template decides.

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Prime31;
-using UnityEngine;
 using UnityEngine.SocialPlatforms;
 
 /// <summary>

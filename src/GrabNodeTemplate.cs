@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// Shared settings for one kind of grab node ("tplStart", "tplFinish", "tplPrize", ...).
 /// </summary>

@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine.Application: the running player's facts (Android), OpenURL and Quit recorded in StubEngine.
-using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {

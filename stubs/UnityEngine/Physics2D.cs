@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.Physics2D and its small types (LayerMask, RaycastHit2D, Collision2D, ContactPoint2D,
 // ForceMode2D, RigidbodyInterpolation2D, PhysicsMaterial2D): queries answered from the live circle and box colliders.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
