@@ -26,4 +26,18 @@ public class MusicTests : JobsGTest
 		Assert.Contains(SoundDefines.MENU_FADER, MasterAudio.PlayedGroups);
 		AssertNoExceptions();
 	}
+
+	[Fact]
+	public void WithSoundAndMusicOffEffectsAndSongsStaySilentInARun()
+	{
+		Start();
+		Run("wait 2", "call Title OnOptions", "wait 1", "call MusicToggle set_value 0", "call SfxToggle set_value 0", "key back", "wait 1");
+		int played = MasterAudio.PlayedGroups.Count;
+		Climb(10);
+		Assert.Contains("music: songMain", Run("screen"));
+		Assert.True(MasterAudio.PlayedGroups.Count > played);
+		Assert.True(MasterAudio.Muted);
+		Assert.All(Game.MusicManager.GetComponents<UnityEngine.AudioSource>(), s => Assert.Equal(0f, s.volume));
+		AssertNoExceptions();
+	}
 }
