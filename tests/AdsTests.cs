@@ -44,4 +44,35 @@ public class AdsTests : JobsGTest
 		Assert.Empty(MoPub.StubShown);
 		AssertNoExceptions();
 	}
+
+	/// <summary>Makes the prize wheel due and plays it from the title: launch, land on the prize, back to the normal game's title.</summary>
+	void PlayPrizeWheel()
+	{
+		Game.Offers.DebugHurryPrizeWheel();
+		Game.UI.ToTitle();
+		Assert.Equal(GameStateLuckySling.ID, Game.State.CurrentStateID);
+		Run("wait 3", "drag 0 -0.3", "wait 0.1", "drag 0 -2.3", "wait 0.3", "release", "wait 4", "drag 0 4.9", "wait 0.1", "drag 0 2.9", "wait 0.3", "release", "wait 6");
+		Assert.Equal(GameStateNormalGame.ID, Game.State.CurrentStateID);
+	}
+
+	[Fact]
+	public void AnInterstitialAfterThePrizeWheelOnlyOnceItsIntervalHasPassed()
+	{
+		// A player past the first prize wheel, of three wheels played.
+		Start();
+		MoPub.StubSetFill(true);
+		Game.Stats.SetStat(StatDefines.LUCKY_SLINGS_PLAYED, 3, true);
+		Game.Save.FirstTimeEvents.RegisterTutorialEvent("firstPrizeWheel");
+		Run("wait 3");
+		PlayPrizeWheel();
+		Assert.Equal(new[] { "YOUR_MOPUB_INTERSTITIAL_AD_UNIT_ID" }, MoPub.StubShown);
+
+		// The next wheel, before the static interval (240 s) has passed: not shown.
+		PlayPrizeWheel();
+		Assert.Single(MoPub.StubShown);
+		Run("wait 230");
+		PlayPrizeWheel();
+		Assert.Equal(2, MoPub.StubShown.Count);
+		AssertNoExceptions();
+	}
 }
