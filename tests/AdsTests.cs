@@ -45,16 +45,6 @@ public class AdsTests : JobsGTest
 		AssertNoExceptions();
 	}
 
-	/// <summary>Makes the prize wheel due and plays it from the title: launch, land on the prize, back to the normal game's title.</summary>
-	void PlayPrizeWheel()
-	{
-		Game.Offers.DebugHurryPrizeWheel();
-		Game.UI.ToTitle();
-		Assert.Equal(GameStateLuckySling.ID, Game.State.CurrentStateID);
-		Run("wait 3", "drag 0 -0.3", "wait 0.1", "drag 0 -2.3", "wait 0.3", "release", "wait 4", "drag 0 4.9", "wait 0.1", "drag 0 2.9", "wait 0.3", "release", "wait 6");
-		Assert.Equal(GameStateNormalGame.ID, Game.State.CurrentStateID);
-	}
-
 	[Fact]
 	public void AnInterstitialAfterThePrizeWheelOnlyOnceItsIntervalHasPassed()
 	{

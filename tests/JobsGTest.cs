@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using Xunit;
 
 /// <summary>Base of the ads, photo, music and analytics tests: climbs node to node and falls to the results.</summary>
 public abstract class JobsGTest : RunTest
@@ -37,5 +38,15 @@ public abstract class JobsGTest : RunTest
 	{
 		Sling(0f, 2.8f);
 		return Run("wait 4", "screen");
+	}
+
+	/// <summary>Makes the prize wheel due and plays it from the title: launch, land on the prize, back to the normal game's title.</summary>
+	protected void PlayPrizeWheel()
+	{
+		Game.Offers.DebugHurryPrizeWheel();
+		Game.UI.ToTitle();
+		Assert.Equal(GameStateLuckySling.ID, Game.State.CurrentStateID);
+		Run("wait 3", "drag 0 -0.3", "wait 0.1", "drag 0 -2.3", "wait 0.3", "release", "wait 4", "drag 0 4.9", "wait 0.1", "drag 0 2.9", "wait 0.3", "release", "wait 6");
+		Assert.Equal(GameStateNormalGame.ID, Game.State.CurrentStateID);
 	}
 }
