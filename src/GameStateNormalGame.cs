@@ -42,6 +42,7 @@ public class GameStateNormalGame : GameStateBase
     {
         base.OnEnter();
 
+        Game.Camera.ResetMinHeight();
         m_score.InitSession();
 
         // Head start mode is set before the level is built; the infinite boost event sets the same

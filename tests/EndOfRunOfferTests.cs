@@ -1,0 +1,73 @@
+using Prime31;
+using UnityEngine;
+using Xunit;
+
+/// <summary>J15: the offer after a run, chosen by its conditions, shown on the results and taken.</summary>
+public class EndOfRunOfferTests : RunTest
+{
+	/// <summary>A returning player: one game played, the first lucky sling played, one game since the last special offer.</summary>
+	void Returning()
+	{
+		Start();
+		Game.Stats.SetStat("sessions", 1, true);
+		Game.Stats.SetStat("sessionsSincePurchaseOffer", 1, true);
+		Game.Offers.RegisterPrizeWheelPlayed();
+	}
+
+	/// <summary>From the title, slings node to node up past the height an offer needs, then down to a fall; returns the results screen.</summary>
+	string ClimbHighAndFall()
+	{
+		Run("wait 4");
+		while (Game.State.Score.Distance <= 40)
+		{
+			GrabNode next = null;
+			foreach (GrabNode n in Game.Level.GetComponentsInChildren<GrabNode>())
+			{
+				if (n.Position.y > Game.Player.Node.Position.y + 0.5f && (next == null || n.Position.y < next.Position.y))
+				{
+					next = n;
+				}
+			}
+			Vector2 pull = (Game.Player.Position - next.Position).normalized * 2.2f;
+			Sling(pull.x, pull.y);
+			Run("wait 1.5");
+		}
+		Sling(0f, 2.8f);
+		return Run("wait 10", "screen");
+	}
+
+	[Fact]
+	public void ARunEndsTheOfferShowsAndTakingItGrantsItsCoins()
+	{
+		Returning();
+		string results = ClimbHighAndFall();
+		Assert.Contains("PurchaseCoins: 3000", results);
+		int coins = Game.Inventory.TotalCoins;
+
+		GoogleIAB.StubSetNextPurchasePaid();
+		Run("call Results OnClickedOffer", "wait 1");
+		Assert.Equal(coins + 3000, Game.Inventory.TotalCoins);
+		Assert.Equal(1f, Game.Stats.GetStatPersistent("highestPurchasedTier"));
+		Assert.Empty(GoogleIAB.StubOwned);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TheOfferFollowsThePurchaseTierAndIntervalAndTheCoinSaleDoublesIt()
+	{
+		Returning();
+		Game.Stats.SetStat("highestPurchasedTier", 1, true);	// the first special was bought before
+		Game.LiveOps.UpdateData(JSONObject.Create("{\"promo.coins\":\"coinDouble\"}"));	// as the backend's title data sets it
+		Assert.Contains("PurchaseCoins: 8000", ClimbHighAndFall());
+		int coins = Game.Inventory.TotalCoins;
+		GoogleIAB.StubSetNextPurchasePaid();
+		Run("call Results OnClickedOffer", "wait 1");
+		Assert.Equal(coins + 16000, Game.Inventory.TotalCoins);
+
+		// The next run: one game since the last special offer, and no offer for the top tier bought.
+		Run("call Results OnClickedRetry", "wait 3");
+		Assert.DoesNotContain("PurchaseCoins", ClimbHighAndFall());
+		Assert.Null(Game.Offers.GetCurrentOffer());
+		AssertNoExceptions();
+	}
+}
