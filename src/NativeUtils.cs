@@ -216,6 +216,7 @@ public static class NativeUtils {
     }
 
     public static void NotificationClearCurrent() {
+        EtceteraAndroid.cancelAllNotifications();
     }
 
     public static void NotificationSet( int id, string bodyText, string actionText, string sound, string icon, int numBadges, DateTime fireDate, DateTime nowDate) {

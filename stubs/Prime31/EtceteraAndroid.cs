@@ -114,6 +114,12 @@ namespace Prime31
 			StubCancelledNotifications.Add(notificationId);
 		}
 
+		public static void cancelAllNotifications()
+		{
+			Debug.Log("EtceteraAndroid: all notifications cancelled");
+			StubNotifications.Clear();
+		}
+
 		public static bool checkSelfPermission(string permission)
 		{
 			return s_granted.Contains(permission);
