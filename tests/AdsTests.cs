@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -63,6 +64,7 @@ public class AdsTests : JobsGTest
 		Run("wait 230");
 		PlayPrizeWheel();
 		Assert.Equal(2, MoPub.StubShown.Count);
+		Assert.Equal(2, UnityEngine.Analytics.Analytics.Sent.Count(e => e.Name == "staticInterstitialShown"));
 		AssertNoExceptions();
 	}
 }
