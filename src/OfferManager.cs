@@ -1461,7 +1461,7 @@ public class OfferManager : MonoBehaviour
 		Game.LiveEvents.SetNotifications();
 		
 		DateTime luckySlingEvent = GetRolloverTime(IntervalType.PRIZE_WHEEL);
-		if(IsPrizeWheelTime())
+		if(luckySlingEvent <= GetNow())
 		{
 			luckySlingEvent = GetNow()+ new System.TimeSpan(0,15,0);
 		}

@@ -27,7 +27,6 @@ public class RemindersTests : PlayerTest
 	{
 		Start();
 		Game.Save.SetNotificationState(GameSave.NotificationState.DECLINED_NEVER_REQUESTED);	// the game's request was declined once
-		Game.Offers.RegisterPrizeWheelPlayed();	// after the first lucky sling
 		OpenReminders();
 		Toggle(1f);
 		Assert.Equal(GameSave.NotificationState.ACCEPTED, Game.Save.GetNotificationState());
