@@ -1,9 +1,8 @@
 using Prime31;
-using UnityEngine;
 using Xunit;
 
 /// <summary>J15: the offer after a run, chosen by its conditions, shown on the results and taken.</summary>
-public class EndOfRunOfferTests : RunTest
+public class EndOfRunOfferTests : JobsGTest
 {
 	/// <summary>A returning player: one game played, the first lucky sling played, one game since the last special offer.</summary>
 	void Returning()
@@ -14,26 +13,12 @@ public class EndOfRunOfferTests : RunTest
 		Game.Offers.RegisterPrizeWheelPlayed();
 	}
 
-	/// <summary>From the title, slings node to node up past the height an offer needs, then down to a fall; returns the results screen.</summary>
+	/// <summary>From the title, climbs past the height an offer needs and falls; returns the results screen with its offer.</summary>
 	string ClimbHighAndFall()
 	{
-		Run("wait 4");
-		while (Game.State.Score.Distance <= 40)
-		{
-			GrabNode next = null;
-			foreach (GrabNode n in Game.Level.GetComponentsInChildren<GrabNode>())
-			{
-				if (n.Position.y > Game.Player.Node.Position.y + 0.5f && (next == null || n.Position.y < next.Position.y))
-				{
-					next = n;
-				}
-			}
-			Vector2 pull = (Game.Player.Position - next.Position).normalized * 2.2f;
-			Sling(pull.x, pull.y);
-			Run("wait 1.5");
-		}
-		Sling(0f, 2.8f);
-		return Run("wait 10", "screen");
+		Climb(45);
+		FallToResults();
+		return Run("wait 6", "screen");
 	}
 
 	[Fact]
