@@ -28,12 +28,18 @@ public class EndOfRunOfferTests : JobsGTest
 		string results = ClimbHighAndFall();
 		Assert.Contains("PurchaseCoins: 3000", results);
 		int coins = Game.Inventory.TotalCoins;
+		Run("call Results OnClickedOffer", "wait 1");	// unpaid: nothing, the offer stays
+		Assert.Equal(coins, Game.Inventory.TotalCoins);
 
 		GoogleIAB.StubSetNextPurchasePaid();
 		Run("call Results OnClickedOffer", "wait 1");
 		Assert.Equal(coins + 3000, Game.Inventory.TotalCoins);
 		Assert.Equal(1f, Game.Stats.GetStatPersistent("highestPurchasedTier"));
 		Assert.Empty(GoogleIAB.StubOwned);
+		// A second tap on the taken offer buys nothing more.
+		GoogleIAB.StubSetNextPurchasePaid();
+		Run("call Results OnClickedOffer", "wait 1");
+		Assert.Equal(coins + 3000, Game.Inventory.TotalCoins);
 		AssertNoExceptions();
 	}
 
