@@ -44,4 +44,25 @@ public class AdsTests : JobsGTest
 		Assert.Empty(MoPub.StubShown);
 		AssertNoExceptions();
 	}
+
+	[Fact]
+	public void AnInterstitialAfterThePrizeWheelOnlyOnceItsIntervalHasPassed()
+	{
+		// A player past the first prize wheel, of three wheels played.
+		Start();
+		MoPub.StubSetFill(true);
+		Game.Stats.SetStat(StatDefines.LUCKY_SLINGS_PLAYED, 3, true);
+		Game.Save.FirstTimeEvents.RegisterTutorialEvent("firstPrizeWheel");
+		Run("wait 3");
+		PlayPrizeWheel();
+		Assert.Equal(new[] { "YOUR_MOPUB_INTERSTITIAL_AD_UNIT_ID" }, MoPub.StubShown);
+
+		// The next wheel, before the static interval (240 s) has passed: not shown.
+		PlayPrizeWheel();
+		Assert.Single(MoPub.StubShown);
+		Run("wait 230");
+		PlayPrizeWheel();
+		Assert.Equal(2, MoPub.StubShown.Count);
+		AssertNoExceptions();
+	}
 }
