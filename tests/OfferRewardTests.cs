@@ -1,0 +1,71 @@
+using Prime31;
+using Xunit;
+
+/// <summary>J15: the bundles the title offers, a character with extras and a theme bundle, bought and applied; one owned is offered no more.</summary>
+public class OfferRewardTests : JobsGTest
+{
+	const string RANDOM = "com.torlavan.sling.random";
+
+	[Fact]
+	public void TheTitlesComboOfferSellsMagicOrbWithItsExtrasOnce()
+	{
+		Start();
+		PlayFab.PlayFabStubServer.TitleData.Remove("liveEvent");
+		Game.Stats.SetStat("sessionsContiguous", 2, true);
+		Game.Stats.SetStat("prizeRefreshCount", 2, true);
+		Game.Offers.RegisterPrizeWheelPlayed();
+		Game.Save.FirstTimeEvents.RegisterTutorialEvent("seenPachinko");
+		foreach (string id in new[] { "alex", "sam", "dragon" })
+		{
+			Game.Inventory.UnlockCharacter(id);
+		}
+		// The first login prompt comes first (no saved game loaded); back on the title the combo is offered.
+		Run("wait 4", "call Dialog OnClick BUTTON_1", "wait 2");
+		Assert.Contains("Title: Combo offer", Run("call Title OnClickedCharacterSelect", "wait 3", "key back", "wait 4", "screen"));
+		Assert.Contains("PremiumPrice: $", Run("call Dialog OnClick BUTTON_0", "wait 4", "screen"));
+		int coins = Game.Inventory.TotalCoins;
+		int revives = Game.Inventory.GetBonusCount(GameBonus.AUTO_REVIVE);
+		Run("call CharacterSelect TakeScreenie", "wait 2");	// unpaid: nothing
+		Assert.False(Game.Inventory.IsCharacterUnlocked("magicOrb"));
+
+		GoogleIAB.StubSetNextPurchasePaid();
+		Run("call CharacterSelect TakeScreenie", "wait 2");
+		Assert.True(Game.Inventory.IsCharacterUnlocked("magicOrb"));
+		Assert.Equal(coins + 1000, Game.Inventory.TotalCoins);
+		Assert.Equal(revives + 1, Game.Inventory.GetBonusCount(GameBonus.AUTO_REVIVE));
+		Assert.DoesNotContain("PremiumPrice", Run("wait 1", "screen"));
+		AssertNoExceptions();
+
+		// Owned, the bundle can no longer be applied: the store's record of it on the next start grants nothing more.
+		Run("focus off", "quit");
+		Start();
+		GoogleIAB.StubOwned[RANDOM] = new GooglePurchase { productId = RANDOM, orderId = "GPA.stub-1", purchaseState = GooglePurchase.GooglePurchaseState.Purchased };
+		Run("wait 3");
+		Assert.Equal(coins + 1000, Game.Inventory.TotalCoins);
+		Assert.Equal(revives + 1, Game.Inventory.GetBonusCount(GameBonus.AUTO_REVIVE));
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TheThemeBundleUnlocksAndAppliesItsThemeAndIsSkippedOnceOwned()
+	{
+		Start();
+		PlayFab.PlayFabStubServer.TitleData.Remove("liveEvent");
+		Game.Stats.SetStat("sessions", 25, true);
+		Game.Stats.SetStat("sessionsContiguous", 4, true);
+		Game.Stats.SetStat("prizeRefreshCount", 4, true);
+		Assert.Contains("Title: Theme bundle", Run("wait 4", "screen"));
+		Assert.Contains("ThemeTitle: Special", Run("call Dialog OnClick BUTTON_0", "wait 4", "screen"));
+		GoogleIAB.StubSetNextPurchasePaid();
+		Run("call CharacterSelect OnClickThemeUnlock", "wait 2");
+		Assert.True(Game.Inventory.IsThemeUnlocked("themeBeach"));
+		Assert.Equal("themeBeach", Game.Inventory.CurrentTheme.Id);
+		Assert.Equal("themeBeach", Game.Save.GetStringValue(GameSave.KeyString.SELECTED_THEME));
+
+		// Owned, the bundle is passed over in the theme shop.
+		string shop = Run("call Title OnClickedCharacterSelect", "wait 3", "call CharacterSelect OnClickPrevTheme", "wait 1", "screen");
+		Assert.DoesNotContain("ThemeTitle: Special", shop);
+		Assert.Equal("themeNight", Game.Inventory.CurrentTheme.Id);
+		AssertNoExceptions();
+	}
+}
