@@ -1,4 +1,7 @@
+using System.Reflection;
 using Prime31;
+using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 /// <summary>J15: the bundles the title offers, a character with extras and a theme bundle, bought and applied; one owned is offered no more.</summary>
@@ -66,6 +69,37 @@ public class OfferRewardTests : JobsGTest
 		string shop = Run("call Title OnClickedCharacterSelect", "wait 3", "call CharacterSelect OnClickPrevTheme", "wait 1", "screen");
 		Assert.DoesNotContain("ThemeTitle: Special", shop);
 		Assert.Equal("themeNight", Game.Inventory.CurrentTheme.Id);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void InAFrenzyTheResultsShowTheFrenzyInsteadOfAnOffer()
+	{
+		Start();
+		PlayFab.PlayFabStubServer.TitleData["liveEvent"] = "{\"id\":\"rush\",\"dateStart\":0,\"announcePeriodSeconds\":86400,\"periodSeconds\":604800,\"fixedDurationSeconds\":600," +
+			"\"specialMode\":\"frenzy\",\"txtTitle\":[\"en\",\"Rush\"],\"txtIntro\":[\"en\",\"Go!\"],\"txtOutro\":[\"en\",\"Over.\"],\"endOnComplete\":false," +
+			"\"quest\":{\"collectible\":\"star\",\"amount\":15,\"prizes\":[]},\"trialItems\":[],\"collectibles\":[{\"template\":\"star\",\"distribution\":\"normal\",\"chance\":{\"maxChance\":0}}]}";
+		Game.Stats.SetStat("sessions", 3, true);
+		Game.Stats.SetStat("sessionsSincePurchaseOffer", 1, true);
+		Game.Offers.RegisterPrizeWheelPlayed();
+		Game.Save.FirstTimeEvents.RegisterTutorialEvent("seenPachinko");
+		foreach (string id in new[] { "alex", "sam", "dragon" })
+		{
+			Game.Inventory.UnlockCharacter(id);
+		}
+		// A guest login (no saved game loaded) brings the server's frenzy event.
+		Assert.Contains("Title: RUSH", Run("wait 4", "call Dialog OnClick BUTTON_1", "wait 3", "call Title OnShowEvent", "wait 1", "screen"));
+		Run("call Dialog OnClick BUTTON_0", "wait 5");
+		Assert.True(Game.LiveEvents.IsFrenzyActive());
+
+		// A run long enough for the coin special: it is chosen, but the offer slot shows the frenzy's time instead.
+		Climb(45);
+		string results = FallToResults() + Run("wait 6", "screen");
+		Assert.Contains("score: ", results);
+		Assert.NotNull(Game.Offers.GetCurrentOffer());
+		Assert.DoesNotContain("PurchaseCoins", results);
+		UIOffer slot = Object.FindObjectOfType<UIOffer>();
+		Assert.True(((GameObject)typeof(UIOffer).GetField("m_frenzyTime", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(slot)).activeSelf);
 		AssertNoExceptions();
 	}
 }
