@@ -1689,7 +1689,7 @@ public class BackendManager {
 		{
 			// The player's own picture is fetched first; until it is stored no friend picture
 			// starts.
-			if (UserId.NotNullOrEmpty() && GetFriendPic(null) == null)
+			if (UserId.NotNullOrEmpty() && GetFriendPicInternal(UserId) == null)
 			{
 				// our pic needs to be the default
 				FetchMyPicFacebook();
