@@ -28,7 +28,8 @@ public class LevelSpawnerChallenge : LevelSpawnerBase
 	}
 
 	/// <summary>
-	/// Without the day's challenge only the two start nodes are laid out.
+	/// Lays out the two start nodes; the fill goes on from the challenge start node once a run
+	/// starts, if there is a challenge today.
 	/// </summary>
 	public override void InitSession()
 	{
@@ -51,12 +52,13 @@ public class LevelSpawnerChallenge : LevelSpawnerBase
 	}
 
 	/// <summary>
-	/// The finish node is spawned only during a run, as the state takes it then, so the fill waits
-	/// before the last chunk until the run starts.
+	/// The chunks are spawned only during a run, so before it only the two start nodes are there
+	/// and the run can start only from the challenge start node, which is extended only while a
+	/// life is left; the state also takes the finish node then.
 	/// </summary>
 	protected override bool SpawnChunk(float baseY)
 	{
-		if (m_challenge == null || m_finishSpawned)
+		if (m_challenge == null || m_finishSpawned || !Game.State.IsPlaying)
 		{
 			return false;
 		}
@@ -68,11 +70,6 @@ public class LevelSpawnerChallenge : LevelSpawnerBase
 			SpawnNodeChunk(baseY, Mathf.Clamp01(points / m_pointsForAllFast));
 			m_chunkIndex++;
 			return true;
-		}
-
-		if (!Game.State.IsPlaying)
-		{
-			return false;
 		}
 
 		float step = m_chunkHeight / m_nodesPerChunk;

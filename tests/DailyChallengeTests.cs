@@ -92,6 +92,11 @@ public class DailyChallengeTests : PlayerTest
 			Assert.Equal("tplStart", Game.Player.Node.Template.Id);
 		}
 		Assert.Contains("LivesText: Refill lives", Run("screen"));
+		// With no lives the challenge start node stays retracted, and even a strong sling past it starts no run.
+		Vector2 p = Game.Player.Position;
+		Run(Drag(p.x, p.y), "wait 0.1", Drag(p.x, p.y - 2.5f), "wait 0.2", "release", "wait 1.5");
+		Assert.False(Game.State.IsPlaying);
+		Assert.Equal(0, Game.DailyChallengeManager.NumberOfLives);
 		string challenge = Game.UI.ChallengeTitle.name;
 		Game.Inventory.SpendCoins(140);
 		Run("call " + challenge + " OnRetryCoins", "wait 3");

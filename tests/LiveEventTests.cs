@@ -1,14 +1,16 @@
 using System;
+using System.Linq;
 using PlayFab;
+using UnityEngine;
 using Xunit;
 
 /// <summary>J16: a live event from the server's title data.</summary>
-public class LiveEventTests : PlayerTest
+public class LiveEventTests : RunTest
 {
 	const string EVENT = "{\"id\":\"spring\",\"dateStart\":0,\"announcePeriodSeconds\":86400,\"periodSeconds\":604800,\"txtTitle\":[\"en\",\"Spring Fling\"]," +
 		"\"txtIntro\":[\"en\",\"Collect 15 stars!\"],\"txtOutro\":[\"en\",\"Spring Fling is over.\"],\"endOnComplete\":ENDS,\"quest\":{\"collectible\":\"star\"," +
 		"\"amount\":15,\"txtWin\":[\"en\",\"You collected every star!\"],\"prizes\":[{\"prizeType\":\"currency\",\"id\":\"cn\",\"amount\":500}]}," +
-		"\"trialItems\":[{\"itemType\":\"kong\",\"id\":\"dragon\"}],\"collectibles\":[{\"template\":\"star\",\"distribution\":\"normal\",\"chance\":{\"maxChance\":0}}]}";
+		"\"trialItems\":[{\"itemType\":\"kong\",\"id\":\"dragon\"}],\"collectibles\":[{\"template\":\"star\",\"distribution\":\"normal\",\"chance\":{\"maxChance\":1}}]}";
 
 	/// <summary>A returning player (third session, tutorials and wheel done, five characters) who logs in as a guest.</summary>
 	internal void StartReady(bool endsOnComplete = true)
@@ -53,6 +55,26 @@ public class LiveEventTests : PlayerTest
 		Assert.Equal(650, Game.Inventory.TotalCoins);
 		Assert.False(Game.LiveEvents.IsEventLive());
 		Assert.False(Game.Inventory.IsCharacterUnlocked("dragon", true));
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void ARunSpawnsTheQuestCollectiblesAndTouchingOneCounts()
+	{
+		StartReady();
+		Run("call Title OnShowEvent", "wait 1", "call Dialog OnClick BUTTON_0", "wait 2");
+		Collectible star = null;
+		for (int i = 0; i < 5 && star == null; i++)
+		{
+			Sling(0f, -2.2f);
+			Run("wait 1.5");
+			star = StubEngine.ActiveObjects().SelectMany(g => g.GetComponents<Collectible>()).FirstOrDefault(c => c.Template.Id == "star");
+		}
+		Assert.NotNull(star);
+		star.transform.position = Game.Player.Position;
+		Run("wait 0.2");
+		Assert.Equal(1, DailyChallengeTests.Call(Game.LiveEvents, "GetNumCollectiblesGot"));
+		Assert.Contains("\"collectiblesCollected\":1", Game.Save.GetStringValue(GameSave.KeyString.EVENT_STATE));
 		AssertNoExceptions();
 	}
 
