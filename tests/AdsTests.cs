@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>J17: a rewarded video for coins at the end of a run, music muted while it plays.</summary>
-public class AdsTests : JobsGTest
+public class AdsTests : RunTest
 {
 	/// <summary>Climbs, then, as a player past the first session and the first prize wheel, falls to the results and their offer.</summary>
 	void RunToOffer(int distance)

@@ -4,7 +4,7 @@ using Prime31;
 using Xunit;
 
 /// <summary>J28: a finished run and an accepted offer send their events with the parameters the code sets.</summary>
-public class AnalyticsTests : JobsGTest
+public class AnalyticsTests : RunTest
 {
 	[Fact]
 	public void ARunAndAnAcceptedVideoOfferSendTheirEvents()

@@ -5,7 +5,7 @@ using Object = UnityEngine.Object;
 using Xunit;
 
 /// <summary>J15: the bundles the title offers, a character with extras and a theme bundle, bought and applied; one owned is offered no more.</summary>
-public class OfferRewardTests : JobsGTest
+public class OfferRewardTests : RunTest
 {
 	const string RANDOM = "com.torlavan.sling.random";
 

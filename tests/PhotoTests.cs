@@ -3,7 +3,7 @@ using UnityEngine.Analytics;
 using Xunit;
 
 /// <summary>J25: the results' death shot is shared as a PNG with its text through the native share helper.</summary>
-public class PhotoTests : JobsGTest
+public class PhotoTests : RunTest
 {
 	[Fact]
 	public void TheResultsDeathShotIsSharedAsAPngWithItsText()

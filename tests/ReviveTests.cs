@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>J5: reviving after a death in a run.</summary>
-public class ReviveTests : JobsGTest
+public class ReviveTests : RunTest
 {
 	[Fact]
 	public void ItemReviveSpendsTheItemPutsThePlayerOnTheNodeAndTheSecondDeathEnds()
