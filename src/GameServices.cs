@@ -355,6 +355,19 @@ public abstract class GameServices
 		m_requestingLeaderboard = null;
 	}
 
+	/// <summary>
+	/// The requesting board's load failed: the request ends and the board says so.
+	/// </summary>
+	protected void LoadScoresFailed()
+	{
+		LeaderboardBase leaderboard = GetRequestingLeaderboard();
+		LoadScoresComplete();
+		if (leaderboard != null)
+		{
+			leaderboard.SetLoadState(LeaderboardBase.LoadResult.FAILED, false);
+		}
+	}
+
 	protected abstract void PlatformLoadScores(LeaderboardBase leaderboard);
 
 	protected abstract bool SubmitScoreInternal(long score, string boardId, ulong playerData = 0);

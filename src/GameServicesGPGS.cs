@@ -98,12 +98,7 @@ public class GameServicesGPGS : GameServices
 
 	void OnLoadScoresFailed(string leaderboardId, string error)
 	{
-		LeaderboardBase leaderboard = GetRequestingLeaderboard();
-		LoadScoresComplete();
-		if (leaderboard != null)
-		{
-			leaderboard.SetLoadState(LeaderboardBase.LoadResult.FAILED, false);
-		}
+		LoadScoresFailed();
 	}
 
 	/// <summary>

@@ -77,12 +77,7 @@ public class GameServicesPlayfab : GameServices
 
 	void OnLoadScoresError(PlayFabError error)
 	{
-		LeaderboardBase leaderboard = GetRequestingLeaderboard();
-		LoadScoresComplete();
-		if (leaderboard != null)
-		{
-			leaderboard.SetLoadState(LeaderboardBase.LoadResult.FAILED, false);
-		}
+		LoadScoresFailed();
 	}
 
 	/// <summary>
