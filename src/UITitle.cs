@@ -238,6 +238,7 @@ public class UITitle : UIScreen
 	{
 		if( gameObject.activeInHierarchy ) {
 			if( success ) {
+				TallyCoins( Game.Inventory.TotalCoins );
 			}
 		}
 	}

@@ -29,6 +29,7 @@ public class StoreTests : PlayerTest
 		GoogleIAB.StubSetNextPurchasePaid();
 		Run("call buy_coins2 Buy", "wait 1");
 		Assert.Equal(coins + 2000, Game.Inventory.TotalCoins);
+		Assert.Contains("Text: " + (coins + 2000), Run("wait 2", "screen"));
 		Assert.Empty(GoogleIAB.StubOwned);
 		Assert.Equal(1f, Game.Stats.GetStatPersistent(PACK));
 		AssertNoExceptions();
