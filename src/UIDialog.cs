@@ -171,6 +171,8 @@ public class UIDialog : MonoBehaviour
 
     void SetUpButton(UIDialogSetup info)
     {
+        // Set up while inactive, so each button leaves or joins the back-button stack by its new role when shown.
+        gameObject.SetActive(false);
         m_generalInfo.SetActive(!info.isReminder);
         m_title.gameObject.SetActive(!info.isReminder);
         m_reminderInfo.SetActive(info.isReminder);

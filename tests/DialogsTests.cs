@@ -47,4 +47,16 @@ public class DialogsTests : PlayerTest
 		Assert.False(Player.Ended);
 		AssertNoExceptions();
 	}
+
+	[Fact]
+	public void BackAnswersAnOkDialogQueuedBehindATwoButtonDialog()
+	{
+		Start();
+		// A cancelled Facebook login asks to connect; a restore with no saved game queues its OK behind it.
+		Run("wait 3", "call Title OnOptions", "wait 1", "call Options OnFacebookButton", "wait 1", "call Options OnRestoreAccountsButton", "wait 1");
+		Assert.Contains("Body: No saved game found.", Run("key back", "wait 1.5", "screen"));
+		Run("key back", "wait 1.5");
+		Assert.True(Game.UI.Options.IsShowing() && !Game.UI.Dialog.IsShowingDialog());
+		AssertNoExceptions();
+	}
 }
