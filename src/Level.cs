@@ -205,16 +205,19 @@ public class Level : MonoBehaviour
 
 
 
+	bool m_prizeRackShown;
+
 	public void Hide()
 	{
 		m_entities.gameObject.SetActive(false);
+		m_prizeRackShown = m_prizeRack.IsActive();
 		m_prizeRack.gameObject.SetActive(false);
 	}
 
 	public void Show()
 	{
 		m_entities.gameObject.SetActive(true);
-		m_prizeRack.gameObject.SetActive(true);
+		m_prizeRack.gameObject.SetActive(m_prizeRackShown);
 	}
 
 	#region Persistent Sounds

@@ -77,6 +77,15 @@ public class DailyChallengeTests : PlayerTest
 	}
 
 	[Fact]
+	public void TheChallengeOpensAfterTheOptions()
+	{
+		Start();
+		Run("wait 3", "call Title OnOptions", "wait 1", "call Options OnBack", "wait 1", "call Title OnChallengeMode", "wait 3");
+		Assert.Equal(GameStateDailyChallenge.ID, Game.State.CurrentStateID);
+		AssertNoExceptions();
+	}
+
+	[Fact]
 	public void DeathCostsALifeAndNoLivesNeedACoinRevive()
 	{
 		StartOnline();
