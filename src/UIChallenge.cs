@@ -116,7 +116,8 @@ public class UIChallenge : UIScreen
 			{
 				if (Game.DailyChallengeManager.IsModeReady ()) 
 				{
-					TurnOnDarkness (false);
+					ShowTutorial ();
+					Game.DailyChallengeManager.NotifyHasSeenChallenge ();
 				}
 				else 
 				{

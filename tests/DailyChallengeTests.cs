@@ -9,10 +9,7 @@ using Xunit;
 /// <summary>J7: the daily challenge, from the title data to the leaderboard.</summary>
 public class DailyChallengeTests : PlayerTest
 {
-	/// <summary>
-	/// A player with five characters who has seen the challenge tutorial, on the server's day of
-	/// "Quick Climb" (distance 80); logs in as a guest from the first-login prompt.
-	/// </summary>
+	/// <summary>A player with five characters, on the server's day of "Quick Climb" (distance 80); logs in as a guest from the first-login prompt.</summary>
 	internal void StartOnline(int dayOffset = 0)
 	{
 		Start();
@@ -23,7 +20,6 @@ public class DailyChallengeTests : PlayerTest
 		{
 			Game.Inventory.UnlockCharacter((CharacterTemplate)Call(Game.Inventory, "GetCharacterTemplate", id));
 		}
-		Game.Save.FirstTimeEvents.RegisterTutorialEvent(HintDefines.SEEN_DAILY_TUTORIAL);
 		Run("wait 3", "call Dialog OnClick BUTTON_1", "wait 2");
 	}
 
@@ -51,9 +47,11 @@ public class DailyChallengeTests : PlayerTest
 	public void ChallengeRunSubmitsTheEncodedTimeAndAwardsTheStar()
 	{
 		StartOnline();
+		// The day's first visit shows how to play; the end time shows once the tutorial's hint is pressed.
 		string screen = Run("call Title OnChallengeMode", "wait 3", "screen");
-		Assert.Contains("ChallengeName: Quick Climb", screen);
-		Assert.Contains("Timer: Ends in ", screen);
+		Assert.Contains("ChallengeName: Reach the finish as fast as you can.", screen);
+		Assert.DoesNotContain("Timer:", screen);
+		Assert.Contains("Timer: Ends in ", Run("call dailyTutorialHint RegisterHint", "wait 1.5", "screen"));
 		Assert.Equal(3, Game.DailyChallengeManager.NumberOfLives);
 
 		SlingUp();

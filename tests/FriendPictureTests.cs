@@ -24,7 +24,6 @@ public class FriendPictureTests : OnlineTest
 		long day = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 86400000L;
 		DateTime now = DateTime.UtcNow.AddDays(2 - day % 3);
 		PlayFabStubServer.UtcNow = () => now;
-		Game.Save.FirstTimeEvents.RegisterTutorialEvent(HintDefines.SEEN_DAILY_TUTORIAL);
 		FB.StubSetUser("fb-me", "Me");
 		foreach (string id in new[] { "fb-me", "fb-friend" })
 		{
