@@ -479,6 +479,7 @@ public class UIChallenge : UIScreen
 		float prevAlpha = m_darkness.alpha;
 		LeanTween.alphaCanvas (m_darkness, 0f, 0.5f).setOnComplete (TurnOffDarkness);
 		Game.Camera.SetupPassageOffset (GameCamera.OffsetType.LEFT, false);
+		Game.State.GetState<GameStateDailyChallenge>().RespawnPlayer();
 	}
 
 	/// <summary>

@@ -71,6 +71,10 @@ public class DailyChallengeTests : PlayerTest
 		Run("wait 8");
 		Assert.Equal(1, Game.Save.GetIntValue(GameSave.KeyInt.DAILY_TOTAL_STARS));
 		Assert.True(Game.State.IsReady);
+		// The star's darkness waits for the profile's continue; then a player is back on the start node.
+		Assert.Null(Game.Player);
+		Run("call ChallengeTitle HideDarkness", "wait 1");
+		Assert.Equal("tplStart", Game.Player.Node.Template.Id);
 		AssertNoExceptions();
 	}
 
