@@ -85,8 +85,9 @@ public class DailyChallengeTests : PlayerTest
 		{
 			SlingUp();
 			Assert.True(Game.State.IsPlaying);
-			Game.Player.ForceKill(false);
-			Run("wait 6");
+			// Slung down, the player falls out of the view: the run ends.
+			Vector2 hang = Game.Player.Position;
+			Run(Drag(hang.x, hang.y), "wait 0.1", Drag(hang.x, hang.y + 2.8f), "wait 0.2", "release", "wait 6");
 			Assert.Equal(life, Game.DailyChallengeManager.NumberOfLives);
 			Assert.False(Game.State.IsPlaying);
 			Assert.Equal("tplStart", Game.Player.Node.Template.Id);
