@@ -39,7 +39,7 @@ public class AnalyticsTests : RunTest
 		PlayPrizeWheel();
 		Assert.Equal(Game.Inventory.TotalCoins - coins, Analytics.Sent.Single(e => e.Name == "sessionLuckySling").Parameters["coins"]);
 
-		Run("call Title OnPachinko", "wait 1", "call Pachinko OnClickPlay", "wait 3", "drag 0 12.8", "wait 0.1", "drag 0.5 11", "wait 0.5", "release", "wait 4",
+		Run("call Title OnPachinko", "wait 1", "call Pachinko OnClickPlay", "wait 3", "drag 0 -87.2", "wait 0.1", "drag 0.5 -89", "wait 0.5", "release", "wait 4",
 			"call Pachinko OnEquipCharacter", "wait 3");
 		Assert.Equal("NUM_2", Analytics.Sent.Single(e => e.Name == "pachinkoSlot").Parameters["slot"]);
 		var pachinko = Analytics.Sent.Single(e => e.Name == "sessionPackinko").Parameters;

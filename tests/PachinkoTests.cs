@@ -1,6 +1,6 @@
 using Xunit;
 
-public class PachinkoTests : PlayerTest
+public class PachinkoTests : RunTest
 {
 	/// <summary>Opens the prize machine from the title.</summary>
 	string OpenPrizeMachine()
@@ -20,7 +20,7 @@ public class PachinkoTests : PlayerTest
 		Assert.Equal(120, Game.Inventory.TotalCoins);
 		Assert.Equal("monkey", Game.Player.Template.Id);
 		// Slung a little to the left, the player drops onto the second prize of the rack.
-		Run("drag 0 12.8", "wait 0.1", "drag 0.5 11", "wait 0.5", "release", "wait 4");
+		Run("drag 0 -87.2", "wait 0.1", "drag 0.5 -89", "wait 0.5", "release", "wait 4");
 		Assert.Equal(prize, Game.Offers.RecentPrizeUnlock);
 		Assert.True(Game.Inventory.IsCharacterUnlocked(prize));
 		Assert.Null(Game.Offers.GetPrize(1));
@@ -30,6 +30,15 @@ public class PachinkoTests : PlayerTest
 		Assert.Equal(GameStateNormalGame.ID, Game.State.CurrentStateID);
 		Assert.Equal(prize, Game.Save.GetStringValue(GameSave.KeyString.SELECTED_CHAR));
 		Assert.Equal(prize, Game.Player.Template.Id);
+
+		// Back at the title the rack is out of the normal level's reach, so the sling grabs a node of the level; with two characters owned
+		// (the title's collision set) a fall ends the run at the results.
+		Run("wait 1");
+		Sling(0f, -2.2f);
+		Run("wait 1.5");
+		Assert.True(Game.State.IsPlaying);
+		Assert.NotEqual("tplPrize", Game.Player.Node.Template.Id);
+		Assert.Contains("NewBestTitle: New best!", FallToResults());
 		AssertNoExceptions();
 	}
 

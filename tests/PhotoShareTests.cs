@@ -22,7 +22,7 @@ public class PhotoShareTests : PlayerTest
 	{
 		Start();
 		Run("wait 3", "call Title OnPachinko", "wait 1", "call Pachinko OnClickPlay", "wait 3",
-			"drag 0 12.8", "wait 0.1", "drag 0.5 11", "wait 0.5", "release", "wait 4", "call Pachinko OnClickedShareButton");
+			"drag 0 -87.2", "wait 0.1", "drag 0.5 -89", "wait 0.5", "release", "wait 4", "call Pachinko OnClickedShareButton");
 		Assert.Equal("lee", Game.Offers.RecentPrizeUnlock);
 		Assert.Equal("I just got Lee! http://onelink.to/slingkong", ShareShownPhoto().Text);
 
