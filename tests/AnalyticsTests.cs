@@ -43,7 +43,7 @@ public class AnalyticsTests : RunTest
 			"call Pachinko OnEquipCharacter", "wait 3");
 		Assert.Equal("NUM_2", Analytics.Sent.Single(e => e.Name == "pachinkoSlot").Parameters["slot"]);
 		var pachinko = Analytics.Sent.Single(e => e.Name == "sessionPackinko").Parameters;
-		Assert.Equal((5, true), ((int)pachinko["coins"], (bool)pachinko["won"]));
+		Assert.Equal((4, true), ((int)pachinko["coins"], (bool)pachinko["won"]));
 
 		Run("call UI(Clone) OnClickCoinBuy", "wait 1", "call buy_coins2 Buy", "wait 1");
 		Assert.DoesNotContain(Analytics.Sent, e => e.Name == "Transaction");

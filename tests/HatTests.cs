@@ -33,4 +33,19 @@ public class HatTests : RunTest
 		Assert.True(HatWorn(), "the hat worn is read back on the next start");
 		AssertNoExceptions();
 	}
+
+	[Fact]
+	public void HatBesideTheHangingPlayerWaitsForItsBody()
+	{
+		Start();
+		Run("wait 4");
+		Sling(0f, -2.2f);
+		Run("wait 1.5");
+		// Within the reach of the grab handle, not of the body: no one has touched the hat.
+		EntityBase hat = Game.Entities.Spawn(EntityDefines.COLLECTIBLE, "hatXmas", Game.Player.Position + new Vector2(2.5f, 0f));
+		Run("wait 1");
+		Assert.True(hat.NotNullOrDespawned());
+		Assert.False(Game.Player.Template.HasGotHat(HatDefines.HatId.CHRISTMAS_HAT));
+		AssertNoExceptions();
+	}
 }

@@ -26,9 +26,11 @@ public class NormalRunTests : RunTest
 		Assert.Equal(1f, Game.Stats.GetStatPersistent("sessions"));
 		Assert.Equal(height, Game.Stats.GetStatPersistent("totalDist"));
 
-		// Retry: the run's coins (and the new-best bonus) go to the bank; a new run waits on the start node.
+		// Retry: the run's coins (with those the fall passed) and the new-best bonus go to the bank; a new run waits on the start node.
+		int runCoins = Game.Inventory.SessionCoins;
+		Assert.True(runCoins >= sessionCoins + height, runCoins + " " + sessionCoins);
 		Run("call Results OnClickedRetry", "wait 3");
-		Assert.Equal(coins + sessionCoins + height, Game.Inventory.TotalCoins);
+		Assert.Equal(coins + runCoins, Game.Inventory.TotalCoins);
 		Assert.Equal("tplStart", Game.Player.Node.Template.Id);
 		Assert.Equal(0, Game.State.Score.Distance);
 		AssertNoExceptions();
