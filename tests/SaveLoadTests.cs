@@ -12,7 +12,7 @@ public class SaveLoadTests : PlayerTest
 		Game.Inventory.SpendCoins(50);
 		Game.Inventory.UnlockCharacter("alex");
 		Game.Stats.AdjustStat("jumps", 3);
-		Run("call Scoreboard OnScored 120", "focus off", "quit");
+		Run("call Scoreboard OnScored 120", "focus off");
 
 		Start();
 		Run("wait 1");

@@ -120,7 +120,13 @@ namespace UnityEngine
 		/// <summary>A key (e.g. KeyCode.Escape, the Android back key) pressed: GetKeyDown answers true for the next frame.</summary>
 		public static void PressKey(KeyCode key) { Input.s_pendingKeys.Add(key); }
 
-		public static void SendApplicationFocus(bool focus) { Broadcast(false, "OnApplicationFocus", focus); }
+		/// <summary>The app gains or loses focus; losing it writes PlayerPrefs, as Unity does when an Android app pauses.</summary>
+		public static void SendApplicationFocus(bool focus)
+		{
+			Broadcast(false, "OnApplicationFocus", focus);
+			if (!focus) PlayerPrefs.Save();
+		}
+
 		public static void SendApplicationQuit() { Broadcast(false, "OnApplicationQuit"); }
 
 		/// <summary>A GameObject made as a prefab: never in the scene, no messages until instantiated.</summary>
