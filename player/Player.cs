@@ -1,9 +1,12 @@
 // The player: stands in for the Unity player. Opens the start scene, runs the frames and reads typed commands.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Text;
+using Facebook.Unity;
+using Prime31;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -18,16 +21,54 @@ public static class Player
 
 	/// <summary>
 	/// Clears the world and opens the start scene, with the save file under dataDir (so a second
-	/// start on the same folder reads what the first saved).
+	/// start on the same folder reads what the first saved), the servers' stores under serverDir,
+	/// and the options' switches set.
 	/// </summary>
-	public static void Start(string dataDir)
+	public static void Start(string dataDir, string serverDir, params string[] options)
 	{
 		StubEngine.Reset();
 		StubEngine.DataPath = dataDir;
+		StubEngine.ServerPath = serverDir;
 		Directory.CreateDirectory(dataDir);
 		s_pointer = Vector2.zero;
 		s_ended = false;
-		StartScene.Open();
+		StartScene.Open(Options(options).ToArray());
+	}
+
+	/// <summary>
+	/// Sets the stand-ins' switches the options name: the device's Google account, the Facebook
+	/// user and its friends, ads filled; returns the debug flags named.
+	/// </summary>
+	static List<string> Options(string[] options)
+	{
+		var debugFlags = new List<string>();
+		string[] facebookUser = null, facebookFriends = new string[0];
+		for (int i = 0; i < options.Length; i++)
+		{
+			switch (options[i])
+			{
+				case "--google-account":
+					PlayGameServices.StubAccountId = options[++i];
+					break;
+				case "--facebook-user":
+					facebookUser = new[] { options[++i], options[++i] };
+					break;
+				case "--facebook-friends":
+					facebookFriends = options[++i].Split(',');
+					break;
+				case "--ads-fill":
+					MoPub.StubSetFill(true);
+					break;
+				case "--debug":
+					debugFlags.Add(options[++i]);
+					break;
+			}
+		}
+		if (facebookUser != null)
+		{
+			FB.StubSetUser(facebookUser[0], facebookUser[1], facebookFriends);
+		}
+		return debugFlags;
 	}
 
 	/// <summary>Runs n frames, stopping early when the player ends.</summary>
@@ -165,19 +206,25 @@ public static class Player
 		PlayerPrefs.Save();
 	}
 
-	static float Float(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
-
-	static int Main(string[] args)
+	/// <summary>The folder the option names, else the variable's, else the named one under the temp folder.</summary>
+	static string Folder(string[] args, string option, string variable, string name)
 	{
-		string dir = Environment.GetEnvironmentVariable("GAME_DATA");
+		string dir = Environment.GetEnvironmentVariable(variable);
 		for (int i = 0; i + 1 < args.Length; i++)
 		{
-			if (args[i] == "--data")
+			if (args[i] == option)
 			{
 				dir = args[i + 1];
 			}
 		}
-		Start(string.IsNullOrEmpty(dir) ? Path.Combine(Path.GetTempPath(), "game-data") : dir);
+		return string.IsNullOrEmpty(dir) ? Path.Combine(Path.GetTempPath(), name) : dir;
+	}
+
+	static float Float(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+	static int Main(string[] args)
+	{
+		Start(Folder(args, "--data", "GAME_DATA", "game-data"), Folder(args, "--server", "GAME_SERVER", "game-server"), args);
 		string line;
 		while (!Ended && (line = Console.ReadLine()) != null)
 		{

@@ -18,8 +18,7 @@ public class AdsTests : RunTest
 	[Fact]
 	public void AFilledVideoOfferPaysItsRewardWithTheMusicMutedMeanwhile()
 	{
-		Start();
-		MoPub.StubSetFill(true);
+		Start("--ads-fill");
 		RunToOffer(45);
 		var offer = Game.Offers.GetCurrentOffer();
 		Assert.Equal(OfferManager.OfferCostType.WATCH_AD, offer.Cost);
@@ -50,8 +49,7 @@ public class AdsTests : RunTest
 	public void AnInterstitialAfterThePrizeWheelOnlyOnceItsIntervalHasPassed()
 	{
 		// A player past the first prize wheel, of three wheels played.
-		Start();
-		MoPub.StubSetFill(true);
+		Start("--ads-fill");
 		Game.Stats.SetStat(StatDefines.LUCKY_SLINGS_PLAYED, 3, true);
 		Game.Save.FirstTimeEvents.RegisterTutorialEvent("firstPrizeWheel");
 		Run("wait 3");

@@ -9,8 +9,7 @@ public class AnalyticsTests : RunTest
 	[Fact]
 	public void ARunAndAnAcceptedVideoOfferSendTheirEvents()
 	{
-		Start();
-		MoPub.StubSetFill(true);
+		Start("--ads-fill");
 		Climb(45);
 		Game.Stats.SetStat("sessions", 5, true);
 		Game.Save.FirstTimeEvents.RegisterTutorialEvent("firstPrizeWheel");

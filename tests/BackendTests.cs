@@ -1,16 +1,15 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using PlayFab;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Base of the online jobs' tests: the first login prompt, the server kept across starts, the game's own calls.</summary>
+/// <summary>Base of the online jobs' tests: the first login prompt, the game's own calls.</summary>
 public abstract class OnlineTest : PlayerTest
 {
-	/// <summary>Starts the player; the PlayFab accounts given (a server outliving the app) are put back before the game connects.</summary>
-	protected void StartOnline(List<PlayFabStubServer.Account> server = null)
+	/// <summary>Starts the player with the options given, as a new process.</summary>
+	protected void StartOnline(params string[] options)
 	{
 		// A new process: the cloud save's statics start over (earlier tests' games leave theirs set).
 		foreach (var (field, value) in new (string, object)[] { ("m_currentSave", null), ("m_saveTimeStamp", 0.0), ("m_newDataToSave", false),
@@ -18,11 +17,7 @@ public abstract class OnlineTest : PlayerTest
 		{
 			typeof(GoogleSaveManager).GetField(field, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).SetValue(null, value);
 		}
-		Start();
-		if (server != null)
-		{
-			PlayFabStubServer.Accounts.AddRange(server);
-		}
+		Start(options);
 	}
 
 	/// <summary>Four non-premium characters make the first login prompt due on the title; "no Facebook" makes a guest account.</summary>
@@ -77,16 +72,19 @@ public class BackendTests : OnlineTest
 		Assert.Equal("New kongs have arrived in the prize machine!", ((NewsClient)Get(Game.Instance, "News")).GetNews().txt);
 		Assert.Equal("spring", Get(Get(Game.LiveEvents, "m_currentEvent"), "Id"));
 
-		// The server's better best score and stats come down on the next start, which logs in by itself.
+		// The next start logs in by itself to the same account, kept by the server, with its characters; the server's better
+		// best score and stats come down.
 		account.Statistics["distance"] = 700;
 		account.Statistics["luckySlings"] = 9;
 		account.VirtualCurrency["cn"] = 900;
+		PlayFabStubServer.Save();
 		Run("quit");
-		StartOnline(new List<PlayFabStubServer.Account>(PlayFabStubServer.Accounts));
+		StartOnline();
 		Run("wait 2");
 		Assert.Equal(700, Game.Scoreboard.GetMyBest());
 		Assert.Equal(9, (int)Game.Stats.GetStatPersistent("luckySessions"));
 		Assert.Equal(account.PlayFabId, Game.Backend.UserId);
+		Assert.True(Game.Inventory.IsCharacterUnlocked("alex"));
 		AssertNoExceptions();
 	}
 
@@ -96,9 +94,8 @@ public class BackendTests : OnlineTest
 		StartOnline();
 		LoginAsGuest();
 		Run("quit");
-		var server = new List<PlayFabStubServer.Account>(PlayFabStubServer.Accounts);
 
-		StartOnline(server);
+		StartOnline();
 		PlayFabStubServer.Offline = true;
 		Run("wait 3");
 		Assert.False(Game.Backend.IsConnected());
@@ -106,11 +103,11 @@ public class BackendTests : OnlineTest
 
 		// A lower server best gets the local best sent up once the game is back online.
 		Call(Game.Scoreboard, "OnScored", 400);
-		server[0].Statistics["distance"] = 100;
+		PlayFabStubServer.Accounts[0].Statistics["distance"] = 100;
 		PlayFabStubServer.Offline = false;
 		Run("wait 62");
 		Assert.True(Game.Backend.IsConnected());
-		Assert.Equal(400, server[0].Statistics["distance"]);
+		Assert.Equal(400, PlayFabStubServer.Accounts[0].Statistics["distance"]);
 		AssertNoExceptions();
 	}
 }

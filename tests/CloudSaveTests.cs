@@ -13,11 +13,11 @@ public class CloudSaveTests : OnlineTest
 	public void SnapshotAccountIsOfferedRestoredAndTheRecordsSavedBack()
 	{
 		StartOnline();
-		PlayFabStubServer.Account other = Seed("guest-other", 800);
-		other.Statistics["distance"] = 555;
 
 		// Signing in to Play Games loads the records; the restore dialog offers the other account.
 		PlayGameServices.StubSignIn("g-me");
+		PlayFabStubServer.Account other = Seed("guest-other", 800);
+		other.Statistics["distance"] = 555;
 		Run("wait 1");
 		Assert.Contains("800", DialogBody());
 		Run("call Dialog OnClick BUTTON_0", "wait 2");
@@ -48,8 +48,8 @@ public class CloudSaveTests : OnlineTest
 		Run("call Dialog OnClick BUTTON_0", "wait 1");
 
 		// Two other accounts come with the snapshot: the first is offered, "more" offers the next, which is restored.
-		PlayFabStubServer.Account[] others = { Seed("guest-a", 100), Seed("guest-b", 200) };
 		PlayGameServices.StubSignIn("g-me");
+		PlayFabStubServer.Account[] others = { Seed("guest-a", 100), Seed("guest-b", 200) };
 		Run("wait 1", "call Options OnRestoreAccountsButton", "wait 1");
 		Assert.Contains("100", DialogBody());
 		Run("call Dialog OnClick BUTTON_2", "wait 1");
@@ -59,7 +59,7 @@ public class CloudSaveTests : OnlineTest
 		AssertNoExceptions();
 	}
 
-	/// <summary>An account on the server, and on record in the Play Games snapshot with the others seeded.</summary>
+	/// <summary>An account on the server, and on record in the Play Games account's snapshot with the others seeded.</summary>
 	static PlayFabStubServer.Account Seed(string customId, int coins)
 	{
 		PlayFabStubServer.Account account = PlayFabStubServer.CreateAccount();

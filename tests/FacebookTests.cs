@@ -22,7 +22,7 @@ public class FacebookTests : OnlineTest
 
 		// The next start logs in again through Facebook: friends, then their requests.
 		Run("quit");
-		StartOnline(new System.Collections.Generic.List<PlayFabStubServer.Account>(PlayFabStubServer.Accounts));
+		StartOnline();
 		FB.StubSetUser("fb-me", "Me");
 		FB.StubSetGraphResult("https://graph.facebook.com/me/apprequests",
 			"{\"data\":[{\"id\":\"req1\",\"from\":{\"id\":\"fb-friend\",\"name\":\"Frieda\"},\"data\":\"{}\",\"message\":\"Beat me\"}]}");

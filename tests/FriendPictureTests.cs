@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using Facebook.Unity;
 using PlayFab;
 using UnityEngine;
@@ -20,7 +19,7 @@ public class FriendPictureTests : OnlineTest
 		Run("call Title OnOptions", "wait 1", "call Options OnFacebookButton", "wait 2", "quit");
 
 		// The next start logs in through Facebook; the first download of the own picture fails.
-		StartOnline(new List<PlayFabStubServer.Account>(PlayFabStubServer.Accounts));
+		StartOnline();
 		long day = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 86400000L;
 		DateTime now = DateTime.UtcNow.AddDays(2 - day % 3);
 		PlayFabStubServer.UtcNow = () => now;

@@ -1,8 +1,6 @@
-using System.Collections.Generic;
 using Facebook.Unity;
 using Prime31;
 using PlayFab;
-using UnityEngine;
 using Xunit;
 
 /// <summary>J20: leaderboards and game services: Play Games, the PlayFab boards, the web leaderboard.</summary>
@@ -13,11 +11,10 @@ public class GameServicesTests : OnlineTest
 	[Fact]
 	public void ScoresAchievementsBoardRowsAndPlayGamesToggle()
 	{
-		StartOnline();
+		StartOnline("--google-account", "g-me");
 		LoginAsGuest();
 
 		// The services toggle on the title's game-services sheet signs in to Play Games with the device's account.
-		PlayGameServices.StubAccountId = "g-me";
 		Run("call Title OnShowGameServices", "wait 1");
 		((UnityEngine.UI.Slider)Get(Game.UI.Title.GameServicesScreen, "m_gameServiceToggle")).value = 1;
 		Run("call gameServices OnChangeGameService", "wait 1", "call gameServices ShowLeaderboards", "call gameServices ShowAchievements");
@@ -50,13 +47,7 @@ public class GameServicesTests : OnlineTest
 	[Fact]
 	public void WebLeaderboardTakesANameThenPostsAndListsScores()
 	{
-		var posts = new List<string>();
-		StartWithProtoNet();
-		WWW.RegisterHandler("https://scores.example/sling/", (url, body) =>
-		{
-			posts.Add(url + " " + System.Text.Encoding.UTF8.GetString(body));
-			return "[[\"ann\",300],[\"bob\",120]]";
-		});
+		Start("--debug", "m_forceProtoNet");
 		Assert.True(Game.GameServices is ProtoNet);
 
 		// A name is asked for first; a score then goes to the server with it, and the list comes back.
@@ -66,21 +57,8 @@ public class GameServicesTests : OnlineTest
 		Call(Game.Scoreboard, "OnScored", 120);
 		Game.Scoreboard.RefreshScores();
 		Run("wait 1");
-		Assert.Contains("https://scores.example/sling/submit.php", posts[0]);
-		Assert.Contains("name=bob", posts[0]);
-		Assert.Contains("score=120", posts[0]);
-		var row = new GameServices.LeaderboardBase.GameServicesLeaderboardRow();
-		Assert.True(Game.Scoreboard.GetNextScore(ref row));
-		Assert.Equal(("ann", 300L, 1), (row.PlayerName, row.Score, row.Rank));
+		var row = ((GameServices.LeaderboardBase)Get(Game.Scoreboard, "m_scores")).GetRow(0);
+		Assert.Equal(("bob", 120L, 1), (row.PlayerName, row.Score, row.Rank));
 		AssertNoExceptions();
-	}
-
-	/// <summary>The start scene with a DebugOptions object forcing the web leaderboard, as a debug build's scene carries it.</summary>
-	void StartWithProtoNet()
-	{
-		Start();
-		StubEngine.Reset();
-		new GameObject("debugOptions").AddComponent<DebugOptions>().m_forceProtoNet = true;
-		StartScene.Open();
 	}
 }

@@ -28,7 +28,7 @@ public class HatTests : RunTest
 		Run("call Title OnClickedHatCycle", "focus off", "quit");
 		Assert.True(HatWorn());
 
-		Player.Start(m_dataDir);
+		Start();
 		Run("wait 4");
 		Assert.True(HatWorn(), "the hat worn is read back on the next start");
 		AssertNoExceptions();

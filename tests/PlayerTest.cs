@@ -7,16 +7,17 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Base of the job tests: starts the player's own start scene with a fresh data folder and runs
-/// typed commands, as a person at the player would.
+/// Base of the job tests: starts the player's own start scene with a fresh data folder and server
+/// folder, and the player's options, and runs typed commands, as a person at the player would.
 /// </summary>
 public abstract class PlayerTest : IDisposable
 {
-	protected readonly string m_dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+	readonly string m_dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+	readonly string m_serverDir = Path.Combine(Path.GetTempPath(), "game-test-server-" + Guid.NewGuid().ToString("N"));
 
-	protected void Start()
+	protected void Start(params string[] options)
 	{
-		Player.Start(m_dataDir);
+		Player.Start(m_dataDir, m_serverDir, options);
 	}
 
 	/// <summary>Runs the commands in turn; returns all they printed.</summary>
@@ -37,9 +38,12 @@ public abstract class PlayerTest : IDisposable
 
 	public void Dispose()
 	{
-		if (Directory.Exists(m_dataDir))
+		foreach (string dir in new[] { m_dataDir, m_serverDir })
 		{
-			Directory.Delete(m_dataDir, true);
+			if (Directory.Exists(dir))
+			{
+				Directory.Delete(dir, true);
+			}
 		}
 	}
 }

@@ -62,8 +62,7 @@ public class ReviveTests : RunTest
 	[Fact]
 	public void VideoReviveOnAFilledVideoPutsThePlayerBackOnTheNode()
 	{
-		Start();
-		MoPub.StubSetFill(true);
+		Start("--ads-fill");
 		GrabNode node = FallToReviveOffer();
 		Assert.Equal("reviveForAd", Game.Offers.GetCurrentOffer().Id);
 		int coins = Game.Inventory.TotalCoins;

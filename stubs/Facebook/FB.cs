@@ -1,5 +1,7 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity: FB, FB.Mobile, AccessToken, the results and delegates): init
-// succeeds; login answers cancelled unless a test has set a user; graph calls answer what a test has set, else an error.
+// succeeds; login answers cancelled unless a test or the player has set a user (and the friends Facebook reports for it);
+// graph calls answer what a test has set, a user's picture a URL of the stand-in's own, answered with a blank image through
+// the WWW stand-in, else an error.
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
@@ -71,6 +73,8 @@ namespace Facebook.Unity
 
 		static string s_userId;
 		static string s_userName;
+		static List<string> s_friends;
+		const string PICTURES = "https://graph.facebook.com/stub-pictures/";
 		static int s_tokens;
 		static readonly Dictionary<string, string[]> s_tokenUsers = new Dictionary<string, string[]>();
 		static readonly Dictionary<string, string> s_graph = new Dictionary<string, string>();
@@ -82,11 +86,19 @@ namespace Facebook.Unity
 		public static bool IsInitialized { get; private set; }
 		public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
 
-		/// Tests: the Facebook user who logs in from now on (null: login is cancelled).
-		public static void StubSetUser(string userId, string name)
+		/// Tests and the player: the Facebook user who logs in from now on (null: login is cancelled), with the friends Facebook
+		/// reports for it.
+		public static void StubSetUser(string userId, string name, params string[] friends)
 		{
 			s_userId = userId;
 			s_userName = name;
+			s_friends = new List<string>(friends);
+		}
+
+		/// The friends Facebook reports for a user, for the server stand-ins.
+		internal static List<string> StubFriendsOf(string userId)
+		{
+			return userId != null && userId == s_userId ? s_friends : new List<string>();
 		}
 
 		/// Tests: the raw JSON answered to graph calls on this path (the query without its "?..." part, or the whole query).
@@ -122,6 +134,7 @@ namespace Facebook.Unity
 
 		public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
 		{
+			WWW.RegisterHandler(PICTURES, (string url, byte[] post) => new Texture2D(64, 64, TextureFormat.RGBA32, false).EncodeToPNG());
 			StubEngine.Post(() =>
 			{
 				IsInitialized = true;
@@ -163,9 +176,14 @@ namespace Facebook.Unity
 			{
 				string raw;
 				int question = query.IndexOf('?');
-				if (IsLoggedIn && (s_graph.TryGetValue(query, out raw) || (question >= 0 && s_graph.TryGetValue(query.Substring(0, question), out raw))))
+				string path = question >= 0 ? query.Substring(0, question) : query;
+				if (IsLoggedIn && (s_graph.TryGetValue(query, out raw) || s_graph.TryGetValue(path, out raw)))
 				{
 					return new Result(raw);
+				}
+				if (IsLoggedIn && path.EndsWith("/picture"))
+				{
+					return new Result(JsonConvert.SerializeObject(new { data = new { url = PICTURES + path.Split('/')[1] + ".png" } }));
 				}
 				return new Result("{\"error\":{\"message\":\"no answer for " + method + " " + query + "\"}}", "no answer for " + method + " " + query);
 			});

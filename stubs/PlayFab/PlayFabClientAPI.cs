@@ -1,5 +1,5 @@
 // Stand-in for the PlayFab client SDK (PlayFabClientAPI, PlayFabSettings, PlayFabError, PlayFabErrorCode): each call is
-// answered on a later frame by the in-process server of PlayFabStubServer.
+// answered on a later frame by the server of PlayFabStubServer, which then writes its accounts.
 using System;
 using System.Collections.Generic;
 using PlayFab.ClientModels;
@@ -184,16 +184,8 @@ namespace PlayFab
 		{
 			Call(resultCallback, errorCallback, customData, true, () =>
 			{
-				var friends = new List<FriendInfo>();
-				foreach (var id in PlayFabStubServer.Session.Friends)
-				{
-					var friend = PlayFabStubServer.FindByPlayFabId(id);
-					if (friend != null)
-					{
-						friends.Add(new FriendInfo { FriendPlayFabId = id, FacebookInfo = friend.FacebookInfo() });
-					}
-				}
-				return new GetFriendsListResult { Friends = friends };
+				var friends = PlayFabStubServer.FriendsOf(PlayFabStubServer.Session, request.IncludeFacebookFriends);
+				return new GetFriendsListResult { Friends = friends.ConvertAll(f => new FriendInfo { FriendPlayFabId = f.PlayFabId, FacebookInfo = f.FacebookInfo() }) };
 			});
 		}
 
@@ -216,15 +208,9 @@ namespace PlayFab
 			Call(resultCallback, errorCallback, customData, true, () =>
 			{
 				var session = PlayFabStubServer.Session;
-				var players = new List<PlayFabStubServer.Account> { session };
-				foreach (var id in session.Friends)
-				{
-					var friend = PlayFabStubServer.FindByPlayFabId(id);
-					if (friend != null && !players.Contains(friend))
-					{
-						players.Add(friend);
-					}
-				}
+				var players = PlayFabStubServer.FriendsOf(session, request.IncludeFacebookFriends);
+				players.Remove(session);
+				players.Insert(0, session);
 				players.RemoveAll(a => !a.Statistics.ContainsKey(request.StatisticName));
 				players.Sort((a, b) => b.Statistics[request.StatisticName].CompareTo(a.Statistics[request.StatisticName]));
 
@@ -284,6 +270,7 @@ namespace PlayFab
 						throw new PlayFabStubServer.Failure(PlayFabErrorCode.ServiceUnavailable, "Cannot resolve destination host");
 					}
 					result = serve();
+					PlayFabStubServer.Save();
 				}
 				catch (PlayFabStubServer.Failure failure)
 				{

@@ -1,5 +1,6 @@
 // Stand-in for the game's PlayFab title (the server side): accounts with their inventory, virtual currency, user data,
-// statistics and friends kept in memory; title data read from StubData/PlayFabTitleData.json; the cloud script.
+// statistics and friends kept in the server folder (StubEngine.ServerPath), read at first use and written at each answer;
+// title data read from StubData/PlayFabTitleData.json; the cloud script.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -7,6 +8,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using PlayFab.ClientModels;
 using PlayFab.Json;
+using UnityEngine;
 
 namespace PlayFab
 {
@@ -104,7 +106,20 @@ namespace PlayFab
 		/// Every cloud-script call, in order.
 		public static readonly List<CloudScriptCall> CloudScriptCalls = new List<CloudScriptCall>();
 
-		public static readonly List<Account> Accounts = new List<Account>();
+		static List<Account> s_accounts;
+
+		/// The accounts of the server folder, read at first use.
+		public static List<Account> Accounts
+		{
+			get
+			{
+				if (s_accounts == null)
+				{
+					s_accounts = StubEngine.LoadStore<List<Account>>("playfab");
+				}
+				return s_accounts;
+			}
+		}
 
 		/// The account the client is logged in as, null before a login.
 		public static Account Session;
@@ -141,7 +156,7 @@ namespace PlayFab
 		{
 			Offline = false;
 			CloudScriptCalls.Clear();
-			Accounts.Clear();
+			s_accounts = null;
 			Session = null;
 			UtcNow = () => DateTime.UtcNow;
 			s_titleData = null;
@@ -152,6 +167,30 @@ namespace PlayFab
 			var account = new Account { PlayFabId = Guid.NewGuid().ToString("N").Substring(0, 16).ToUpperInvariant() };
 			Accounts.Add(account);
 			return account;
+		}
+
+		/// Writes the accounts to the server folder.
+		public static void Save()
+		{
+			if (s_accounts != null)
+			{
+				StubEngine.SaveStore("playfab", s_accounts);
+			}
+		}
+
+		/// The account's friends: its PlayFab friends, and with Facebook friends included the accounts linked to the friends
+		/// Facebook reports for its Facebook user.
+		internal static List<Account> FriendsOf(Account account, bool? includeFacebook)
+		{
+			var friends = new List<Account>();
+			foreach (var friend in Accounts)
+			{
+				if (account.Friends.Contains(friend.PlayFabId) || (includeFacebook == true && Facebook.Unity.FB.StubFriendsOf(account.FacebookId).Contains(friend.FacebookId)))
+				{
+					friends.Add(friend);
+				}
+			}
+			return friends;
 		}
 
 		public static Account FindByPlayFabId(string playFabId)

@@ -1,5 +1,6 @@
 // Stand-in for Prime31's Play Game Services plug-in (PlayGameServices, GPGManager, GPGSnapshot, GPGScore): not signed in
-// unless a test signs in; snapshots and scores are kept in memory; events are counted; achievements and shown UIs recorded.
+// unless a test signs in or the device has a Google account; each account's snapshots are kept in the server folder
+// (StubEngine.ServerPath), scores in memory; events are counted; achievements and shown UIs recorded.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -73,8 +74,27 @@ namespace Prime31
 	{
 		static string s_playerId;
 
-		/// The player's snapshots by name, and the events' totals by id, for tests to read or set.
-		public static readonly Dictionary<string, GPGSnapshot> StubSnapshots = new Dictionary<string, GPGSnapshot>();
+		static Dictionary<string, Dictionary<string, GPGSnapshot>> s_snapshots;
+
+		/// The device account's snapshots by name (read from the server folder at first use), for tests to read or set.
+		public static Dictionary<string, GPGSnapshot> StubSnapshots
+		{
+			get
+			{
+				if (s_snapshots == null)
+				{
+					s_snapshots = StubEngine.LoadStore<Dictionary<string, Dictionary<string, GPGSnapshot>>>("playgames");
+				}
+				Dictionary<string, GPGSnapshot> snapshots;
+				if (!s_snapshots.TryGetValue(StubAccountId ?? "", out snapshots))
+				{
+					s_snapshots[StubAccountId ?? ""] = snapshots = new Dictionary<string, GPGSnapshot>();
+				}
+				return snapshots;
+			}
+		}
+
+		/// The events' totals by id, for tests to read.
 		public static readonly Dictionary<string, int> StubEvents = new Dictionary<string, int>();
 		public static int StubQuestListsShown;
 
@@ -84,7 +104,7 @@ namespace Prime31
 		public static readonly List<string> StubUnlockedAchievements = new List<string>();
 		public static readonly List<string> StubShownUIs = new List<string>();
 
-		/// Tests: the Google account on the device (null: none); authenticate() signs in as it, else fails.
+		/// Tests and the player: the Google account on the device (null: none); authenticate() signs in as it, else fails.
 		public static string StubAccountId;
 		public static string StubAccountName;
 
@@ -101,7 +121,7 @@ namespace Prime31
 			s_playerId = null;
 			StubAccountId = null;
 			StubAccountName = null;
-			StubSnapshots.Clear();
+			s_snapshots = null;
 			StubEvents.Clear();
 			StubQuestListsShown = 0;
 			StubScores.Clear();
@@ -251,6 +271,7 @@ namespace Prime31
 						snapshotData = (byte[])data.Clone(),
 						metadata = new GPGSnapshotMetadata { name = name, lastModifiedTimestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() },
 					};
+					StubEngine.SaveStore("playgames", s_snapshots);
 					GPGManager.SaveSnapshotSucceeded();
 				}
 			});
