@@ -70,7 +70,7 @@ public class DailyChallengeTests : PlayerTest
 		Assert.Equal(CharacterDefines.EncodeScore(time, 0, HatDefines.HatId.NONE), submitted);
 		Assert.Equal(submitted, Game.Save.GetIntValue(GameSave.KeyInt.DAILY_BEST_SCORE));
 
-		Run("wait 8");
+		Assert.Contains("ProfileTotalStars: 1", Run("wait 8", "screen"));	// the player's profile shows the star won
 		Assert.Equal(1, Game.Save.GetIntValue(GameSave.KeyInt.DAILY_TOTAL_STARS));
 		Assert.True(Game.State.IsReady);
 		AssertNoExceptions();
@@ -106,6 +106,17 @@ public class DailyChallengeTests : PlayerTest
 		Run("call " + challenge + " OnRetryCoins", "wait 3");
 		Assert.Equal(100, Game.Inventory.TotalCoins);
 		Assert.Equal(3, Game.DailyChallengeManager.NumberOfLives);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void RolloverWithTheChallengeOpenShowsTheNextChallenge()
+	{
+		StartOnline();
+		Run("call Title OnChallengeMode", "wait 3");
+		// A day later by the game's clock (its debug offset): the open challenge screen turns to the next challenge.
+		string screen = Run("call offers DebugSetNetworkOffset " + (Game.Save.GetIntValue(GameSave.KeyInt.NETWORK_TIME_OFFSET) + 86400), "wait 1", "screen");
+		Assert.Contains("ChallengeName: Tall Order", screen);
 		AssertNoExceptions();
 	}
 

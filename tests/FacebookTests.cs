@@ -32,17 +32,17 @@ public class FacebookTests : OnlineTest
 		Assert.Contains("fb-friend", Game.Save.GetStringValue(GameSave.KeyString.DAILY_FRIEND_CHALLENGES));
 
 		// The friend's profile drops the friend's character (index 1: "alex"); a challenge goes to the friend.
+		Run("call Title OnChallengeMode", "wait 3");
 		Game.UI.ChallengeTitle.Leaderboard.ShowFriendProfile(friend.PlayFabId, (int)CharacterDefines.EncodeScore(9000, 1, HatDefines.HatId.NONE), UIFriendProfile.ModeType.NORMAL);
 		var profile = (UIFriendProfile)Get(Game.UI.ChallengeTitle.Leaderboard, "m_friendProfile");
-		Run("wait 1");
-		Assert.Equal("Frieda", ((UnityEngine.UI.Text)Get(profile, "m_profileName")).text);
+		Assert.Contains("ProfileName: Frieda", Run("wait 1", "screen"));
 		Assert.Contains(Game.Entities.GetComponentsInChildren<Character>(), c => c.Template.Id == (string)Call(Game.Inventory, "GetCharacterByIndex", 1));
 		profile.OnChallengeFriend();
 		Run("wait 1");
 		Assert.Equal(new[] { "fb-friend" }, Assert.Single(FB.StubAppRequests).To);
 		Assert.Equal(BackendManager.FacebookChallengesNew.ChallengeState.CHALLENGING, Game.Backend.FacebookChallenges.GetRecordByPlayfabId(friend.PlayFabId).state);
 
-		Run("call Title OnOptions", "wait 1", "call Options OnFacebookButton", "wait 1");
+		Run("call ChallengeTitle OnBack", "wait 2", "call Title OnOptions", "wait 1", "call Options OnFacebookButton", "wait 1");
 		Assert.False(FB.IsLoggedIn);
 		Assert.Contains("\"m_facebookId\":null", Game.Save.GetStringValue(GameSave.KeyString.CURRENT_ACCOUNT));
 		AssertNoExceptions();
