@@ -2,18 +2,14 @@ using System;
 using System.Linq;
 using Prime31;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class RemindersTests : PlayerTest
 {
+	/// <summary>Sets the reminders' toggles, each calling the screen's handler.</summary>
 	void Toggle(float value)
 	{
-		foreach (Slider s in Game.UI.Reminders.GetComponentsInChildren<Slider>(true))
-		{
-			s.value = value;
-		}
-		Run("call Reminders OnChangeNotifications");
+		Run("call LuckySling set_value " + value, "call NewPrizes set_value " + value, "call DailyStar set_value " + value, "call Events set_value " + value);
 	}
 
 	void OpenReminders()
