@@ -44,6 +44,15 @@ public class EndOfRunOfferTests : RunTest
 	}
 
 	[Fact]
+	public void AShortRunShowsAGameplayTip()
+	{
+		Returning();
+		ClimbAndFall();
+		Assert.Contains("GameplayTipText: ", Run("wait 3", "screen"));
+		AssertNoExceptions();
+	}
+
+	[Fact]
 	public void TheOfferFollowsThePurchaseTierAndIntervalAndTheCoinSaleDoublesIt()
 	{
 		Returning();

@@ -1,7 +1,7 @@
 using System.Reflection;
 using Xunit;
 
-public class LuckySlingTests : PlayerTest
+public class LuckySlingTests : RunTest
 {
 	/// <summary>A first start, then a second one after two sessions, when the first prize wheel is due.</summary>
 	void StartAfterTwoSessions()
@@ -40,6 +40,12 @@ public class LuckySlingTests : PlayerTest
 		Run("wait 5");
 		Assert.Equal(GameStateNormalGame.ID, Game.State.CurrentStateID);
 		Assert.Contains("Text: " + (150 + prize), Run("screen"));
+
+		// Till the next wheel, a run's results tell its time.
+		ClimbAndFall();
+		string results = Run("wait 3", "screen");
+		Assert.Contains("TextOfferText: Next lucky sling", results);
+		Assert.Contains("OfferTimer: 0:0", results);
 		AssertNoExceptions();
 	}
 
