@@ -25,7 +25,7 @@ public class RateUsTests : PlayerTest
 	{
 		StartAfterSessions(41, 3);
 		Assert.True(Game.UI.Dialog.IsShowingDialog());
-		Assert.Contains("RATE_OUR_GAME", Run("screen"));
+		Assert.Contains("Title: Rate our game\nBody: Enjoying the game? Take a moment to rate it.\nlabel: OK\nlabel: Never\nlabel: Not now", Run("screen"));
 		Press("Button2");
 		Assert.Equal((int)DialogResult.REMIND, Game.Save.GetIntValue(GameSave.KeyInt.RATE_US_STATUS));
 		Assert.Equal(41 + 40, Game.Save.GetIntValue(GameSave.KeyInt.NEXT_RATE_US_PROMPT));
