@@ -15,12 +15,9 @@ public class StoreTests : PlayerTest
 	public void CoinShopListsPacksAndOnlyAPaidPurchaseGrantsCoins()
 	{
 		Start();
-		GoogleIAB.StubSetPrice(PACK, "2000 coins", "€2.99", 2990000, "EUR");
 		Run("wait 2", "call UI(Clone) OnClickCoinBuy", "wait 1");
 		int coins = Game.Inventory.TotalCoins;
-		string shop = Run("screen");
-		Assert.Contains("coins: 2,000\nprice: €2.99", shop);
-		Assert.Contains("coins: 5,000\nprice: $0.99", shop);
+		Assert.Contains("coins: 500\nprice: $0.99\ncoins: 2,000\nprice: $2.99\ncoins: 5,000\nprice: $4.99", Run("screen"));
 
 		Run("call buy_coins2 Buy", "wait 1");
 		Assert.Equal(coins, Game.Inventory.TotalCoins);
