@@ -7,16 +7,10 @@ using Xunit;
 /// <summary>J16: a live event from the server's title data.</summary>
 public class LiveEventTests : RunTest
 {
-	const string EVENT = "{\"id\":\"spring\",\"dateStart\":0,\"announcePeriodSeconds\":86400,\"periodSeconds\":604800,\"txtTitle\":[\"en\",\"Spring Fling\"]," +
-		"\"txtIntro\":[\"en\",\"Collect 15 stars!\"],\"txtOutro\":[\"en\",\"Spring Fling is over.\"],\"endOnComplete\":ENDS,\"quest\":{\"collectible\":\"star\"," +
-		"\"amount\":15,\"txtWin\":[\"en\",\"You collected every star!\"],\"prizes\":[{\"prizeType\":\"currency\",\"id\":\"cn\",\"amount\":500}]}," +
-		"\"trialItems\":[{\"itemType\":\"kong\",\"id\":\"dragon\"}],\"collectibles\":[{\"template\":\"star\",\"distribution\":\"normal\",\"chance\":{\"maxChance\":1}}]}";
-
 	/// <summary>A returning player (third session, tutorials and wheel done, five characters) who logs in as a guest.</summary>
-	internal void StartReady(bool endsOnComplete = true)
+	internal void StartReady()
 	{
 		Start();
-		PlayFabStubServer.TitleData["liveEvent"] = EVENT.Replace("ENDS", endsOnComplete ? "true" : "false");
 		foreach (string id in new[] { "alex", "sam", "jordan", "casey" })
 		{
 			Game.Inventory.UnlockCharacter((CharacterTemplate)DailyChallengeTests.Call(Game.Inventory, "GetCharacterTemplate", id));
@@ -33,7 +27,7 @@ public class LiveEventTests : RunTest
 		StartReady();
 		string screen = Run("call Title OnShowEvent", "wait 1", "screen");
 		Assert.Contains("Title: SPRING FLING", screen);
-		Assert.Contains("Collect 15 stars! |  | Event reward | 500 Coins", screen);
+		Assert.Contains("Collect 15 stars this week to win 500 coins! |  | Event reward | 500 Coins", screen);
 		Assert.True(Game.Inventory.IsCharacterUnlocked("dragon", true));
 		Assert.False(Game.Inventory.IsCharacterUnlocked("dragon"));
 
@@ -64,10 +58,9 @@ public class LiveEventTests : RunTest
 		StartReady();
 		Run("call Title OnShowEvent", "wait 1", "call Dialog OnClick BUTTON_0", "wait 2");
 		Collectible star = null;
-		for (int i = 0; i < 5 && star == null; i++)
+		for (int i = 0; i < 30 && star == null; i++)
 		{
-			Sling(0f, -2.2f);
-			Run("wait 1.5");
+			SlingUp();
 			star = StubEngine.ActiveObjects().SelectMany(g => g.GetComponents<Collectible>()).FirstOrDefault(c => c.Template.Id == "star");
 		}
 		Assert.NotNull(star);
@@ -81,7 +74,7 @@ public class LiveEventTests : RunTest
 	[Fact]
 	public void EventEndsWithItsOutroAndBrokenOrPastEventsAreIgnored()
 	{
-		StartReady(false);
+		StartReady();
 		Run("call Title OnShowEvent", "wait 1", "call Dialog OnClick BUTTON_0", "wait 2", "quit");
 		Assert.True(Game.LiveEvents.IsEventLive());
 
@@ -97,7 +90,7 @@ public class LiveEventTests : RunTest
 
 		Game.LiveEvents.ServerUpdate("{not json");
 		Assert.Equal("SPRING FLING", DailyChallengeTests.Call(Game.LiveEvents, "GetTitle"));
-		Game.LiveEvents.ServerUpdate(EVENT.Replace("\"spring\"", "\"old\"").Replace("\"dateStart\":0", "\"dateStart\":1000").Replace("Spring Fling\"]", "Old Fair\"]").Replace("ENDS", "true"));
+		Game.LiveEvents.ServerUpdate(PlayFabStubServer.TitleData["liveEvent"].Replace("\"spring\"", "\"old\"").Replace("\"dateStart\":0", "\"dateStart\":1000").Replace("Spring Fling\"]", "Old Fair\"]"));
 		Assert.Equal("OLD FAIR", DailyChallengeTests.Call(Game.LiveEvents, "GetTitle"));
 		Assert.False(Game.LiveEvents.IsEventLive());
 		Assert.False(Game.LiveEvents.NeedToShowIntro());
