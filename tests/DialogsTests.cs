@@ -47,4 +47,18 @@ public class DialogsTests : PlayerTest
 		Assert.False(Player.Ended);
 		AssertNoExceptions();
 	}
+
+	[Fact]
+	public void BackInCharacterSelectClosesThePhotoDialogThenTheSelect()
+	{
+		Start();
+		Run("wait 3", "call Title OnClickedCharacterSelect", "wait 3", "call CharacterSelect TakeScreenie", "wait 2");
+		Assert.Contains("backLabel: Back", Run("screen"));
+		Run("key back", "wait 1");
+		Assert.False(Game.UI.PhotoDialog.IsOpen());
+		Assert.Equal(GameStateCharSelect.ID, Game.State.CurrentStateID);
+		Run("key back", "wait 2");
+		Assert.Equal(GameStateNormalGame.ID, Game.State.CurrentStateID);
+		AssertNoExceptions();
+	}
 }
