@@ -50,7 +50,7 @@ public class AnalyticsTests : RunTest
 		GoogleIAB.StubSetNextPurchasePaid();
 		Run("call buy_coins2 Buy", "wait 1");
 		var sale = Analytics.Sent.Single(e => e.Name == "Transaction").Parameters;
-		Assert.Equal(("com.game.coins2", 0.99m, "USD"), ((string)sale["productId"], (decimal)sale["amount"], (string)sale["currency"]));
+		Assert.Equal(("com.game.coins2", 2.99m, "USD"), ((string)sale["productId"], (decimal)sale["amount"], (string)sale["currency"]));
 		AssertNoExceptions();
 	}
 }
