@@ -102,8 +102,8 @@ public class DailyChallengeTests : PlayerTest
 			Assert.Equal(life, Game.DailyChallengeManager.NumberOfLives);
 			Assert.False(Game.State.IsPlaying);
 			Assert.Equal("tplStart", Game.Player.Node.Template.Id);
+			Assert.Contains(life > 0 ? "LivesText: Lives" : "LivesText: Refill lives", Run("screen"));
 		}
-		Assert.Contains("LivesText: Refill lives", Run("screen"));
 		// With no lives the challenge start node stays retracted, and even a strong sling past it starts no run.
 		Vector2 p = Game.Player.Position;
 		Run(Drag(p.x, p.y), "wait 0.1", Drag(p.x, p.y - 2.5f), "wait 0.2", "release", "wait 1.5");
@@ -125,10 +125,12 @@ public class DailyChallengeTests : PlayerTest
 	public void RolloverWithTheChallengeOpenShowsTheNextChallenge()
 	{
 		StartOnline();
-		Run("call Title OnChallengeMode", "wait 3");
-		// A day later by the game's clock (its debug offset): the open challenge screen turns to the next challenge.
+		Run("call Title OnChallengeMode", "wait 3", "call ChallengeTitle OnBack", "wait 2");
+		Assert.Contains("ChallengeName: Quick Climb", Run("call Title OnChallengeMode", "wait 3", "screen"));
+		// A day later by the game's clock (its debug offset): the open challenge screen turns to the next day's, its tutorial first.
 		string screen = Run("call offers DebugSetNetworkOffset " + (Game.Save.GetIntValue(GameSave.KeyInt.NETWORK_TIME_OFFSET) + 86400), "wait 1", "screen");
-		Assert.Contains("ChallengeName: Tall Order", screen);
+		Assert.Contains("ChallengeName: Reach the finish as fast as you can.", screen);
+		Assert.Contains("ChallengeName: Tall Order", Run("call ChallengeTitle OnBack", "wait 2", "call Title OnChallengeMode", "wait 3", "screen"));
 		AssertNoExceptions();
 	}
 
