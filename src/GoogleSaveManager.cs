@@ -127,7 +127,7 @@ public class GoogleSaveManager : MonoBehaviour
 				// Data that cannot be parsed is ignored and leaves the current save as it was.
 				try
 				{
-					save = JsonWrapper.DeserializeObject<GoogleSaveDataJSON>( data );
+					save = JsonWrapper.DeserializeObject<GoogleSaveDataJSON>( data ) ?? new GoogleSaveDataJSON();
 				}
 				catch
 				{

@@ -26,9 +26,18 @@ public class CloudSaveTests : OnlineTest
 		Assert.Equal(800, Game.Inventory.TotalCoins);
 
 		// The records go back to the snapshot with the account's current counts.
-		var saved = JsonWrapper.DeserializeObject<GoogleSaveManager.GoogleSaveDataJSON>(Encoding.Unicode.GetString(PlayGameServices.StubSnapshots[SNAPSHOT].snapshotData));
-		CloudAccountRecords.AccountRecord record = Assert.Single(saved.accounts.records);
+		CloudAccountRecords.AccountRecord record = Assert.Single(Snapshot().accounts.records);
 		Assert.Equal((other.PlayFabId, 800), (record.GetPlayfabId(), record.GetCoins()));
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void AFreshPlayGamesAccountGetsASnapshotWithTheRecords()
+	{
+		StartOnline("--google-account", "g-new");
+		LoginAsGuest();
+		Run("call Title OnShowGameServices", "wait 1", "call GameServiceToggle set_value 1", "call gameServices OnChangeGameService", "wait 1");
+		Assert.Equal(Game.Backend.UserId, Assert.Single(Snapshot().accounts.records).GetPlayfabId());
 		AssertNoExceptions();
 	}
 
@@ -65,10 +74,7 @@ public class CloudSaveTests : OnlineTest
 		PlayFabStubServer.Account account = PlayFabStubServer.CreateAccount();
 		account.CustomId = customId;
 		account.VirtualCurrency["cn"] = coins;
-		GPGSnapshot snapshot;
-		var save = PlayGameServices.StubSnapshots.TryGetValue(SNAPSHOT, out snapshot)
-			? JsonWrapper.DeserializeObject<GoogleSaveManager.GoogleSaveDataJSON>(Encoding.Unicode.GetString(snapshot.snapshotData))
-			: new GoogleSaveManager.GoogleSaveDataJSON { accounts = new CloudAccountRecords() };
+		var save = PlayGameServices.StubSnapshots.ContainsKey(SNAPSHOT) ? Snapshot() : new GoogleSaveManager.GoogleSaveDataJSON { accounts = new CloudAccountRecords() };
 		save.accounts.AddAccount(new CloudAccountRecords.AccountRecord(account.PlayFabId, customId, null, null, 5, coins));
 		PlayGameServices.StubSnapshots[SNAPSHOT] = new GPGSnapshot
 		{
@@ -76,5 +82,11 @@ public class CloudSaveTests : OnlineTest
 			snapshotData = Encoding.Unicode.GetBytes(JsonWrapper.SerializeObject(save)),
 		};
 		return account;
+	}
+
+	/// <summary>The save in the Play Games account's snapshot.</summary>
+	static GoogleSaveManager.GoogleSaveDataJSON Snapshot()
+	{
+		return JsonWrapper.DeserializeObject<GoogleSaveManager.GoogleSaveDataJSON>(Encoding.Unicode.GetString(PlayGameServices.StubSnapshots[SNAPSHOT].snapshotData));
 	}
 }

@@ -241,13 +241,14 @@ namespace Prime31
 				{
 					GPGManager.LoadSnapshotFailed("not signed in");
 				}
-				else if (StubSnapshots.TryGetValue(name, out snapshot))
-				{
-					GPGManager.LoadSnapshotSucceeded(snapshot);
-				}
 				else
 				{
-					GPGManager.LoadSnapshotFailed("snapshot not found: " + name);
+					// Play Games opens a snapshot by name, creating an empty one when the account has none yet.
+					GPGManager.LoadSnapshotSucceeded(StubSnapshots.TryGetValue(name, out snapshot) ? snapshot : new GPGSnapshot
+					{
+						snapshotData = new byte[0],
+						metadata = new GPGSnapshotMetadata { name = name, lastModifiedTimestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() },
+					});
 				}
 			});
 		}
