@@ -131,7 +131,7 @@ public static class Player
 
 	/// <summary>
 	/// Calls a method of a component on the active object so named, as a button wired in the
-	/// prefab would; the arguments are parsed to the method's parameter types.
+	/// prefab would; the arguments are parsed to the parameter types of the first overload they convert to.
 	/// </summary>
 	static string Call(string objectName, string method, string[] args)
 	{
@@ -151,10 +151,18 @@ public static class Player
 						continue;
 					}
 					var values = new object[ps.Length];
-					for (int i = 0; i < ps.Length; i++)
+					try
 					{
-						Type t = ps[i].ParameterType;
-						values[i] = t.IsEnum ? Enum.Parse(t, args[i]) : Convert.ChangeType(args[i], t, CultureInfo.InvariantCulture);
+						for (int i = 0; i < ps.Length; i++)
+						{
+							Type t = ps[i].ParameterType;
+							values[i] = t.IsEnum ? Enum.Parse(t, args[i]) : Convert.ChangeType(args[i], t, CultureInfo.InvariantCulture);
+						}
+					}
+					catch (SystemException)
+					{
+						// The arguments do not convert to this overload's parameters: the next one may take them.
+						continue;
 					}
 					try
 					{
