@@ -31,13 +31,31 @@ public class CloudSaveTests : OnlineTest
 		AssertNoExceptions();
 	}
 
-	[Fact]
-	public void AFreshPlayGamesAccountGetsASnapshotWithTheRecords()
+	void SwitchOnPlayGames()
 	{
+		Run("call Title OnShowGameServices", "wait 1", "call GameServiceToggle set_value 1", "call gameServices OnChangeGameService", "wait 1");
+	}
+
+	[Fact]
+	public void AFreshPlayGamesAccountGetsASnapshotWithTheRecordsThatASecondDeviceRestores()
+	{
+		// A guest account with five characters (on record as at its login), then a coin pack bought.
 		StartOnline("--google-account", "g-new");
 		LoginAsGuest();
-		Run("call Title OnShowGameServices", "wait 1", "call GameServiceToggle set_value 1", "call gameServices OnChangeGameService", "wait 1");
-		Assert.Equal(Game.Backend.UserId, Assert.Single(Snapshot().accounts.records).GetPlayfabId());
+		SwitchOnPlayGames();
+		string userId = Game.Backend.UserId;
+		Assert.Equal(userId, Assert.Single(Snapshot().accounts.records).GetPlayfabId());
+		GoogleIAB.StubSetNextPurchasePaid();
+		Run("call UI(Clone) OnClickCoinBuy", "wait 1", "call buy_coins1 Buy", "wait 2", "quit");
+
+		// Another device of the same Google account restores the account: its characters and coins come back from the server.
+		NewDevice();
+		StartOnline("--google-account", "g-new");
+		Run("wait 3");
+		SwitchOnPlayGames();
+		Assert.Equal("Restore the game with 5 characters and 150 coins?", DialogBody());
+		Run("call Dialog OnClick BUTTON_0", "wait 2");
+		Assert.Equal((userId, 5, 650), (Game.Backend.UserId, Game.Inventory.UnlockedCharacters.Count, Game.Inventory.TotalCoins));
 		AssertNoExceptions();
 	}
 

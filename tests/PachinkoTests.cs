@@ -24,7 +24,7 @@ public class PachinkoTests : RunTest
 		Assert.Equal(prize, Game.Offers.RecentPrizeUnlock);
 		Assert.True(Game.Inventory.IsCharacterUnlocked(prize));
 		Assert.Null(Game.Offers.GetPrize(1));
-		Assert.Contains("ResultText: You won!", Run("screen"));
+		Assert.Contains("ResultCharacterText: " + prize + "\nResultText: You won!", Run("screen"));
 
 		Run("call Pachinko OnEquipCharacter", "wait 3");
 		Assert.Equal(GameStateNormalGame.ID, Game.State.CurrentStateID);

@@ -20,6 +20,12 @@ public abstract class PlayerTest : IDisposable
 		Player.Start(m_dataDir, m_serverDir, options);
 	}
 
+	/// <summary>The next start is another device of the same world: a new, empty data folder on the same server folder.</summary>
+	protected void NewDevice()
+	{
+		Directory.Delete(m_dataDir, true);
+	}
+
 	/// <summary>Runs the commands in turn; returns all they printed.</summary>
 	protected string Run(params string[] lines)
 	{

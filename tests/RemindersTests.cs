@@ -36,6 +36,7 @@ public class RemindersTests : PlayerTest
 			Assert.InRange(hour, 8, 21);
 		}
 		Assert.Equal("New prizes", EtceteraAndroid.StubNotifications[2].title);
+		Assert.Equal("Including Alex & Sam", EtceteraAndroid.StubNotifications[2].subtitle);
 		Run("focus on", "wait 1");
 		AssertNoExceptions();
 	}

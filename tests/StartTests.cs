@@ -58,6 +58,7 @@ public class StartTests : PlayerTest
 		Run("wait 2");
 		Assert.Equal(150, Game.Inventory.TotalCoins);
 		Assert.Equal("monkey", Game.Player.Template.Id);
+		Assert.Contains("CharacterName: monkey", Run("screen"));
 		AssertNoExceptions();
 	}
 }

@@ -1,6 +1,6 @@
 // Stand-in for the game's PlayFab title (the server side): accounts with their inventory, virtual currency, user data,
 // statistics and friends kept in the server folder (StubEngine.ServerPath), read at first use and written at each answer;
-// title data read from StubData/PlayFabTitleData.json; the cloud script.
+// title data read from StubData/PlayFabTitleData.json; the catalog; the cloud script.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -131,6 +131,12 @@ namespace PlayFab
 
 		static Dictionary<string, string> s_titleData;
 
+		/// The title's catalog: each item id to its item class. The start scene lists the game's characters and themes.
+		public static readonly Dictionary<string, string> Catalog = new Dictionary<string, string>();
+
+		/// The title's virtual currencies that a new account gets a deposit of: the game's first-play coins.
+		static readonly Dictionary<string, int> INITIAL_DEPOSITS = new Dictionary<string, int> { { "cn", 150 } };
+
 		/// Title data: each key to its value as JSON text (a string value as it is). Read from TitleDataPath at first use.
 		public static Dictionary<string, string> TitleData
 		{
@@ -160,11 +166,13 @@ namespace PlayFab
 			Session = null;
 			UtcNow = () => DateTime.UtcNow;
 			s_titleData = null;
+			Catalog.Clear();
 		}
 
 		public static Account CreateAccount()
 		{
 			var account = new Account { PlayFabId = Guid.NewGuid().ToString("N").Substring(0, 16).ToUpperInvariant() };
+			account.VirtualCurrency = new Dictionary<string, int>(INITIAL_DEPOSITS);
 			Accounts.Add(account);
 			return account;
 		}
@@ -210,10 +218,19 @@ namespace PlayFab
 
 		const long DAY_MS = 24L * 60 * 60 * 1000;
 
-		/// FetchTitleData answers the server time and the title data; any other function answers nothing.
+		/// FetchTitleData answers the server time and the title data; SyncInventory and SyncTransactions keep the session's
+		/// items and currencies; any other function answers nothing.
 		internal static object RunCloudScript(ExecuteCloudScriptRequest request)
 		{
 			CloudScriptCalls.Add(new CloudScriptCall { FunctionName = request.FunctionName });
+			if (request.FunctionName == "SyncInventory")
+			{
+				SyncInventory(JObject.FromObject(request.FunctionParameter));
+			}
+			if (request.FunctionName == "SyncTransactions")
+			{
+				return SyncTransactions(JObject.FromObject(request.FunctionParameter));
+			}
 			if (request.FunctionName != "FetchTitleData")
 			{
 				return null;
@@ -252,6 +269,35 @@ namespace PlayFab
 				}
 				result["liveEvent"] = liveEvent.ToString(Formatting.None);
 			}
+			return result;
+		}
+
+		/// Grants the session each new item the device sends that it does not own, as the catalog's item with the custom data sent.
+		static void SyncInventory(JObject parameter)
+		{
+			foreach (JToken item in parameter["newItems"])
+			{
+				string id = (string)item["id"], itemClass;
+				if (Catalog.TryGetValue(id, out itemClass) && !Session.Inventory.Exists(i => i.ItemId == id))
+				{
+					Session.Inventory.Add(new ItemInstance { ItemId = id, ItemClass = itemClass, CustomData = item["customData"].ToObject<Dictionary<string, string>>() });
+				}
+			}
+		}
+
+		/// Adds each currency's delta to the session's balance; answers the transactions, as JSON text under "result".
+		static JsonObject SyncTransactions(JObject parameter)
+		{
+			var transactions = new JArray();
+			foreach (JProperty currency in ((JObject)parameter["currencies"]).Properties())
+			{
+				int balance;
+				Session.VirtualCurrency.TryGetValue(currency.Name, out balance);
+				Session.VirtualCurrency[currency.Name] = balance += (int)currency.Value;
+				transactions.Add(new JObject { ["VirtualCurrency"] = currency.Name, ["BalanceChange"] = currency.Value, ["Balance"] = balance });
+			}
+			var result = new JsonObject();
+			result["result"] = new JObject { ["transactions"] = transactions }.ToString(Formatting.None);
 			return result;
 		}
 
