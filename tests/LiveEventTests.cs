@@ -34,7 +34,8 @@ public class LiveEventTests : RunTest
 		screen = Run("call Dialog OnClick BUTTON_0", "wait 2", "screen");
 		Assert.True(Game.LiveEvents.IsEventLive());
 		Assert.Contains("TimerText: Event ends in", screen);
-		Assert.Contains("PrizeWheelTimer: 6:", screen);
+		TimeSpan left = DateTime.UtcNow.Date.AddDays(7) - DateTime.Now;	// the stand-in starts the week on the fetch's UTC date, which the game reads as local time
+		Assert.Contains("PrizeWheelTimer: " + left.Days + ":", screen);
 		Assert.Contains("CollectableCount: 0 / 15", screen);
 
 		DailyChallengeTests.Call(Game.LiveEvents, "AddSeasonalCollectible", "coin", 3);

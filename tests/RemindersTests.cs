@@ -31,9 +31,10 @@ public class RemindersTests : PlayerTest
 		Assert.Equal(new[] { 1, 2, 3 }, EtceteraAndroid.StubNotifications.Keys.OrderBy(k => k));
 		foreach (AndroidNotificationConfiguration n in EtceteraAndroid.StubNotifications.Values)
 		{
-			int hour = DateTime.Now.AddSeconds(n.secondsFromNow).Hour;
+			// The delay is cut to whole seconds, so a notification due at 08:00:00 reads up to a second earlier.
+			TimeSpan time = DateTime.Now.AddSeconds(n.secondsFromNow).TimeOfDay;
 			Assert.True(n.secondsFromNow > 0);
-			Assert.InRange(hour, 8, 21);
+			Assert.InRange(time, new TimeSpan(7, 59, 59), new TimeSpan(22, 0, 0));
 		}
 		Assert.Equal("New prizes", EtceteraAndroid.StubNotifications[2].title);
 		Assert.Equal("Including Alex & Sam", EtceteraAndroid.StubNotifications[2].subtitle);
