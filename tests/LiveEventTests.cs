@@ -34,7 +34,7 @@ public class LiveEventTests : RunTest
 		screen = Run("call Dialog OnClick BUTTON_0", "wait 2", "screen");
 		Assert.True(Game.LiveEvents.IsEventLive());
 		Assert.Contains("TimerText: Event ends in", screen);
-		TimeSpan left = DateTime.UtcNow.Date.AddDays(7) - DateTime.Now;	// the stand-in starts the week on the fetch's UTC date, which the game reads as local time
+		TimeSpan left = DateTime.Today.AddDays(7) - DateTime.Now;	// the stand-in starts the week at the device's midnight
 		Assert.Contains("PrizeWheelTimer: " + left.Days + ":", screen);
 		Assert.Contains("CollectableCount: 0 / 15", screen);
 

@@ -261,11 +261,12 @@ namespace PlayFab
 			}
 			if (TitleData.TryGetValue("liveEvent", out text))
 			{
-				// A live event without a start date starts on the day of the fetch.
+				// A live event without a start date starts at the midnight opening the device's day of the fetch, as the game
+				// reads event dates as local wall-clock times.
 				var liveEvent = JObject.Parse(text);
 				if ((long?)liveEvent["dateStart"] == null || (long)liveEvent["dateStart"] == 0)
 				{
-					liveEvent["dateStart"] = day * DAY_MS;
+					liveEvent["dateStart"] = (now + (long)TimeZoneInfo.Local.GetUtcOffset(UtcNow()).TotalMilliseconds) / DAY_MS * DAY_MS;
 				}
 				result["liveEvent"] = liveEvent.ToString(Formatting.None);
 			}
