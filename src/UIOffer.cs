@@ -160,10 +160,9 @@ public class UIOffer : MonoBehaviour
 				{
 					m_gameplayTipIcons[i].SetActive(false);
 
-					// Skips the tip shown last time so the same tip never appears twice in a row;
-					// with a single icon the list is empty and Random.Range returns 0, which
-					// indexes past the end and throws.
-					if (i != OfferManager.GetLastGameplayTipShown())
+					// Skips the tip shown last time so the same tip never appears twice in a row,
+					// unless it is the only one.
+					if (i != OfferManager.GetLastGameplayTipShown() || m_gameplayTipIcons.Length == 1)
 					{
 						availableTipIDs.Add(i);
 					}
