@@ -57,10 +57,10 @@ public class Gib: EntityTemplated<GibTemplate>
 		Transform.SetLocalRotZ( Random.Range( - 180f * Template.m_randomRotation, 180f * Template.m_randomRotation ) );
 
         // The counter lives on the shared template, so only every second gib of that template gets
-        // a collider.
+        // a collider; splats never do.
         Template.m_spawnNum++;
 
-        m_col.enabled = ( Template.m_spawnNum % 2 ) == 0;
+        m_col.enabled = Template.m_moveType != GibTemplate.MoveType.SPLAT && ( Template.m_spawnNum % 2 ) == 0;
 
 		return true;
 	}
@@ -128,7 +128,7 @@ public class Gib: EntityTemplated<GibTemplate>
 			}
 			else
 			{
-				Vector2 unitVector = condensedDirection * value;
+				Vector2 unitVector = condensedDirection.normalized * value;
                 Transform.position = Transform.position.ToVector2() + unitVector;
                 m_delay = SPLAT_TIME * unitVector.magnitude / Template.m_spread.Max;
 			}
