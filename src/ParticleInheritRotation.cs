@@ -89,8 +89,6 @@ public class ParticleInheritRotation : MonoBehaviour
 
 			if(m_trailStyle)
 			{
-				m_particle.startRotation = -m_character.GetRigidbodyVelocity().ToDegrees().ToRadians();
-
 				if(m_inheritRotation)
 				{
 					m_particle.startRotation = -m_character.GetRigidbodyVelocity().ToDegrees().ToRadians();
