@@ -122,8 +122,8 @@ public class UIScroller : MonoBehaviour
 		}
 		
 		// Disable swiping while character moving
-		m_buttonLeft.interactable = !isCharacterMoving;
-		m_buttonRight.interactable = !isCharacterMoving;
+		m_buttonLeft.interactable = !isCharacterMoving && Game.Level.CharSelect.GetNumAvailable() > 1;
+		m_buttonRight.interactable = !isCharacterMoving && Game.Level.CharSelect.GetNumAvailable() > 1;
 		m_buttonThemeLeft.interactable = !isCharacterMoving;
 		m_buttonThemeRight.interactable = !isCharacterMoving;
 
