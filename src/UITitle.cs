@@ -960,10 +960,10 @@ public class UITitle : UIScreen
 			} else {
 				m_prizeGlow.LoopGlow();
 			}
-			m_canAffordPachinkoPrev = Game.Offers.CanAffordPachinko();
 		} else {
 			HideAttractGlow();
 		}
+		m_canAffordPachinkoPrev = Game.Offers.CanAffordPachinko();
 		m_hadFreePachinkoPrev = Game.Offers.HasFreePachinko;
 	}
 
