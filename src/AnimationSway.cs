@@ -27,9 +27,9 @@ public class AnimationSway : MonoBehaviour
     {
         if (m_itemToAnimate.NotNull())
         {
-            // Without a curve, the m_leanTweenType ease is used, and with one, the curve sets the
-            // easing.
-            if (m_animationCurve.IsNull())
+            // Without a curve or with one of no keys, the m_leanTweenType ease is used, and with
+            // keys, the curve sets the easing.
+            if (m_animationCurve.IsNull() || m_animationCurve.keys.Length == 0)
             {
                 LeanTween.rotate(m_itemToAnimate, m_toRotationDegrees, m_moveTime).setEase(m_leanTweenType).setFrom(m_fromRotationDegrees).setDelay(m_delayBetweenRepeat).setLoopPingPong();
             }
