@@ -21,7 +21,7 @@ public class AnimateShake : MonoBehaviour
 
     CameraShake m_shake = new CameraShake();
 
-    Vector2 m_originalPosition;
+    Vector3 m_originalPosition;
 
 
     // Use this for initialization
@@ -49,6 +49,6 @@ public class AnimateShake : MonoBehaviour
     void Update()
     {
         m_shake.UpdateShake();
-        transform.localPosition = m_originalPosition + m_shake.Offset;
+        transform.localPosition = m_originalPosition + (Vector3)m_shake.Offset;
     }
 }
