@@ -127,11 +127,6 @@ public class UIDialog : MonoBehaviour
         UIDialogSetup info = default(UIDialogSetup);
         info.bodyImage = bodyImage;
 
-        // The camera offset is saved at request time, even for dialogs that are only queued, so a
-        // later call overwrites the value Dismiss restores.
-        m_previousOffset = Game.Camera.CurrentOffsetType;
-        Game.Camera.SetupPassageOffset(GameCamera.OffsetType.NORMAL, false);
-
         info.isReminder = isReminderDialog;
         info.isEvent = isEventDialog;
 
@@ -171,6 +166,9 @@ public class UIDialog : MonoBehaviour
 
     void SetUpButton(UIDialogSetup info)
     {
+        // The camera offset is saved when the dialog shows, not when it is queued, so Dismiss restores the one it had.
+        m_previousOffset = Game.Camera.CurrentOffsetType;
+        Game.Camera.SetupPassageOffset(GameCamera.OffsetType.NORMAL, false);
         // Set up while inactive, so each button leaves or joins the back-button stack by its new role when shown.
         gameObject.SetActive(false);
         m_generalInfo.SetActive(!info.isReminder);

@@ -22,7 +22,9 @@ public class DialogsTests : PlayerTest
 	public void DialogsShowOneAtATimeInOrderAndBackClosesOnlyTheTopScreen()
 	{
 		Start();
-		Run("wait 2");
+		// Two characters open the daily challenge; the title, shown again, offsets the camera to the right.
+		Game.Inventory.UnlockCharacter("alex");
+		Run("wait 2", "call Title OnOptions", "wait 1", "call Options OnBack", "wait 1");
 		Game.UI.Dialog.ShowDialogOk("first", "one", null, UIDialog.LocaliseFlags.BUTTONS);
 		Game.UI.Dialog.ShowDialogOk("second", "two", null, UIDialog.LocaliseFlags.BUTTONS);
 		string screen = Run("wait 1", "screen");
@@ -34,6 +36,8 @@ public class DialogsTests : PlayerTest
 		Assert.DoesNotContain("first", screen);
 		Assert.DoesNotContain("Quit", Run("key back", "wait 1", "screen"));
 		Assert.False(Game.UI.Dialog.IsShowingDialog());
+		// The title's camera offset, set aside while the dialogs showed, is back.
+		Assert.Equal(GameCamera.OffsetType.RIGHT, Game.Camera.CurrentOffsetType);
 
 		// In the options a dialog shows at once; back closes the dialog, then the options, with no quit prompt.
 		Run("call Title OnOptions", "wait 1");
