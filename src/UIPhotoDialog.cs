@@ -49,6 +49,7 @@ public class UIPhotoDialog : MonoBehaviour
 
 		if (m_image != null)
 		{
+			Destroy(m_image);
 			m_image = null;
 		}
 
@@ -126,6 +127,7 @@ public class UIPhotoDialog : MonoBehaviour
 
 	void OnHideComplete()
 	{
+		Destroy(m_image);
 		m_image = null;
 		m_displayImage.texture = null;
 

@@ -25,10 +25,15 @@ public class PhotoShareTests : PlayerTest
 			"drag 0 -87.2", "wait 0.1", "drag 0.5 -89", "wait 0.5", "release", "wait 4", "call Pachinko OnClickedShareButton");
 		Assert.Equal("lee", Game.Offers.RecentPrizeUnlock);
 		Assert.Equal("I just got Lee! http://onelink.to/slingkong", ShareShownPhoto().Text);
+		Texture prizePhoto = Game.UI.PhotoDialog.GetComponentInChildren<UnityEngine.UI.RawImage>(true).texture;
 
 		Run("call Pachinko OnEquipCharacter", "wait 3", "call Title OnClickedCharacterSelect", "wait 3", "call CharacterSelect TakeScreenie");
 		Assert.Equal("I have 2 of 5 characters in Main! http://link.example/game", ShareShownPhoto().Text);
 		Assert.Equal(2, SPAndroidShare.StubShares.Count);
+		// The closed dialog's photo, then a retaken one's, is destroyed, not left behind.
+		Texture setPhoto = Game.UI.PhotoDialog.GetComponentInChildren<UnityEngine.UI.RawImage>(true).texture;
+		Run("call CharacterSelect TakeScreenie", "wait 2");
+		Assert.True(prizePhoto == null && setPhoto == null);
 		AssertNoExceptions();
 	}
 }
