@@ -272,17 +272,20 @@ public class ProtoNet : GameServices
 
             if (request.IsComplete())
             {
-                // Every finished request reports to the one currently requesting board, so its
-                // result is stored per id and only applied when the ids match.
+                // Every finished request reports to the one currently requesting board, if any; its
+                // data is stored per id, and a result or failure is applied only when the ids match.
                 var leaderboard = (ProtoNetLeaderboard)GetRequestingLeaderboard();
 
-                if (request.GetErrors() != null && leaderboard.NotNull())
+                if (request.GetErrors() != null)
                 {
                     if (m_settings.m_debugMode)
                     {
                         UnityEngine.Debug.Log("ProtoNet: Got Errors:" + request.GetErrors());
                     }
-                    leaderboard.SetLoadState(GameServices.LeaderboardBase.LoadResult.FAILED, false);
+                    if (leaderboard.NotNull() && leaderboard.LeaderboardId == request.Id)
+                    {
+                        leaderboard.SetLoadState(GameServices.LeaderboardBase.LoadResult.FAILED, false);
+                    }
                 }
                 else
                 {
@@ -293,7 +296,7 @@ public class ProtoNet : GameServices
                     }
                     m_leaderboards[request.Id] = data;
 
-                    if (leaderboard.LeaderboardId == request.Id)
+                    if (leaderboard.NotNull() && leaderboard.LeaderboardId == request.Id)
                     {
                         leaderboard.SetLoadedData(data,false);
                     }
