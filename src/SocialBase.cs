@@ -94,14 +94,16 @@ public class SocialBase
 		int w = UnityEngine.Screen.width;
 		int h = UnityEngine.Screen.height;
 
-		// Recreates the texture when the screen size changed since it was made, so a rotated or
-		// resized screen gets a matching texture.
+		// Makes the texture when there is none; one of an older screen size takes the new
+		// capture's size when ScreenShotRefresh loads the file into it.
 		if (m_screenShot == null || m_screenShot.width != w || m_screenShot.height != h)    
 		{
 			CreateScreenshotTex();
 		}
 
 		UnityEngine.Debug.Log("Screenshot capture to " + m_screenshotPath);
+		// The previous capture's file is deleted first, so ScreenShotRefresh cannot load it as this one.
+		File.Delete(m_screenshotPathLoad);
 		UnityEngine.Application.CaptureScreenshot(m_screenshotPath);
         // The capture is written to disk later, so only flag a reload here; ScreenShotRefresh
         // reads the file once it exists.
