@@ -1503,7 +1503,7 @@ public class BackendManager {
 				{
 					m_friendPics[m_currentPicDownloadId] = m_picDownloadRequest.texture;
 
-					OnFriendPicLoaded(m_currentPicDownloadId, m_picDownloadRequest.texture);
+					OnFriendPicLoaded(m_currentPicDownloadId, m_friendPics[m_currentPicDownloadId]);
 					ClearCurrentPicDownload();
 					FetchFriendPics();
 				}
@@ -2572,8 +2572,9 @@ StringTable.LocaliseWithInsertions(TermDefines.CLOUD_ACCOUNT_FB_LOGIN_MSG, new o
 					{
 						case UIDialog.ButtonPressed.BUTTON_0:
 
-							// The Facebook link is dropped from the restored copy so the login
+							// The Facebook link is dropped from a copy of the record so the login
 							// goes through the custom id, not Facebook.
+							selected = selected.Copy();
 							selected.UnLinkFacebook();
 
 							m_shouldBlockUI = true;
