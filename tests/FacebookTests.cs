@@ -37,6 +37,9 @@ public class FacebookTests : OnlineTest
 		var profile = (UIFriendProfile)Get(Game.UI.ChallengeTitle.Leaderboard, "m_friendProfile");
 		Assert.Contains("ProfileName: Frieda", Run("wait 1", "screen"));
 		Assert.Contains(Game.Entities.GetComponentsInChildren<Character>(), c => c.Template.Id == (string)Call(Game.Inventory, "GetCharacterByIndex", 1));
+		// Shown again while open, the profile's character render stays active.
+		Game.UI.ChallengeTitle.Leaderboard.ShowFriendProfile(friend.PlayFabId, (int)CharacterDefines.EncodeScore(9000, 1, HatDefines.HatId.NONE), UIFriendProfile.ModeType.NORMAL);
+		Assert.True(Game.Level.FriendKongRender.gameObject.activeSelf);
 		profile.OnChallengeFriend();
 		Run("wait 1");
 		Assert.Equal(new[] { "fb-friend" }, Assert.Single(FB.StubAppRequests).To);
