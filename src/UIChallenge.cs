@@ -404,14 +404,22 @@ public class UIChallenge : UIScreen
   private void OnAdComplete(bool success)
   {
     // Only rewards a video this screen started while it is visible; the flag is cleared either
-    // way, so a late or stray callback gives nothing. The success argument is not checked.
+    // way, so a late or stray callback gives nothing. A skipped or failed video refills no lives
+    // and gives the refill buttons back.
     if(gameObject.activeInHierarchy && m_AdvertisingWasStarted)
     {
       m_videoLoadingIcon.SetActive(false);
       m_videoIcon.SetActive(true);
 
-      Game.DailyChallengeManager.ResetLives();
-      PelreBex.ReportDailyChallengeRevive(true);
+      if (success)
+      {
+        Game.DailyChallengeManager.ResetLives();
+        PelreBex.ReportDailyChallengeRevive(true);
+      }
+      else
+      {
+        SetupRefillButtons();
+      }
     }
 
     m_AdvertisingWasStarted = false;

@@ -10,9 +10,9 @@ using Xunit;
 public class DailyChallengeTests : PlayerTest
 {
 	/// <summary>A player with five characters, on the server's day of "Quick Climb" (distance 80); logs in as a guest from the first-login prompt.</summary>
-	internal void StartOnline(int dayOffset = 0)
+	internal void StartOnline(int dayOffset = 0, params string[] options)
 	{
-		Start();
+		Start(options);
 		long day = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 86400000L;
 		DateTime now = DateTime.UtcNow.AddDays(2 - day % 3 + dayOffset);
 		PlayFabStubServer.UtcNow = () => now;
@@ -118,6 +118,22 @@ public class DailyChallengeTests : PlayerTest
 		Run("call " + challenge + " OnRetryCoins", "wait 3");
 		Assert.Equal(100, Game.Inventory.TotalCoins);
 		Assert.Equal(3, Game.DailyChallengeManager.NumberOfLives);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void ASkippedVideoRefillsNoLives()
+	{
+		StartOnline(0, "--ads-fill");
+		for (int i = 0; i < 3; i++)
+		{
+			Call(Game.DailyChallengeManager, "ChallengeAttempt");
+		}
+		Run("call Title OnChallengeMode", "wait 3", "call " + Game.UI.ChallengeTitle.name + " OnRetryAd");
+		Assert.Single(MoPub.StubShown);
+		Game.AdManager.TriggerRewardedAdComplete(false);	// the provider reports the video skipped
+		Run("wait 3");
+		Assert.Equal(0, Game.DailyChallengeManager.NumberOfLives);
 		AssertNoExceptions();
 	}
 
