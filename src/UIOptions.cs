@@ -207,7 +207,7 @@ public class UIOptions : UIScreen
 			bool notifications = m_notificationsToggle.value > 0;
 			GameSave.NotificationState state = Game.Save.GetNotificationState();
 
-			// Switching on only changes saved state when permission is not yet granted; a player
+			// Switching on saves accepted when permission is already granted; otherwise a player
 			// who never saw the request is asked first.
 			if (notifications && state != GameSave.NotificationState.ACCEPTED)
 			{
@@ -222,6 +222,10 @@ public class UIOptions : UIScreen
 					{
 						Game.Save.SetNotificationState(GameSave.NotificationState.ACCEPTED);
 					}
+				}
+				else
+				{
+					Game.Save.SetNotificationState(GameSave.NotificationState.ACCEPTED);
 				}
 
 				Sound.Play("uiButtonDown");

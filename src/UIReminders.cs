@@ -56,6 +56,10 @@ public class UIReminders : UIScreen
 						Game.Save.SetNotificationState(GameSave.NotificationState.ACCEPTED);
 					}
 				}
+				else
+				{
+					Game.Save.SetNotificationState(GameSave.NotificationState.ACCEPTED);
+				}
 				Sound.Play("uiButtonDown");
 			}
 			// Turning off
