@@ -263,4 +263,13 @@ public class UIButton : Button
 			}
 		}
 	}
+
+	protected override void OnDestroy()
+	{
+		base.OnDestroy();
+		if(Application.isPlaying)
+		{
+			Game.Inventory.OnThemeChangedAction -= OnThemeChanged;
+		}
+	}
 } 

@@ -14,5 +14,9 @@ namespace UnityEngine.EventSystems
 		protected virtual void OnDisable()
 		{
 		}
+
+		protected virtual void OnDestroy()
+		{
+		}
 	}
 }
