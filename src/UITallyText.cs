@@ -118,6 +118,8 @@ public class UITallyText : MonoBehaviour
     {
         if (m_tallyTimer < m_tallyPeriod)
         {
+            UpdateText(m_targetValue);
+            m_startValue = m_targetValue;
             Complete();
         }
     }

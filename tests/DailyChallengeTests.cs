@@ -138,6 +138,20 @@ public class DailyChallengeTests : PlayerTest
 	}
 
 	[Fact]
+	public void SkippingTheCoinRefillsTallyShowsTheCoinsLeft()
+	{
+		StartOnline();
+		for (int i = 0; i < 3; i++)
+		{
+			Call(Game.DailyChallengeManager, "ChallengeAttempt");
+		}
+		Run("call Title OnChallengeMode", "wait 3", "call " + Game.UI.ChallengeTitle.name + " OnRetryCoins", "wait 0.2", "call Coins SkipToCompletion");
+		Assert.Equal(3, Game.DailyChallengeManager.NumberOfLives);
+		Assert.Contains("Text: " + Game.Inventory.TotalCoins, Run("wait 1", "screen"));
+		AssertNoExceptions();
+	}
+
+	[Fact]
 	public void RolloverWithTheChallengeOpenShowsTheNextChallenge()
 	{
 		StartOnline();
