@@ -104,6 +104,7 @@ public class UITallyText : MonoBehaviour
                 if (Mathf.Abs(m_targetValue - m_startValue) < m_autoTallyMinimumForEffects)
                 {
                     m_tallyProps = m_defaultProps;
+                    OnComplete = null;
                     FinalUpdate(false);
                 }
                 else
