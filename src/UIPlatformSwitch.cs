@@ -7,6 +7,6 @@ public class UIPlatformSwitch : MonoBehaviour
 
     void Awake()
 	{
-        gameObject.SetActive(m_platform == RuntimePlatform.Android);
+        gameObject.SetActive(m_platform == Application.platform);
 	}
 }

@@ -10,6 +10,7 @@ namespace UnityEngine
 		public static string version { get; set; } = "1.0";
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
+		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static int targetFrameRate { get; set; } = -1;
 		public static string persistentDataPath { get { return StubEngine.DataPath; } }
