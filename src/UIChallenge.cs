@@ -285,7 +285,7 @@ public class UIChallenge : UIScreen
   {
     float time = 0.6f;
     LeanTween.move(m_lifeHolder, Vector2.zero, time).setOnComplete(SetupRefillButtons).setEase(LeanTweenType.easeInOutCubic);
-    LeanTween.scale(m_lifeHolder, Vector2.one, time).setEase(LeanTweenType.easeInOutCubic);
+    LeanTween.scale(m_lifeHolder, Vector3.one, time).setEase(LeanTweenType.easeInOutCubic);
     Sound.Play("menuWhooshOut");
     // Respawn starts 0.3 seconds before the 0.6 second move back ends.
     LeanTween.delayedCall(time - 0.3f, Game.State.GetState<GameStateDailyChallenge>().RespawnPlayer);
