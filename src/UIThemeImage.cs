@@ -22,6 +22,11 @@ public class UIThemeImage : MonoBehaviour
         Game.Inventory.OnThemeChangedAction += OnThemeChanged;
 	}
 
+	private void OnDestroy()
+    {
+        Game.Inventory.OnThemeChangedAction -= OnThemeChanged;
+	}
+
     private void OnThemeChanged(ThemeTemplate theme)
     {
         if(m_imageType == ThemeTemplate.ImageType.NONE)

@@ -17,6 +17,11 @@ public class UIThemeImageColor : MonoBehaviour
         Game.Inventory.OnThemeChangedAction += OnThemeChanged;
 	}
 
+	private void OnDestroy()
+    {
+        Game.Inventory.OnThemeChangedAction -= OnThemeChanged;
+	}
+
     private void OnThemeChanged(ThemeTemplate theme)
     {
         if (m_colorType != ThemeTemplate.ColorType.NONE)

@@ -16,6 +16,11 @@ public class UIThemeTextOutlineColor : MonoBehaviour
         Game.Inventory.OnThemeChangedAction += OnThemeChanged;
 	}
 
+	private void OnDestroy()
+    {
+        Game.Inventory.OnThemeChangedAction -= OnThemeChanged;
+	}
+
     private void OnThemeChanged(ThemeTemplate theme)
     {
         if (m_colorType != ThemeTemplate.ColorType.NONE)
