@@ -285,7 +285,7 @@ public class UIChallenge : UIScreen
   {
     float time = 0.6f;
     LeanTween.move(m_lifeHolder, Vector2.zero, time).setOnComplete(SetupRefillButtons).setEase(LeanTweenType.easeInOutCubic);
-    LeanTween.scale(m_lifeHolder, Vector2.one, time).setEase(LeanTweenType.easeInOutCubic);
+    LeanTween.scale(m_lifeHolder, Vector3.one, time).setEase(LeanTweenType.easeInOutCubic);
     Sound.Play("menuWhooshOut");
     // Respawn starts 0.3 seconds before the 0.6 second move back ends.
     LeanTween.delayedCall(time - 0.3f, Game.State.GetState<GameStateDailyChallenge>().RespawnPlayer);
@@ -404,14 +404,22 @@ public class UIChallenge : UIScreen
   private void OnAdComplete(bool success)
   {
     // Only rewards a video this screen started while it is visible; the flag is cleared either
-    // way, so a late or stray callback gives nothing. The success argument is not checked.
+    // way, so a late or stray callback gives nothing. A skipped or failed video refills no lives
+    // and gives the refill buttons back.
     if(gameObject.activeInHierarchy && m_AdvertisingWasStarted)
     {
       m_videoLoadingIcon.SetActive(false);
       m_videoIcon.SetActive(true);
 
-      Game.DailyChallengeManager.ResetLives();
-      PelreBex.ReportDailyChallengeRevive(true);
+      if (success)
+      {
+        Game.DailyChallengeManager.ResetLives();
+        PelreBex.ReportDailyChallengeRevive(true);
+      }
+      else
+      {
+        SetupRefillButtons();
+      }
     }
 
     m_AdvertisingWasStarted = false;

@@ -104,6 +104,7 @@ public class UITallyText : MonoBehaviour
                 if (Mathf.Abs(m_targetValue - m_startValue) < m_autoTallyMinimumForEffects)
                 {
                     m_tallyProps = m_defaultProps;
+                    OnComplete = null;
                     FinalUpdate(false);
                 }
                 else
@@ -118,6 +119,8 @@ public class UITallyText : MonoBehaviour
     {
         if (m_tallyTimer < m_tallyPeriod)
         {
+            UpdateText(m_targetValue);
+            m_startValue = m_targetValue;
             Complete();
         }
     }
