@@ -129,10 +129,9 @@ public class DailyChallengeTests : PlayerTest
 		{
 			Call(Game.DailyChallengeManager, "ChallengeAttempt");
 		}
-		Run("call Title OnChallengeMode", "wait 3", "call " + Game.UI.ChallengeTitle.name + " OnRetryAd");
+		MoPub.StubSkipVideos = true;
+		Run("call Title OnChallengeMode", "wait 3", "call " + Game.UI.ChallengeTitle.name + " OnRetryAd", "wait 3");
 		Assert.Single(MoPub.StubShown);
-		Game.AdManager.TriggerRewardedAdComplete(false);	// the provider reports the video skipped
-		Run("wait 3");
 		Assert.Equal(0, Game.DailyChallengeManager.NumberOfLives);
 		AssertNoExceptions();
 	}

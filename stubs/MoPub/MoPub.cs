@@ -50,6 +50,9 @@ public static class MoPub
 	/// Recorded for tests: the ad units shown, in order.
 	public static readonly List<string> StubShown = new List<string>();
 
+	/// Tests: the viewer skips the rewarded videos shown from now on; a skipped video closes unpaid.
+	public static bool StubSkipVideos;
+
 	/// Tests: ad requests from now on are filled (a rewarded video paying this reward) or not.
 	public static void StubSetFill(bool fill, string rewardLabel = "reward", float rewardAmount = 1f)
 	{
@@ -61,6 +64,7 @@ public static class MoPub
 	public static void StubReset()
 	{
 		s_fill = false;
+		StubSkipVideos = false;
 		s_loaded.Clear();
 		StubShown.Clear();
 		MoPubManager.Reset();
@@ -110,7 +114,7 @@ public static class MoPub
 		});
 	}
 
-	/// A loaded video shows, then on a later frame pays its reward and closes.
+	/// A loaded video shows, then on a later frame pays its reward (unless skipped) and closes.
 	public static void showRewardedVideo(string adUnitId)
 	{
 		if (!s_loaded.Remove(adUnitId))
@@ -126,7 +130,10 @@ public static class MoPub
 			MoPubManager.RewardedVideoShown(adUnitId);
 			StubEngine.Post(() =>
 			{
-				MoPubManager.RewardedVideoReceivedReward(adUnitId, label, amount);
+				if (!StubSkipVideos)
+				{
+					MoPubManager.RewardedVideoReceivedReward(adUnitId, label, amount);
+				}
 				MoPubManager.RewardedVideoClosed(adUnitId);
 			});
 		});
