@@ -29,9 +29,7 @@ public class CharacterDefines {
 
 	public static void DecodeScore (long rawScore, out int score, out int characterIndex, out HatDefines.HatId hat)
 	{
-		// The modulo already keeps the value below ALL_TYPES, so the check that follows never
-		// picks NONE.
-		long hatInt = (rawScore & 0xf) % (long)HatDefines.HatId.TOTAL;
+		long hatInt = rawScore & 0xf;
 		if(hatInt >= (int)HatDefines.HatId.TOTAL)
 		{
 			hat = HatDefines.HatId.NONE;
@@ -51,13 +49,12 @@ public class CharacterDefines {
 	}
 
 	/// <summary>
-	/// Example: score 5, character 3, hat 2 gives (5&lt;&lt;12)|(3&lt;&lt;4)|2 = 20530. The shift
-	/// is done in int, so scores at or above 2^19 overflow before widening to long.
+	/// Example: score 5, character 3, hat 2 gives (5&lt;&lt;12)|(3&lt;&lt;4)|2 = 20530.
 	/// </summary>
 	public static long EncodeScore (int score, int characterIndex, HatDefines.HatId hat)
 	{
 		characterIndex &= 0xff; // check make sure isn't too big
 		int hatInt = (int)hat & 0xf;
-		return (score << (CHARACTER_BITS + HAT_BITS)) | (characterIndex << HAT_BITS) | hatInt;
+		return ((long)score << (CHARACTER_BITS + HAT_BITS)) | (characterIndex << HAT_BITS) | hatInt;
 	}
 }
