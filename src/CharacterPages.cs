@@ -81,9 +81,7 @@ public class CharacterPages : MonoBehaviour
 			// bundle prompt has already been registered.
 			if (set.HasUnlockedCharacters() || (set.Occurence == CharacterTemplate.OccurenceType.PREMIUM && Game.Save.FirstTimeEvents.IsTutorialEventRegistered("bundlePrompt")))
 			{
-				// When skipping to premium, this keeps overwriting setIndex, so it ends on the
-				// last available set, not the first premium one.
-				if (m_skipToPremium)
+				if (m_skipToPremium && set.Occurence == CharacterTemplate.OccurenceType.PREMIUM)
 				{
 					setIndex = m_availableSets.Count;
 				}
