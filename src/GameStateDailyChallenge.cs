@@ -301,7 +301,10 @@ public class GameStateDailyChallenge : GameStateBase
 		m_state = SessionState.SUCCESS;
 
 		Sound.Play(SoundDefines.DAILY_STAR_FINISH);
-		Game.Camera.SetTarget(FinishNode.transform, false);
+		if(FinishNode != null)
+		{
+			Game.Camera.SetTarget(FinishNode.transform, false);
+		}
 
 		Replays.StopRecording();
 
