@@ -82,11 +82,12 @@ public class DailyChallengeManager {
 		{
 			Debug.Log("Got Daily Challenge: \n" + current);
 			DailyChallengeInfo updatedChallenge = JsonUtility.FromJson <DailyChallengeInfo>(current);
-			m_next = JsonUtility.FromJson <DailyChallengeInfo>(next);
+			DailyChallengeInfo updatedNext = JsonUtility.FromJson <DailyChallengeInfo>(next);
 			
-			if (updatedChallenge != null && m_next != null) {
+			if (updatedChallenge != null && updatedNext != null) {
 				bool ifGeneratedNewChallenge = m_current == null || updatedChallenge.seed != m_current.seed;
 				m_current = updatedChallenge;
+				m_next = updatedNext;
 				SetRolloverTime();
 				return ifGeneratedNewChallenge;
 			}
