@@ -212,10 +212,7 @@ public class Inventory : MonoBehaviour {
 		if(eventActiveDontConsume) {
 			m_gameBonus[idx].ConsumeUnlimited();
 		}else {
-			var newCount = m_gameBonus[idx].Consume();
-			// The new count is also saved under the enum name. That is the legacy key that
-			// OnVersionUpdatePostInit moves into the bonus currency.
-			Game.Save.SetIntValue(bonus.ToString(), newCount);
+			m_gameBonus[idx].Consume();
 		}
 	}
 	#endregion

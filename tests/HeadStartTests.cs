@@ -17,6 +17,13 @@ public class HeadStartTests : RunTest
 		Assert.True(Game.State.IsPlaying);
 		Assert.True(Game.State.Score.Distance > 80, Game.State.Score.Distance.ToString());
 		AssertNoExceptions();
+
+		// The next start is of a new version: the count left is not migrated in a second time.
+		Run("focus off", "quit");
+		PlayerPrefs.SetString("LAST_PLAYED_VERSION", "0.9");
+		PlayerPrefs.Save();
+		Start();
+		Assert.Equal(1, Game.Inventory.GetBonusCount(GameBonus.HEAD_START));
 	}
 
 	[Fact]
