@@ -757,7 +757,7 @@ public class Inventory : MonoBehaviour {
 		}
 		var wonNewTheme = false;
 		var newTheme = GetTheme(themeId);
-		if(newTheme.NotNull()) {
+		if(newTheme.NotNull() && newTheme.Id == themeId) {
 
 			if(Game.Save.GetIntValue(themeId) == 0) {
 				wonNewTheme = true;
