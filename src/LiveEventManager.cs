@@ -731,9 +731,10 @@ public class LiveEventManager
 		}
 
 		/// <summary>
-		/// With a fixed duration, the end time is counted from the moment of this call, so every
-		/// call restarts the clock. For example, 600 seconds gives an end 10 minutes after SetLive
-		/// or SetFrenzyStart. Without one, the end is dateStart plus periodSeconds; for example,
+		/// With a fixed duration, the end time is counted from the moment of this call until the
+		/// state keeps an end (saved by SetLive, or by SetFrenzyStart for a frenzy), which holds
+		/// across launches. For example, 600 seconds gives an end 10 minutes after SetLive or the
+		/// frenzy's start. Without one, the end is dateStart plus periodSeconds; for example,
 		/// 86400 gives one day after the start.
 		/// </summary>
 		private DateTime CalculateEndTime()
@@ -743,7 +744,7 @@ public class LiveEventManager
 			DateTime periodEnd = this.GetEventPeriodEnd();
 			if (this.m_definition.fixedDurationSeconds > 0f)
 			{
-				durationEnd = time_now + TimeSpan.FromSeconds((double)this.m_definition.fixedDurationSeconds);
+				durationEnd = this.m_state.dateEndTicks > 0L ? new DateTime(this.m_state.dateEndTicks) : time_now + TimeSpan.FromSeconds((double)this.m_definition.fixedDurationSeconds);
 				return durationEnd;
 			}
 			else
@@ -756,6 +757,10 @@ public class LiveEventManager
 		{
 			this.m_dateEnd = this.CalculateEndTime();
 			this.m_state.hasSeenIntro = true;
+			if (!this.IsFrenzy())
+			{
+				this.m_state.dateEndTicks = this.m_dateEnd.Ticks;
+			}
 			this.m_state.Save();
 			this.m_definition.InitAssets(this.m_state, out this.m_questCollectibleTemplate);
 			return;
@@ -764,6 +769,7 @@ public class LiveEventManager
 		internal void SetFrenzyStart()
 		{
 			this.m_dateEnd = this.CalculateEndTime();
+			this.m_state.dateEndTicks = this.m_dateEnd.Ticks;
 			return;
 		}
 
@@ -787,9 +793,9 @@ public class LiveEventManager
 		internal void AddCollectible(string collectibleTemplate, int amount)
 		{
 			// Collection is counted only for the quest collectible template and only until the
-			// prize is taken. m_questCollectibleTemplate is set by SetLive, so this must run after
-			// it.
-			if (!this.m_state.hasGotPrize && collectibleTemplate == this.m_questCollectibleTemplate.Id)
+			// prize is taken. m_questCollectibleTemplate is set by SetLive (none without a quest
+			// collectible spawned), so this must run after it.
+			if (!this.m_state.hasGotPrize && this.m_questCollectibleTemplate.NotNull<CollectibleTemplate>() && collectibleTemplate == this.m_questCollectibleTemplate.Id)
 			{
 				int currentCollected = this.m_state.collectiblesCollected;
 				currentCollected += amount;
@@ -1412,6 +1418,7 @@ public class LiveEventManager
 		public bool isOver;
 		public TimeSpan utcOffset;
 		public int collectiblesCollected;
+		public long dateEndTicks;
 
 		public EventState()
 		{
@@ -1511,12 +1518,12 @@ public class LiveEventManager
             public string modifierType;
             public float param;
             [NonSerialized]
-            public EventModifierType eventTypeEnum;
+            public EventModifierType? eventTypeEnum;
 
             public void Init()
             {
-				// Enum.Parse throws if modifierType is not one of the EventModifierType names.
-				eventTypeEnum = (EventModifierType)Enum.Parse(typeof(EventModifierType), modifierType) ;
+				// A name this version does not know (or none) leaves the modifier without a type, so it matches none.
+				eventTypeEnum = Enum.TryParse(modifierType, out EventModifierType parsed) ? parsed : (EventModifierType?)null;
 			}
         }
 
@@ -1673,9 +1680,10 @@ public class LiveEventManager
                             {
                                 Debug.LogError("LiveEvents Distribution for spawner " + newSpawner.name + " is unknown " + collectibleData.distribution);
                             }
-                            // Ends up holding the template of the last spawner created in this
-                            // loop.
-                            questCollectible = collectibleTemplate;
+                            if (collectibleData == this.m_questCollectible)
+                            {
+                                questCollectible = collectibleTemplate;
+                            }
                         }
                     }
                 }

@@ -7,10 +7,14 @@ using Xunit;
 /// <summary>J16: a live event from the server's title data.</summary>
 public class LiveEventTests : RunTest
 {
-	/// <summary>A returning player (third session, tutorials and wheel done, five characters) who logs in as a guest.</summary>
-	internal void StartReady()
+	/// <summary>A returning player (third session, tutorials and wheel done, five characters) who logs in as a guest; the server's event text edited by the given replacement, if any.</summary>
+	internal void StartReady(string from = null, string to = null)
 	{
 		Start();
+		if (from != null)
+		{
+			PlayFabStubServer.TitleData["liveEvent"] = PlayFabStubServer.TitleData["liveEvent"].Replace(from, to);
+		}
 		foreach (string id in new[] { "alex", "sam", "jordan", "casey" })
 		{
 			Game.Inventory.UnlockCharacter((CharacterTemplate)DailyChallengeTests.Call(Game.Inventory, "GetCharacterTemplate", id));
@@ -96,6 +100,43 @@ public class LiveEventTests : RunTest
 		Assert.False(Game.LiveEvents.IsEventLive());
 		Assert.False(Game.LiveEvents.NeedToShowIntro());
 		Assert.False(Game.LiveEvents.TriggerEventPrompts(false));
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TheQuestCountsItsOwnCollectibleWhenAnotherIsListedAfterIt()
+	{
+		StartReady("}}],\"modifiers\"", "}},{\"template\":\"coin\",\"distribution\":\"normal\",\"chance\":{\"maxChance\":0}}],\"modifiers\"");
+		Run("call Title OnShowEvent", "wait 1", "call Dialog OnClick BUTTON_0", "wait 2");
+		DailyChallengeTests.Call(Game.LiveEvents, "AddSeasonalCollectible", "star", 4);
+		Assert.Contains("\"collectiblesCollected\":4", Game.Save.GetStringValue(GameSave.KeyString.EVENT_STATE));
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void AModifierOfANewerVersionDoesNotStopTheEvent()
+	{
+		StartReady("\"modifiers\":[]", "\"modifiers\":[{\"modifierType\":\"NEWER_MODIFIER\",\"param\":2}]");
+		Assert.Contains("CollectableCount: 0 / 15", Run("call Title OnShowEvent", "wait 1", "call Dialog OnClick BUTTON_0", "wait 2", "screen"));
+		Assert.True(Game.LiveEvents.IsEventLive());
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void AFixedDurationEventEndsOnTimeAcrossLaunches()
+	{
+		StartReady("\"fixedDurationSeconds\":0", "\"fixedDurationSeconds\":3600");
+		Run("call Title OnShowEvent", "wait 1", "call Dialog OnClick BUTTON_0", "wait 2", "focus off", "quit");
+		DateTime start = DateTime.UtcNow;
+		// Launched again 40 minutes later, then 70 minutes after it went live: the hour is over.
+		Start();
+		PlayFabStubServer.UtcNow = () => start.AddMinutes(40);
+		Run("wait 5", "focus off", "quit");
+		Assert.True(Game.LiveEvents.IsEventLive());
+		Start();
+		PlayFabStubServer.UtcNow = () => start.AddMinutes(70);
+		Run("wait 5");
+		Assert.False(Game.LiveEvents.IsEventLive());
 		AssertNoExceptions();
 	}
 }
