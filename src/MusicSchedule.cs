@@ -26,8 +26,8 @@ public class MusicSchedule : MonoBehaviour {
             chunkSource[i] = child.AddComponent<AudioSource>();
         }
 
-        chunkSource[0].clip = Resources.Load("Game/Music/Resources/Main/chunk00") as AudioClip;
-        chunkSource[1].clip = Resources.Load("Game/Music/Resources/Main/chunk01") as AudioClip;
+        chunkSource[0].clip = Resources.Load("Main/chunk00") as AudioClip;
+        chunkSource[1].clip = Resources.Load("Main/chunk01") as AudioClip;
     }
 
     public void PlayMusic() {
@@ -49,7 +49,7 @@ public class MusicSchedule : MonoBehaviour {
         if ( (time + 1.0) > nextEventTime ) {
             // The name joins track and chunk digits, so track 2 chunk 3 loads chunk23; it only
             // holds for single digits.
-            chunkSource[flip].clip = Resources.Load("Game/Music/Resources/Main/chunk" + track + chunk ) as AudioClip;
+            chunkSource[flip].clip = Resources.Load("Main/chunk" + track + chunk ) as AudioClip;
 
             chunkSource[flip].PlayScheduled(nextEventTime);
             Debug.Log("Scheduled chunk" + track + chunk + " to start at time " + nextEventTime);
