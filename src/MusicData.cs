@@ -152,6 +152,9 @@ public class MusicManagerSong : MonoBehaviour {
 
             var chunk = track.PickChunk(m_forceChunkPosition);
             m_forceChunkPosition = null;
+            if (chunk == null) {
+                return;
+            }
 
             source.GetCurrent().clip = chunk;
             source.GetCurrent().PlayScheduled(scheduledTime);
