@@ -89,10 +89,14 @@ public class PrizeRender : MonoBehaviour
                 switch (m_char.Template.Occurence)
                 {
                     case CharacterTemplate.OccurenceType.RARE:
+                    case CharacterTemplate.OccurenceType.SEASONAL:
                         {
-                            // Only RARE sets a label term; PREMIUM and SEASONAL still show the
-                            // rare label with whatever text it last held.
                             m_rareText.SetLocalisionTerm(TermDefines.RARE);
+                        }
+                        break;
+                    case CharacterTemplate.OccurenceType.PREMIUM:
+                        {
+                            m_rareText.SetLocalisionTerm(TermDefines.SET_SPECIAL);
                         }
                         break;
                     
@@ -108,6 +112,7 @@ public class PrizeRender : MonoBehaviour
                 m_vignette.type = Image.Type.Sliced;
 
                 m_characterName.resizeTextMaxSize = 40;
+                m_characterName.color = Color.white;
                 m_characterName.GetComponent<Gradient>().enabled = true;
 
                 outline.effectColor = m_regularTextOutlineColor;

@@ -1,3 +1,5 @@
+using System.Reflection;
+using UnityEngine;
 using Xunit;
 
 public class PachinkoTests : RunTest
@@ -66,6 +68,24 @@ public class PachinkoTests : RunTest
 		Run("call Pachinko OnClickPlay", "wait 1");
 		Assert.Equal(100, Game.Inventory.TotalCoins);
 		Assert.Equal(5, Game.Offers.NumPrizesAvailable);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void ARegularPrizeAfterARareOneHasTheRegularNameColour()
+	{
+		OpenPrizeMachine();
+		// The rare set's names are red, as a set's asset may make them.
+		Color red = new Color(1f, 0f, 0f, 1f);
+		typeof(CharacterSet).GetField("m_textColor", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Game.Inventory.GetCharacterSet("setRare"), red);
+		// Two plays won in turn, as the machine's results show them: a rare prize, then a regular one.
+		Game.Offers.WinPrize("dragon", -1);
+		Run("call Pachinko ShowResults", "wait 2");
+		Assert.Equal(red, Game.UI.PrizeRender.m_characterName.color);
+		Run("call Pachinko OnContinue", "wait 3");
+		Game.Offers.WinPrize("sam", -1);
+		Run("call Pachinko ShowResults", "wait 2");
+		Assert.Equal(Color.white, Game.UI.PrizeRender.m_characterName.color);
 		AssertNoExceptions();
 	}
 }
