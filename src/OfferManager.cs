@@ -1257,8 +1257,6 @@ public class OfferManager : MonoBehaviour
 			{
 				DoCoinPurchaseEffects ( offer.m_particleAwarded );
 				Sound.Play (offer.m_soundAwarded);
-				DoCoinPurchaseEffects ( offer.m_particleAwarded );
-				Sound.Play (offer.m_soundAwarded);
 			}
 			
 			SortOutAnalytics(offer);
