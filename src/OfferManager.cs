@@ -903,7 +903,7 @@ public class OfferManager : MonoBehaviour
 	{
 		get
 		{
-			return m_lastPachinkoWasFree ? 0 : m_pachinkoCost;
+			return m_lastPachinkoWasFree ? 0 : PachinkoCost;
 		}
 	}
 
