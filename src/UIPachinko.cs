@@ -302,6 +302,8 @@ public class UIPachinko : UIScreen
 	{
 		Game.Save.FirstTimeEvents.RegisterTutorialEvent("seenPachinko");
 		m_playHint.SetActive(false);
+		// A free respin armed by a loss lapses with the event, as the button's cost shows.
+		m_eventGiveFreeRespin &= Game.LiveEvents.IsModifierActive(LiveEventManager.EventDefinition.EventModifierType.PRIZE_MACHINE_FREE_RESPIN);
 
 		if (m_playButtonIsHurry)
 		{
