@@ -903,7 +903,7 @@ public class OfferManager : MonoBehaviour
 	{
 		get
 		{
-			return m_lastPachinkoWasFree ? 0 : m_pachinkoCost;
+			return m_lastPachinkoWasFree ? 0 : PachinkoCost;
 		}
 	}
 
@@ -1255,8 +1255,6 @@ public class OfferManager : MonoBehaviour
 			
 			if (!doSilentAward)
 			{
-				DoCoinPurchaseEffects ( offer.m_particleAwarded );
-				Sound.Play (offer.m_soundAwarded);
 				DoCoinPurchaseEffects ( offer.m_particleAwarded );
 				Sound.Play (offer.m_soundAwarded);
 			}
