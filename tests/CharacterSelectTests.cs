@@ -59,27 +59,4 @@ public class CharacterSelectTests : PlayerTest
 		Assert.Equal("monkey", Game.Player.Template.Id);
 		AssertNoExceptions();
 	}
-
-	[Fact]
-	public void TheComboOfferOpensOnThePremiumSetWhenASetFollowsIt()
-	{
-		Start();
-		PlayFab.PlayFabStubServer.TitleData.Remove("liveEvent");
-		Game.Stats.SetStat("sessionsContiguous", 2, true);
-		Game.Stats.SetStat("prizeRefreshCount", 2, true);
-		Game.Offers.RegisterPrizeWheelPlayed();
-		Game.Save.FirstTimeEvents.RegisterTutorialEvent("seenPachinko");
-		foreach (string id in new[] { "alex", "sam", "dragon" })
-		{
-			Game.Inventory.UnlockCharacter(id);
-		}
-		// The premium set before the rare one, so an available set follows it.
-		CharacterSet premium = Game.Inventory.CharacterSets.Find(s => s.Id == "setPremium");
-		Game.Inventory.CharacterSets.Remove(premium);
-		Game.Inventory.CharacterSets.Insert(1, premium);
-		Run("wait 4", "call Dialog OnClick BUTTON_1", "wait 2");
-		Assert.Contains("Title: Combo offer", Run("call Title OnClickedCharacterSelect", "wait 3", "key back", "wait 4", "screen"));
-		Assert.Contains("PremiumPrice: $", Run("call Dialog OnClick BUTTON_0", "wait 4", "screen"));
-		AssertNoExceptions();
-	}
 }

@@ -22,6 +22,10 @@ public class OfferRewardTests : RunTest
 		{
 			Game.Inventory.UnlockCharacter(id);
 		}
+		// The premium set before the rare one, so an available set follows it: the offer still opens on the premium set.
+		CharacterSet premium = Game.Inventory.CharacterSets.Find(s => s.Id == "setPremium");
+		Game.Inventory.CharacterSets.Remove(premium);
+		Game.Inventory.CharacterSets.Insert(1, premium);
 		// The first login prompt comes first (no saved game loaded); back on the title the combo is offered.
 		Run("wait 4", "call Dialog OnClick BUTTON_1", "wait 2");
 		Assert.Contains("Title: Combo offer", Run("call Title OnClickedCharacterSelect", "wait 3", "key back", "wait 4", "screen"));
