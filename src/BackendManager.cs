@@ -738,7 +738,7 @@ public class BackendManager {
 		}
 		else if (error.Error == PlayFabErrorCode.InvalidFacebookToken)
 		{
-			PelreBex.ReportFacebookInvalidToken();
+			AnalyticsEvents.ReportFacebookInvalidToken();
 
 			if (m_targetLoginAccount.NotNull() && m_targetLoginAccount.IsLinkedToFacebook())
 			{
@@ -1614,15 +1614,15 @@ public class BackendManager {
 	{
 		if (!result.Cancelled && result.Error == null)
 		{
-			PelreBex.ReportFacebookAppinvite(true);
+			AnalyticsEvents.ReportFacebookAppinvite(true);
 		}
 		else if (result.Cancelled && result.Error == null)
 		{
-			PelreBex.ReportFacebookAppinvite(false);
+			AnalyticsEvents.ReportFacebookAppinvite(false);
 		}
 		else if (result.Error != null)
 		{
-			PelreBex.ReportFacebookAppinvite(false);
+			AnalyticsEvents.ReportFacebookAppinvite(false);
 		}
 	}
 

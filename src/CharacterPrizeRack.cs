@@ -182,7 +182,7 @@ public class CharacterPrizeRack : MonoBehaviour
         // The slot is only reported to analytics when all five prizes are available.
         if (Game.Offers.NumPrizesAvailable == 5)
         {
-          PelreBex.ReportPachinkoSlot(i);
+          AnalyticsEvents.ReportPachinkoSlot(i);
         }
         slot = i;
         return m_prizes[i];

@@ -368,7 +368,7 @@ public class DailyChallengeManager {
 	public void FinalizeDailyPrize () {
 		Game.Save.AdjustIntValue(GameSave.KeyInt.DAILY_CHALLENGE_CUMULATIVE_DAYS, 1);
 		Game.Save.AdjustIntValue(GameSave.KeyInt.DAILY_TOTAL_STARS, 1);
-		PelreBex.ReportDailyChallengeTotalStarsCollected(GetTotalStars());
+		AnalyticsEvents.ReportDailyChallengeTotalStarsCollected(GetTotalStars());
 		if (Game.Backend.IsLoggedInAndOnFacebook()) {
 			Game.GameServicesPlayfab.SubmitScore(GetTotalStars(), GameServicesDefines.Leaderboards.DAILY_STARS, null, 0);
 		}
@@ -465,7 +465,7 @@ public class DailyChallengeManager {
 	
 	void RolloverChallengeVars()
 	{
-		PelreBex.ReportDailyChallengeOnRollover(Game.DailyChallengeManager.IsCompleted(), Game.DailyChallengeManager.HasBeatenWorldScore, Game.State.CurrentState.NumPlays);
+		AnalyticsEvents.ReportDailyChallengeOnRollover(Game.DailyChallengeManager.IsCompleted(), Game.DailyChallengeManager.HasBeatenWorldScore, Game.State.CurrentState.NumPlays);
 		
 		m_currentChallengeInfo = null;
 		
@@ -625,7 +625,7 @@ public class DailyChallengeManager {
 	void OnAdComplete()
 	{
 		ResetLives();
-		PelreBex.ReportDailyChallengeRevive(true);
+		AnalyticsEvents.ReportDailyChallengeRevive(true);
 	}
 	
 	void SetNewBest (long score, bool fromServer)

@@ -314,7 +314,7 @@ public class Game : MonoBehaviour
 		// Localisation runs only after the UI is instantiated, otherwise the freshly created GUI
 		// text would keep its unlocalised strings.
 		LocalizationManager.LocalizeAll(); // needs to be done post GUI init
-		PelreBex.Init();
+		AnalyticsEvents.Init();
 
 		InitAds();
 

@@ -265,7 +265,7 @@ public class GameStateDailyChallenge : GameStateBase
 		Game.State.Transisioning = GameStateMachine.Transition.UP;
 		Game.MusicManager.PlayMusic("songAmbient");
 
-        PelreBex.ReportDailyChallengeSession(false, false);
+        AnalyticsEvents.ReportDailyChallengeSession(false, false);
     }
 
 	public void OnFinishNodeSpawned(float height)
@@ -351,7 +351,7 @@ public class GameStateDailyChallenge : GameStateBase
 		LeanTween.delayedCall(returnDelay - 0.75f, () => Game.Player.Drop());
 		LeanTween.delayedCall(returnDelay, () => ReturnToStartNode());		
 
-        PelreBex.ReportDailyChallengeSession(true, Game.DailyChallengeManager.HasBeatenWorldScore);
+        AnalyticsEvents.ReportDailyChallengeSession(true, Game.DailyChallengeManager.HasBeatenWorldScore);
     }
 
 	private void ReturnToStartNode()

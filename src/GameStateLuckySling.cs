@@ -151,7 +151,7 @@ public class GameStateLuckySling : GameStateBase
                 Game.Stats.AdjustStat( "luckySessions", 1, true );
                 Game.Backend.ReportLuckySling((int)Game.Stats.GetStatPersistent("luckySessions") );
                 PlayEvents.SubmitEvent("EVENT_ID_PLACEHOLDER", 1);
-                PelreBex.FinishedSessionLuckySling(Game.Level.PrizeSpinner.GetPrizeCoinsAmount());
+                AnalyticsEvents.FinishedSessionLuckySling(Game.Level.PrizeSpinner.GetPrizeCoinsAmount());
                 Game.Inventory.ApplySessionCoins();
                 Game.UI.Title.SetCountUpCoins();
 

@@ -1078,7 +1078,7 @@ public class OfferManager : MonoBehaviour
 	{
 		if ( !m_currentOfferCompleted && m_currentOffer != null )
 		{
-			PelreBex.OfferResult ( m_currentOffer.Id, false);
+			AnalyticsEvents.OfferResult ( m_currentOffer.Id, false);
 		}
 	}
 	
@@ -1246,8 +1246,8 @@ public class OfferManager : MonoBehaviour
 				coinsAwarded = offer.RewardAmount;
 			}
 			
-			PelreBex.OfferResult (offer.Id, true);
-			PelreBex.AcceptedOffer (offer.Id, coinsAwarded);
+			AnalyticsEvents.OfferResult (offer.Id, true);
+			AnalyticsEvents.AcceptedOffer (offer.Id, coinsAwarded);
 			
 			m_currentOfferCompleted = true;
 			if (OnOfferCompleted != null)

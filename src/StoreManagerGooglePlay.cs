@@ -288,7 +288,7 @@ public class StoreManagerGooglePlay : StoreManager
 						{
 							if (responce.productId == m_products[i].productId)
 							{
-								PelreBex.ReportPurchase(productId, m_products[i].priceAmountMicros * MICROS_TO_UNITS, m_products[i].priceCurrencyCode, responce.originalJson, responce.signature);
+								AnalyticsEvents.ReportPurchase(productId, m_products[i].priceAmountMicros * MICROS_TO_UNITS, m_products[i].priceCurrencyCode, responce.originalJson, responce.signature);
 								break;
 							}
 						}
@@ -320,7 +320,7 @@ public class StoreManagerGooglePlay : StoreManager
 						{
 							if (responce.productId == m_products[i].productId)
 							{
-								PelreBex.ReportPurchase(productId, m_products[i].priceAmountMicros * MICROS_TO_UNITS, m_products[i].priceCurrencyCode, responce.originalJson, responce.signature);
+								AnalyticsEvents.ReportPurchase(productId, m_products[i].priceAmountMicros * MICROS_TO_UNITS, m_products[i].priceCurrencyCode, responce.originalJson, responce.signature);
 								break;
 							}
 						}

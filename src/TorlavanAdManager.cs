@@ -246,7 +246,7 @@ public class TorlavanAdManager : MonoBehaviour
             if (m_providers[i].IsReadyToShowInterstitial())
             {
                 m_providers[i].ShowInterstitial();
-                PelreBex.ReportInterstitial();
+                AnalyticsEvents.ReportInterstitial();
                 return true;
             }
         }

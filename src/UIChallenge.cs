@@ -380,7 +380,7 @@ public class UIChallenge : UIScreen
       }
 
       EnableRetryButtons(false);
-      PelreBex.ReportDailyChallengeRevive(false);
+      AnalyticsEvents.ReportDailyChallengeRevive(false);
     }
     else
     {
@@ -414,7 +414,7 @@ public class UIChallenge : UIScreen
       if (success)
       {
         Game.DailyChallengeManager.ResetLives();
-        PelreBex.ReportDailyChallengeRevive(true);
+        AnalyticsEvents.ReportDailyChallengeRevive(true);
       }
       else
       {

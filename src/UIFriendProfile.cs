@@ -255,7 +255,7 @@ public class UIFriendProfile : MonoBehaviour
 		{
 			m_sendChallengeButtonText.SetLocalisionTerm(CHALLENGE_STRING_SENT);
 			m_sendChallengeButton.DisableButton();
-			PelreBex.ReportDailyChallengeFriendChallengeSent();
+			AnalyticsEvents.ReportDailyChallengeFriendChallengeSent();
 		}
 		else
 		{

@@ -609,7 +609,7 @@ public class UIPachinko : UIScreen
 			onComplete();
 		}
 
-		PelreBex.FinishedPachinko(m_sessionCoins + m_prizeCoins, (int)Game.State.SessionTime, Game.Offers.RecentPrizeUnlock != null, Game.Offers.NumPrizesAvailable);
+		AnalyticsEvents.FinishedPachinko(m_sessionCoins + m_prizeCoins, (int)Game.State.SessionTime, Game.Offers.RecentPrizeUnlock != null, Game.Offers.NumPrizesAvailable);
 	}
 
 	private void TallyPrizeCoins()

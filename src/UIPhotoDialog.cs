@@ -169,7 +169,7 @@ public class UIPhotoDialog : MonoBehaviour
 	{
 		NativeUtils.ShareScreenie(m_shareText, m_image);
 		
-		PelreBex.ReportShareButtonPress(m_location);
+		AnalyticsEvents.ReportShareButtonPress(m_location);
 	}
 
 	/// <summary>

@@ -325,7 +325,7 @@ public abstract class UIResults : UIScreen
 		// flag is reset in SetupScreen.
 		if (!m_clickedRetry)
 		{
-			PelreBex.FinishedSession(Game.State.Score.Distance, Game.Inventory.SessionCoins, (int)Game.State.SessionTime, Game.Instance.GetSelectedCharacter());
+			AnalyticsEvents.FinishedSession(Game.State.Score.Distance, Game.Inventory.SessionCoins, (int)Game.State.SessionTime, Game.Instance.GetSelectedCharacter());
 			m_clickedRetry = true;
 			// Applied before the bank target is read, so TotalCoins already includes the session
 			// coins.
@@ -445,7 +445,7 @@ public abstract class UIResults : UIScreen
 			stringBuilder.Append("http://download.example/game");
 		}
 		NativeUtils.ShareScreenie(stringBuilder.ToString(), m_image);
-		PelreBex.ReportShareButtonPress(UI.ShareLocation.RESULTS);
+		AnalyticsEvents.ReportShareButtonPress(UI.ShareLocation.RESULTS);
 	}
 
 	private void OnPermissionsRequestCompleted(EtceteraAndroidManager.PermissionsResult res)

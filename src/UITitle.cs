@@ -1054,10 +1054,10 @@ public class UITitle : UIScreen
 		if( button == UIDialog.ButtonPressed.BUTTON_0 ) {
 			Game.Save.SetNotificationState( GameSave.NotificationState.ACCEPTED );
 			Game.Offers.RegisterForNotifications();
-			PelreBex.NotificationPromptResult( true );
+			AnalyticsEvents.NotificationPromptResult( true );
 		} else {
 			Game.Save.SetNotificationState( GameSave.NotificationState.DECLINED_NEVER_REQUESTED );
-			PelreBex.NotificationPromptResult( false );
+			AnalyticsEvents.NotificationPromptResult( false );
 		}
 	}
 

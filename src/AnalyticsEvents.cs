@@ -12,7 +12,7 @@ using static Game;
 /// Static wrappers that send game events to Unity Analytics. Each parameter dictionary is reused
 /// from call to call, so a key set once stays in it until overwritten.
 /// </summary>
-public static class PelreBex 
+public static class AnalyticsEvents 
 {
     /// <summary>
     /// Bucket labels, so counts are sent as a fixed set of strings. Index 0 maps to "NUM_1".
