@@ -1841,7 +1841,7 @@ public class BackendManager {
 	}
 
 
-	internal void FacebookSendRequest(string playfabId, string msg, FacebookRequestBase datuz, Action<bool> callback)
+	internal void FacebookSendRequest(string playfabId, string msg, FacebookRequestBase requestData, Action<bool> callback)
 	{
 		Debug.Log("BackendManager: SendFacebookChallenge " + playfabId);
 
@@ -1851,7 +1851,7 @@ public class BackendManager {
 
 			if (fbInfo != null)
 			{
-				var j = JsonUtility.ToJson(datuz);
+				var j = JsonUtility.ToJson(requestData);
 
 				List<string> invite = new List<string>();
 				invite.Add(fbInfo.FacebookId);
@@ -1882,7 +1882,7 @@ public class BackendManager {
 
 											// The challenge is recorded against the friend chosen
 											// in the list, not an id parsed from the response.
-											if (intendedRecipFbId.NotNullOrEmpty() && datuz.requestType == FacebookRequestBase.REQUEST_CHALLENGE)
+											if (intendedRecipFbId.NotNullOrEmpty() && requestData.requestType == FacebookRequestBase.REQUEST_CHALLENGE)
 											{
 												// Update the challenge state for this user in our current local list; this will be uploaded to save with a later fetch call.
 												Debug.Log("BackendManager: Added Sent Challenge to " + intendedRecipFbId + " playfab " + playfabId );
