@@ -1240,9 +1240,9 @@ public class BackendManager {
 
 		if(result.NotNull() )
 		{
-			var resultBoss = result.FunctionResult;
+			var functionResult = result.FunctionResult;
 
-			if ( resultBoss.NotNull() )
+			if ( functionResult.NotNull() )
 			{
 				var fr = result.FunctionResult as PlayFab.Json.JsonObject;
 
