@@ -1156,9 +1156,9 @@ public class BackendManager {
 		{
 			try
 			{
-				var billingRecord = PlayFab.Json.JsonWrapper.DeserializeObject<CloudGiftInfo>(rec.Value);
+				var giftInfo = PlayFab.Json.JsonWrapper.DeserializeObject<CloudGiftInfo>(rec.Value);
 
-				Game.Inventory.SetCloudGift(billingRecord, rec.Value);
+				Game.Inventory.SetCloudGift(giftInfo, rec.Value);
 			}
 			catch { }
 		}
