@@ -1427,18 +1427,18 @@ public class BackendManager {
 		m_inventory = items;
 
 		// New msg to enqueue custom data updates (new id's, used box id's, bonus applications, etc....)
-		var cloudSceneDelta = new InventorySync()
+		var inventoryDelta = new InventorySync()
 		{
 
 		};
 
 		// channel limbo inventory update; .
-		Game.Inventory.SyncInventoryFromCloud( items, cloudSceneDelta, clearExisting);
+		Game.Inventory.SyncInventoryFromCloud( items, inventoryDelta, clearExisting);
 
 		// Is there anything new on your local scene?  We have queued it up - send.
-		if (cloudSceneDelta.NotNull() && cloudSceneDelta.HasItems() )
+		if (inventoryDelta.NotNull() && inventoryDelta.HasItems() )
 		{
-			SyncLocalInventory(cloudSceneDelta);
+			SyncLocalInventory(inventoryDelta);
 		}
 	}
 
