@@ -2636,7 +2636,7 @@ StringTable.LocaliseWithInsertions(TermDefines.CLOUD_ACCOUNT_FB_LOGIN_MSG, new o
 	private bool HasPassedNoLoginPeriod()
 	{
 		// The first login prompt waits until at least four non-premium characters are unlocked.
-		return Game.Inventory.GetNumUnlockedNonPremium() >= 4;
+		return Game.Inventory.GetNumUnlockedNonPremium() >= BackendDefines.NUM_KONGS_FOR_LOGIN;
 	}
 
 	internal void TriggerManualRestore()
