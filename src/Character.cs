@@ -1627,10 +1627,10 @@ public class Character : EntityTemplated<CharacterTemplate>
 			velocity = GetJumpVector();
 			if (!Template.IsPlayable && Game.UI.InMenus)
 			{
-				bool character = false;
+				bool advance = false;
 				// In menus, a sling from a non-playable character counts as an input toward a code
 				// (TestCode). If it matches, the jump is cancelled.
-				if (Game.Instance.TestCode(this, MapDirection.ToDirection(-velocity), out character))
+				if (Game.Instance.TestCode(this, MapDirection.ToDirection(-velocity), out advance))
 				{
 					return Vector2.zero;
 				}
