@@ -132,8 +132,8 @@ public class CharacterPages : MonoBehaviour
 			var set = m_availableSets[(m_page+(i-1)).Wrap(0,m_availableSets.Count)];
 			// Only the landing character's own slot is flagged as free, so no duplicate is spawned
 			// where it will land.
-			var setToUse = m_skipToPremium ? null : m_characterLanding != null ? m_characterLanding.Template.Id : null;
-			m_pages[i].SetCharacterPage(set,setToUse);
+			var freeSlotCharacter = m_skipToPremium ? null : m_characterLanding != null ? m_characterLanding.Template.Id : null;
+			m_pages[i].SetCharacterPage(set,freeSlotCharacter);
 			Game.UI.CharacterSelect.SetPageTexture(i,set);
 		}
 		SetPagePositions();
