@@ -44,7 +44,7 @@ public class CharacterPages : MonoBehaviour
 	/// Three pages, with the centre one showing the current set and one on each side, recycled as
 	/// the view moves.
 	/// </summary>
-	private CharacterPage[] m_pages = new CharacterPage[3];
+	private CharacterPage[] m_pages = new CharacterPage[NUM_ACTUAL_PAGES];
 	private List<CharacterSet> m_availableSets = new List<CharacterSet>();
 
 	private const int NUM_ACTUAL_PAGES = 3;
