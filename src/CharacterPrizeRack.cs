@@ -6,8 +6,8 @@ using HeavyDutyInspector;
 /// </summary>
 public class CharacterPrizeRack : MonoBehaviour
 {
-  private GrabNode[] m_slots = new GrabNode[5];
-  private string[] m_prizes = new string[5];
+  private GrabNode[] m_slots = new GrabNode[LevelDefines.NUM_PRIZE_SLOTS];
+  private string[] m_prizes = new string[LevelDefines.NUM_PRIZE_SLOTS];
 
   [SerializeField]
   private float SPACING = 2f;
@@ -180,7 +180,7 @@ public class CharacterPrizeRack : MonoBehaviour
       {
         OnPrizeWon(i);
         // The slot is only reported to analytics when all five prizes are available.
-        if (Game.Offers.NumPrizesAvailable == 5)
+        if (Game.Offers.NumPrizesAvailable == LevelDefines.NUM_PRIZE_SLOTS)
         {
           AnalyticsEvents.ReportPachinkoSlot(i);
         }
