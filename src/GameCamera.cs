@@ -228,8 +228,7 @@ public class GameCamera : MonoBehaviour
             float blurRatio = (Mathf.Abs(speed) - m_minBlurSpeed) / (m_maxBlurSpeed - m_minBlurSpeed);
             blur.color = new Color(1, 1, 1, (blurRatio).ClampToCeiling(0.8f));
 
-            float y = 0.0f;
-            y = blur.uvRect.y;
+            float y = blur.uvRect.y;
             // Scrolls the texture by the frame's travel as a fraction of view height, so it moves
             // with the level.
             float offset = speed * blur.uvRect.size.y / this.Height;
