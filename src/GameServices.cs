@@ -76,7 +76,7 @@ public abstract class GameServices
 
 		public GameServicesDefines.Leaderboards LeaderboardId { get { return m_leaderboardId; } }
 		public UserScope UserScope { get { return m_userScope; } }
-		public TimeScope TimeSpan { get { return m_timeScope; } }
+		public TimeScope TimeScope { get { return m_timeScope; } }
 		public LoadResult Loadstate { get { return m_loadState; } }
 
 		public abstract string PlatformLeaderboardId { get; }

@@ -74,11 +74,11 @@ public class GameServicesGPGS : GameServices
 	protected override void PlatformLoadScores(LeaderboardBase leaderboard)
 	{
 		GPGLeaderboardTimeScope timeScope = GPGLeaderboardTimeScope.AllTime;
-		if (leaderboard.TimeSpan == TimeScope.Today)
+		if (leaderboard.TimeScope == TimeScope.Today)
 		{
 			timeScope = GPGLeaderboardTimeScope.Today;
 		}
-		else if (leaderboard.TimeSpan == TimeScope.Week)
+		else if (leaderboard.TimeScope == TimeScope.Week)
 		{
 			timeScope = GPGLeaderboardTimeScope.Week;
 		}

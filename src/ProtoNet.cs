@@ -232,7 +232,7 @@ public class ProtoNet : GameServices
     protected override void PlatformLoadScores(LeaderboardBase leaderboard)
     {
         string id = leaderboard.PlatformLeaderboardId;
-        RetrieveScores(leaderboard.LeaderboardId, leaderboard.TimeSpan);
+        RetrieveScores(leaderboard.LeaderboardId, leaderboard.TimeScope);
     }
 
     /// <summary>
