@@ -100,10 +100,10 @@ public class DailyChallengeManager {
 		/// endTime is milliseconds since the Unix epoch; each millisecond is 10,000 ticks, added to
 		/// the tick count of the epoch.
 		/// </summary>
-		public static DateTime GetRollOverTimeFromChallengeMillis(long ticks)
+		public static DateTime GetRollOverTimeFromChallengeMillis(long millis)
 		{
 			long epoch = Utils.GetTotalTicksTillEpoch();
-			return new DateTime(epoch + ticks * TimeSpan.TicksPerMillisecond);
+			return new DateTime(epoch + millis * TimeSpan.TicksPerMillisecond);
 		}
 		
 		void SetRolloverTime()
