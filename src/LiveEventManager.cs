@@ -1362,8 +1362,7 @@ public class LiveEventManager
 				// The start alarm is the time until start added to the device's local clock, and
 				// is then moved by the platform to a reasonable hour.
 				alarmTime = new DateTime?(DateTime.Now + timeUntilStart);
-				DateTime restkitTime = NativeUtils.AdjustPushToReasonableTime(alarmTime.Value);
-				alarmTime = new DateTime?(restkitTime);
+				alarmTime = new DateTime?(NativeUtils.AdjustPushToReasonableTime(alarmTime.Value));
 				NativeUtils.NotificationSet(5, this.GetTitle(false), StringTable.Localise(notification_string), "notify_sling", "notify_icon", 1, alarmTime.Value, DateTime.Now);
 			}
 			else
@@ -1382,11 +1381,11 @@ public class LiveEventManager
 						alertNoticePeriod = TimeSpan.FromHours(1.0);
 					}
 					alarmTime = new DateTime?(DateTime.Now + alertNoticePeriod);
-					DateTime restkitTime2 = NativeUtils.AdjustPushToReasonableTime(alarmTime.Value);
+					DateTime adjustedAlarmTime = NativeUtils.AdjustPushToReasonableTime(alarmTime.Value);
 					TimeSpan? adjustedNoticePeriod;
 					if (alarmTime.HasValue)
 					{
-						adjustedNoticePeriod = new TimeSpan?(restkitTime2 - alarmTime.GetValueOrDefault());
+						adjustedNoticePeriod = new TimeSpan?(adjustedAlarmTime - alarmTime.GetValueOrDefault());
 					}
 					else
 					{
@@ -1398,7 +1397,7 @@ public class LiveEventManager
 					if (adjustedNoticePeriod.HasValue && adjustedNoticePeriod.GetValueOrDefault() < durationRemaining - TimeSpan.FromHours(2.0))
 					{
 						notification_string = TermDefines.EVENT_ENDING_NOTIFICATION;
-						alarmTime = new DateTime?(restkitTime2);
+						alarmTime = new DateTime?(adjustedAlarmTime);
 						NativeUtils.NotificationSet(5, this.GetTitle(false), StringTable.Localise(notification_string), "notify_sling", "notify_icon", 1, alarmTime.Value, DateTime.Now);
 					}
 				}
