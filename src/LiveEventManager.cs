@@ -1363,7 +1363,7 @@ public class LiveEventManager
 				// is then moved by the platform to a reasonable hour.
 				alarmTime = new DateTime?(DateTime.Now + timeUntilStart);
 				alarmTime = new DateTime?(NativeUtils.AdjustPushToReasonableTime(alarmTime.Value));
-				NativeUtils.NotificationSet(5, this.GetTitle(false), StringTable.Localise(notification_string), "notify_sling", "notify_icon", 1, alarmTime.Value, DateTime.Now);
+				NativeUtils.NotificationSet(NotificationDefines.NOTIFY_ID_LIVE_EVENTS, this.GetTitle(false), StringTable.Localise(notification_string), "notify_sling", "notify_icon", 1, alarmTime.Value, DateTime.Now);
 			}
 			else
 			{
@@ -1398,7 +1398,7 @@ public class LiveEventManager
 					{
 						notification_string = TermDefines.EVENT_ENDING_NOTIFICATION;
 						alarmTime = new DateTime?(adjustedAlarmTime);
-						NativeUtils.NotificationSet(5, this.GetTitle(false), StringTable.Localise(notification_string), "notify_sling", "notify_icon", 1, alarmTime.Value, DateTime.Now);
+						NativeUtils.NotificationSet(NotificationDefines.NOTIFY_ID_LIVE_EVENTS, this.GetTitle(false), StringTable.Localise(notification_string), "notify_sling", "notify_icon", 1, alarmTime.Value, DateTime.Now);
 					}
 				}
 			}
