@@ -1583,8 +1583,7 @@ public class LiveEventManager
 
         internal bool EndsOnQuestComplete()
         {
-            bool x = true;
-            return this.endOnComplete == x;
+            return this.endOnComplete;
         }
 
         internal int GetTotalQuestCollectables()
