@@ -659,16 +659,16 @@ public class LiveEventManager
 
 		internal static LiveEventManager.LiveEvent LoadCurrentEvent()
 		{
-			LiveEventManager.EventDefinition a = null;
+			LiveEventManager.EventDefinition definition = null;
 			try
 			{
-				a = global::UnityEngine.JsonUtility.FromJson<LiveEventManager.EventDefinition>(Game.Save.GetStringValue(GameSave.KeyString.EVENT_CURRENT));
+				definition = global::UnityEngine.JsonUtility.FromJson<LiveEventManager.EventDefinition>(Game.Save.GetStringValue(GameSave.KeyString.EVENT_CURRENT));
 			}
 			catch
 			{
 				Debug.Log("Live Events - No Current Event Data found in save file");
 			}
-			if (a.NotNull<LiveEventManager.EventDefinition>())
+			if (definition.NotNull<LiveEventManager.EventDefinition>())
 			{
 				LiveEventManager.EventState event_State = null;
 				try
@@ -683,11 +683,11 @@ public class LiveEventManager
 				{
 					// A definition found without saved state starts a fresh state, which takes the
 					// current UTC offset.
-					return new LiveEventManager.LiveEvent(a, event_State);
+					return new LiveEventManager.LiveEvent(definition, event_State);
 				}
 				else
 				{
-					return new LiveEventManager.LiveEvent(a);
+					return new LiveEventManager.LiveEvent(definition);
 				}
 			}
 			else
