@@ -739,13 +739,11 @@ public class LiveEventManager
 		/// </summary>
 		private DateTime CalculateEndTime()
 		{
-			DateTime durationEnd;
 			DateTime time_now = this.AdjustedLocalTime();
 			DateTime periodEnd = this.GetEventPeriodEnd();
 			if (this.m_definition.fixedDurationSeconds > 0f)
 			{
-				durationEnd = this.m_state.dateEndTicks > 0L ? new DateTime(this.m_state.dateEndTicks) : time_now + TimeSpan.FromSeconds((double)this.m_definition.fixedDurationSeconds);
-				return durationEnd;
+				return this.m_state.dateEndTicks > 0L ? new DateTime(this.m_state.dateEndTicks) : time_now + TimeSpan.FromSeconds((double)this.m_definition.fixedDurationSeconds);
 			}
 			else
 			{
