@@ -154,8 +154,8 @@ public class GameStateDailyChallenge : GameStateBase
 				// is known.
 				if(FinishHeight.HasValue)
 				{
-					float? squishedLimit = FinishHeight;
-					if(squishedLimit.HasValue && (Game.Player.Position.y > squishedLimit.Value))
+					float? finishHeight = FinishHeight;
+					if(finishHeight.HasValue && (Game.Player.Position.y > finishHeight.Value))
 					{
 						Game.Player.StopBoosting();
 						if(m_finishNode != null)
