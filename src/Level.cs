@@ -576,8 +576,7 @@ public class Level : MonoBehaviour
 			record = new SoundRecord();
 			m_persistentSoundRecords[sound] = record;
 		}
-		var vol = (Game.Instance.GetVolumeFalloff(height) * volume);
-		record.volume = vol;
+		record.volume = Game.Instance.GetVolumeFalloff(height) * volume;
 	}
 
 	/// <summary>
