@@ -533,9 +533,8 @@ public class Level : MonoBehaviour
 		while (iter.MoveNext())
 		{
 			SoundRecord record;
-			var kvp = iter.Current;
 
-			record = kvp.Value;
+			record = iter.Current.Value;
 			bool notNull = record.m_cue.NotNull() && record.m_cue.ActingVariation.NotNull();
 			// A sound is restarted once its reported volume is above 0.05 and it is not playing.
 			// It is stopped only at zero or below. Between the two it keeps whatever state it
