@@ -1056,7 +1056,7 @@ public class Inventory : MonoBehaviour {
 		do {
 			maxTries--;
 			hatIdx++;
-			hatIdx = hatIdx.Wrap(0,7);
+			hatIdx = hatIdx.Wrap(0,(int)HatDefines.HatId.TOTAL);
 			var newHat = (HatDefines.HatId)hatIdx;
 			if(HasCharacterGotHat(template, newHat) && template.HasHatSupport(newHat)) {
 				break;
@@ -1078,7 +1078,7 @@ public class Inventory : MonoBehaviour {
 		do {
 			maxTries--;
 			hatIdx++;
-			hatIdx = hatIdx.Wrap(0,7);
+			hatIdx = hatIdx.Wrap(0,(int)HatDefines.HatId.TOTAL);
 			var newHat = (HatDefines.HatId)hatIdx;
 			if (HasCharacterGotHat(template, newHat) && template.HasHatSupport(newHat)) {
 				break;
@@ -1125,7 +1125,7 @@ public class Inventory : MonoBehaviour {
 	internal bool HasCurrentCharacterGotAllNaturalHats() {
 		var cCharacter = Game.Player;
 		if(cCharacter.NotNullOrDespawned()) {
-			for(int i=1;i<7;i++) {
+			for(int i=(int)HatDefines.HatId.FIRST_NON_NULL;i<(int)HatDefines.HatId.TOTAL;i++) {
 				if(IsNaturallyOccuring((HatDefines.HatId)i) && cCharacter.Template.HasHatSupport((HatDefines.HatId)i) && cCharacter.Template.HasGotHat((HatDefines.HatId)i) == false) {
 					return false;
 				}
@@ -1139,7 +1139,7 @@ public class Inventory : MonoBehaviour {
 	/// </summary>
 	internal HatDefines.HatId GetRandomLockedHat(CharacterTemplate template) {
 		var unlockedList = new List<HatDefines.HatId>();
-		for (int i = 1; i < 7; i++) {
+		for (int i = (int)HatDefines.HatId.FIRST_NON_NULL; i < (int)HatDefines.HatId.TOTAL; i++) {
 			if (template.HasHatSupport((HatDefines.HatId)i) && !HasCharacterGotHat(template, (HatDefines.HatId)i) && IsNaturallyOccuring((HatDefines.HatId)i)) {
 				unlockedList.Add((HatDefines.HatId)i);
 			}
@@ -1161,7 +1161,7 @@ public class Inventory : MonoBehaviour {
 
 	internal HatDefines.HatId GetRandomUnlockedHatIncludingNoHat(CharacterTemplate template) {
 		var unlockedList = new List<HatDefines.HatId>();
-		for(int i=0;i<7;i++) {
+		for(int i=0;i<(int)HatDefines.HatId.TOTAL;i++) {
 			if(template.HasHatSupport((HatDefines.HatId)i) && HasCharacterGotHat(template, (HatDefines.HatId)i)) {
 				unlockedList.Add((HatDefines.HatId)i);				
 			}
