@@ -1263,13 +1263,13 @@ public class Inventory : MonoBehaviour {
 		if(items.NotNull()) {
 			// These lists hold the unlocked items. Whatever is still in them after the loop exists
 			// only locally.
-			var lockedCharactersBeforeSync = new List<CharacterTemplate>(UnlockedCharacters.Count);
+			var unlockedCharactersBeforeSync = new List<CharacterTemplate>(UnlockedCharacters.Count);
 			for(int i=0; i<UnlockedCharacters.Count;i++) {
-				lockedCharactersBeforeSync.Add(UnlockedCharacters[i]);
+				unlockedCharactersBeforeSync.Add(UnlockedCharacters[i]);
 			}
-			var lockedThemesBeforeSync = new List<ThemeTemplate>(UnlockedThemes.Count);
+			var unlockedThemesBeforeSync = new List<ThemeTemplate>(UnlockedThemes.Count);
 			for (int i = 0; i < UnlockedThemes.Count; i++) {
-				lockedThemesBeforeSync.Add(UnlockedThemes[i]);
+				unlockedThemesBeforeSync.Add(UnlockedThemes[i]);
 			}
 			for(int i=0; i<items.Count; i++) {
 				var inst = items[i];
@@ -1280,10 +1280,10 @@ public class Inventory : MonoBehaviour {
 							Debug.Log("CloudSyncGoogle Local Unlocked Theme" + theme.Id);
 						}
 						// remove from local out of sync list
-						for (int j = 0; j < lockedThemesBeforeSync.Count; j++) {
-							var unlocksTheme = lockedThemesBeforeSync[j];
+						for (int j = 0; j < unlockedThemesBeforeSync.Count; j++) {
+							var unlocksTheme = unlockedThemesBeforeSync[j];
 							if (unlocksTheme.Id == theme.Id) {
-								lockedThemesBeforeSync.RemoveAt(j);
+								unlockedThemesBeforeSync.RemoveAt(j);
 								break;
 							}
 						}
@@ -1296,13 +1296,13 @@ public class Inventory : MonoBehaviour {
 					}
 					var chaTpl = GetCharacterById(inst.ItemId );
 					// remove from local out of sync list
-					for(int j=0; j<lockedCharactersBeforeSync.Count; j++) {
-						var unlocksCar = lockedCharactersBeforeSync[j];
+					for(int j=0; j<unlockedCharactersBeforeSync.Count; j++) {
+						var unlocksCar = unlockedCharactersBeforeSync[j];
 						if(unlocksCar.Id == inst.ItemId) {
 							// Because unlockBits always includes bit 1, this check is always true,
 							// so any character the server returns is removed from the upload list.
 							if (unlocksCar.GetUnlockBits() == 0 || unlockBits > 0) { // if unlocked or granted
-								lockedCharactersBeforeSync.RemoveAt(j);
+								unlockedCharactersBeforeSync.RemoveAt(j);
 								break;
 							}
 						}
@@ -1311,17 +1311,17 @@ public class Inventory : MonoBehaviour {
 				}
 			}
 			Game.Offers.ValidatePrizes();
-			for (int i = 0; i < lockedCharactersBeforeSync.Count; i++) {
+			for (int i = 0; i < unlockedCharactersBeforeSync.Count; i++) {
 				var newItem = new BackendManager.InventorySync.Item();
-				newItem.id = lockedCharactersBeforeSync[i].Id;
-				newItem.customData = HatDefines.GetCustomDataFromBits(lockedCharactersBeforeSync[i].GetUnlockBits());
+				newItem.id = unlockedCharactersBeforeSync[i].Id;
+				newItem.customData = HatDefines.GetCustomDataFromBits(unlockedCharactersBeforeSync[i].GetUnlockBits());
 				inventorySync.newItems.Add(newItem);
 			}
-			for (int i = 0; i < lockedThemesBeforeSync.Count; i++) {
+			for (int i = 0; i < unlockedThemesBeforeSync.Count; i++) {
 				// Theme 0 is always unlocked locally, so it is never uploaded.
-				if (lockedThemesBeforeSync[i] != Game.Inventory.GetNormalDefaultTheme()) { // its default
+				if (unlockedThemesBeforeSync[i] != Game.Inventory.GetNormalDefaultTheme()) { // its default
 					var newItem = new BackendManager.InventorySync.Item();
-					newItem.id = lockedThemesBeforeSync[i].Id;
+					newItem.id = unlockedThemesBeforeSync[i].Id;
 					newItem.customData = HatDefines.GetCustomDataFromBits(1);
 					inventorySync.newItems.Add(newItem);
 				}
