@@ -1343,8 +1343,8 @@ public class Inventory : MonoBehaviour {
 		}
 		InitCharacterLists();
 		for (int i = 0; i < m_unlockedThemes.Count; i++) {
-			var cha = m_unlockedThemes[i];
-			Game.Save.SetIntValue(cha.Id, 0);
+			var theme = m_unlockedThemes[i];
+			Game.Save.SetIntValue(theme.Id, 0);
 		}
 		UpdateUnlockedThemes();
 	}
