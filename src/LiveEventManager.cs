@@ -659,16 +659,16 @@ public class LiveEventManager
 
 		internal static LiveEventManager.LiveEvent LoadCurrentEvent()
 		{
-			LiveEventManager.EventDefinition a = null;
+			LiveEventManager.EventDefinition definition = null;
 			try
 			{
-				a = global::UnityEngine.JsonUtility.FromJson<LiveEventManager.EventDefinition>(Game.Save.GetStringValue(GameSave.KeyString.EVENT_CURRENT));
+				definition = global::UnityEngine.JsonUtility.FromJson<LiveEventManager.EventDefinition>(Game.Save.GetStringValue(GameSave.KeyString.EVENT_CURRENT));
 			}
 			catch
 			{
 				Debug.Log("Live Events - No Current Event Data found in save file");
 			}
-			if (a.NotNull<LiveEventManager.EventDefinition>())
+			if (definition.NotNull<LiveEventManager.EventDefinition>())
 			{
 				LiveEventManager.EventState event_State = null;
 				try
@@ -683,11 +683,11 @@ public class LiveEventManager
 				{
 					// A definition found without saved state starts a fresh state, which takes the
 					// current UTC offset.
-					return new LiveEventManager.LiveEvent(a, event_State);
+					return new LiveEventManager.LiveEvent(definition, event_State);
 				}
 				else
 				{
-					return new LiveEventManager.LiveEvent(a);
+					return new LiveEventManager.LiveEvent(definition);
 				}
 			}
 			else
@@ -739,13 +739,11 @@ public class LiveEventManager
 		/// </summary>
 		private DateTime CalculateEndTime()
 		{
-			DateTime durationEnd;
 			DateTime time_now = this.AdjustedLocalTime();
 			DateTime periodEnd = this.GetEventPeriodEnd();
 			if (this.m_definition.fixedDurationSeconds > 0f)
 			{
-				durationEnd = this.m_state.dateEndTicks > 0L ? new DateTime(this.m_state.dateEndTicks) : time_now + TimeSpan.FromSeconds((double)this.m_definition.fixedDurationSeconds);
-				return durationEnd;
+				return this.m_state.dateEndTicks > 0L ? new DateTime(this.m_state.dateEndTicks) : time_now + TimeSpan.FromSeconds((double)this.m_definition.fixedDurationSeconds);
 			}
 			else
 			{
@@ -1362,9 +1360,8 @@ public class LiveEventManager
 				// The start alarm is the time until start added to the device's local clock, and
 				// is then moved by the platform to a reasonable hour.
 				alarmTime = new DateTime?(DateTime.Now + timeUntilStart);
-				DateTime restkitTime = NativeUtils.AdjustPushToReasonableTime(alarmTime.Value);
-				alarmTime = new DateTime?(restkitTime);
-				NativeUtils.NotificationSet(5, this.GetTitle(false), StringTable.Localise(notification_string), "notify_sling", "notify_icon", 1, alarmTime.Value, DateTime.Now);
+				alarmTime = new DateTime?(NativeUtils.AdjustPushToReasonableTime(alarmTime.Value));
+				NativeUtils.NotificationSet(NotificationDefines.NOTIFY_ID_LIVE_EVENTS, this.GetTitle(false), StringTable.Localise(notification_string), "notify_sling", "notify_icon", 1, alarmTime.Value, DateTime.Now);
 			}
 			else
 			{
@@ -1382,11 +1379,11 @@ public class LiveEventManager
 						alertNoticePeriod = TimeSpan.FromHours(1.0);
 					}
 					alarmTime = new DateTime?(DateTime.Now + alertNoticePeriod);
-					DateTime restkitTime2 = NativeUtils.AdjustPushToReasonableTime(alarmTime.Value);
+					DateTime adjustedAlarmTime = NativeUtils.AdjustPushToReasonableTime(alarmTime.Value);
 					TimeSpan? adjustedNoticePeriod;
 					if (alarmTime.HasValue)
 					{
-						adjustedNoticePeriod = new TimeSpan?(restkitTime2 - alarmTime.GetValueOrDefault());
+						adjustedNoticePeriod = new TimeSpan?(adjustedAlarmTime - alarmTime.GetValueOrDefault());
 					}
 					else
 					{
@@ -1398,8 +1395,8 @@ public class LiveEventManager
 					if (adjustedNoticePeriod.HasValue && adjustedNoticePeriod.GetValueOrDefault() < durationRemaining - TimeSpan.FromHours(2.0))
 					{
 						notification_string = TermDefines.EVENT_ENDING_NOTIFICATION;
-						alarmTime = new DateTime?(restkitTime2);
-						NativeUtils.NotificationSet(5, this.GetTitle(false), StringTable.Localise(notification_string), "notify_sling", "notify_icon", 1, alarmTime.Value, DateTime.Now);
+						alarmTime = new DateTime?(adjustedAlarmTime);
+						NativeUtils.NotificationSet(NotificationDefines.NOTIFY_ID_LIVE_EVENTS, this.GetTitle(false), StringTable.Localise(notification_string), "notify_sling", "notify_icon", 1, alarmTime.Value, DateTime.Now);
 					}
 				}
 			}
@@ -1584,8 +1581,7 @@ public class LiveEventManager
 
         internal bool EndsOnQuestComplete()
         {
-            bool x = true;
-            return this.endOnComplete == x;
+            return this.endOnComplete;
         }
 
         internal int GetTotalQuestCollectables()
