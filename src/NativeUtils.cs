@@ -94,13 +94,13 @@ public static class NativeUtils {
     /// </summary>
     public static DateTime AdjustPushToReasonableTime(DateTime pCurrentPushTime) {
         DateTime adjustedDate = pCurrentPushTime;
-        if ( pCurrentPushTime.Hour < 8 ) {
+        if ( pCurrentPushTime.Hour < NotificationDefines.MIN_PUSH_HOUR ) {
             // Before 08:00, adding the missing hours keeps the minutes; 05:30 becomes 08:30.
-            adjustedDate = adjustedDate.AddHours( 8 - pCurrentPushTime.Hour );
-        } else if ( pCurrentPushTime.Hour > 21 ) { // after 21:00, next day at 8am
+            adjustedDate = adjustedDate.AddHours( NotificationDefines.MIN_PUSH_HOUR - pCurrentPushTime.Hour );
+        } else if ( pCurrentPushTime.Hour > NotificationDefines.MAX_PUSH_HOUR ) { // after 21:00, next day at 8am
             // From 22:00 onward it becomes 08:00 the next day, seconds dropped.
             adjustedDate = adjustedDate.AddDays(1);
-            adjustedDate = new DateTime(adjustedDate.Year, adjustedDate.Month, adjustedDate.Day, 08, 00, 00);
+            adjustedDate = new DateTime(adjustedDate.Year, adjustedDate.Month, adjustedDate.Day, NotificationDefines.MIN_PUSH_HOUR, 00, 00);
         }
 
         return adjustedDate;
