@@ -208,11 +208,11 @@ public static class NativeUtils {
 
     public static void NotificationClearPending() {
         // Cancels ids 1 to 5 only; notifications set with other ids stay pending.
-        EtceteraAndroid.cancelNotification( 1 );
-        EtceteraAndroid.cancelNotification( 2 );
-        EtceteraAndroid.cancelNotification( 3 );
-        EtceteraAndroid.cancelNotification( 4 );
-        EtceteraAndroid.cancelNotification( 5 );
+        EtceteraAndroid.cancelNotification( NotificationDefines.NOTIFY_ID_LUCKY_SLING );
+        EtceteraAndroid.cancelNotification( NotificationDefines.NOTIFY_ID_PRIZES );
+        EtceteraAndroid.cancelNotification( NotificationDefines.NOTIFY_ID_LUCKY_SLING_WEEKLY );
+        EtceteraAndroid.cancelNotification( NotificationDefines.NOTIFY_ID_DAILY_CHALLENGE_ROLLOVER );
+        EtceteraAndroid.cancelNotification( NotificationDefines.NOTIFY_ID_LIVE_EVENTS );
     }
 
     public static void NotificationClearCurrent() {
