@@ -1467,12 +1467,12 @@ public class OfferManager : MonoBehaviour
 		
 		luckySlingEvent = NativeUtils.AdjustPushToReasonableTime(luckySlingEvent);
 		
-		NativeUtils.NotificationSet(1, StringTable.Localise("GAME/NOTE_LUCKY_SLING_MSG"), 
+		NativeUtils.NotificationSet(NotificationDefines.NOTIFY_ID_LUCKY_SLING, StringTable.Localise("GAME/NOTE_LUCKY_SLING_MSG"), 
 			StringTable.Localise("GAME/NOTE_LUCKY_SLING_TITLE"), "notify_sling",	
 		    "notify_icon", 1, luckySlingEvent, System.DateTime.Now);
 		
 		//give it another go in a week.
-		NativeUtils.NotificationSet(3, StringTable.Localise("GAME/NOTE_LUCKY_SLING_MSG"), 
+		NativeUtils.NotificationSet(NotificationDefines.NOTIFY_ID_LUCKY_SLING_WEEKLY, StringTable.Localise("GAME/NOTE_LUCKY_SLING_MSG"), 
 			StringTable.Localise("GAME/NOTE_LUCKY_SLING_TITLE"), "notify_sling",	
 		    "notify_icon", 1, luckySlingEvent.AddDays(7), System.DateTime.Now);
 
@@ -1488,7 +1488,7 @@ public class OfferManager : MonoBehaviour
 			
 			String notificationPrizeMessage = (GetNotificationTextPrizes());
 				
-			NativeUtils.NotificationSet(2, notificationPrizeMessage, 
+			NativeUtils.NotificationSet(NotificationDefines.NOTIFY_ID_PRIZES, notificationPrizeMessage, 
 			StringTable.Localise("GAME/NOTE_PRIZES_TITLE"), "notify_prizes",	
 		    "notify_icon", 1, newPrizes,	System.DateTime.Now);
 		}
