@@ -435,8 +435,7 @@ public class OfferManager : MonoBehaviour
 	
 	public DateTime GetNow()
 	{
-		DateTime foo = UnbiasedTime.Instance.Now();
-		return foo.AddSeconds(m_networkTimeOffset);
+		return UnbiasedTime.Instance.Now().AddSeconds(m_networkTimeOffset);
 	}
 	
 	public TimeSpan GetTimeTillRolloverNewPrizes()
@@ -2529,9 +2528,7 @@ public class OfferManager : MonoBehaviour
 		
 		public bool IsFalse(Offer offer)
 		{
-			OfferConditionType foo = m_type;
-			
-			switch(foo)
+			switch(m_type)
 			{
 				case OfferConditionType.COINS_MIN:
 					return Game.Inventory.SessionCoins <	m_value;
