@@ -1354,8 +1354,8 @@ public class OfferManager : MonoBehaviour
 			{
 				if(m_dailyWinnableCharactersNext[i].NotNullOrEmpty())
 				{
-					CharacterTemplate foo = Game.Entities.GetTemplate<CharacterTemplate>("character", m_dailyWinnableCharactersNext[i]);
-					if(foo && foo.IsPlayable)
+					CharacterTemplate character = Game.Entities.GetTemplate<CharacterTemplate>("character", m_dailyWinnableCharactersNext[i]);
+					if(character && character.IsPlayable)
 					{
 						count++;
 					}
@@ -1376,11 +1376,11 @@ public class OfferManager : MonoBehaviour
 			{
 				if(m_dailyWinnableCharactersNext[i].NotNullOrEmpty())
 				{
-					CharacterTemplate foo = Game.Entities.GetTemplate<CharacterTemplate>("character", m_dailyWinnableCharactersNext[i]);
+					CharacterTemplate character = Game.Entities.GetTemplate<CharacterTemplate>("character", m_dailyWinnableCharactersNext[i]);
 					
-					if(foo && foo.m_prizeBonus == NonCharacterPrizes.THEME)
+					if(character && character.m_prizeBonus == NonCharacterPrizes.THEME)
 					{
-						rareChar = foo;
+						rareChar = character;
 						return true;
 					}
 				}
@@ -1895,15 +1895,15 @@ public class OfferManager : MonoBehaviour
 		
 		index = (index + direction).Wrap (0, m_themeOffers.Count);
 		
-		ThemeOffer foo = m_themeOffers[index];
+		ThemeOffer offer = m_themeOffers[index];
 		
 		// Skip Themes
-		if (!foo.IsOfferValid())
+		if (!offer.IsOfferValid())
 			return SelectNextThemeOffer (direction + direction.Sign());
 		
-		SelectThemeOffer (foo);
+		SelectThemeOffer (offer);
 		
-		return foo;
+		return offer;
 	}
 	
 	private void SelectThemeOffer(ThemeOffer offer)
@@ -1921,9 +1921,9 @@ public class OfferManager : MonoBehaviour
 	
 	public ThemeOffer SelectThemeBundleOffer()
 	{
-		ThemeOffer foo = GetThemeBundle();
-		SelectThemeOffer (foo);
-		return foo;
+		ThemeOffer bundle = GetThemeBundle();
+		SelectThemeOffer (bundle);
+		return bundle;
 	}
 	
 	public bool HasUnviewedThemes()
