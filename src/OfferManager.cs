@@ -266,12 +266,12 @@ public class OfferManager : MonoBehaviour
 	
 	public string GetNextLockedThemePrize()
 	{
-		int[] lessonIndices = new int[m_themeOffers.Count];
-		Utils.RandomIndices (ref lessonIndices);
+		int[] themeOfferIndices = new int[m_themeOffers.Count];
+		Utils.RandomIndices (ref themeOfferIndices);
 		
-		for (int i = 0; i < lessonIndices.Length; ++i)
+		for (int i = 0; i < themeOfferIndices.Length; ++i)
 		{
-			ThemeOffer offer		 		 = m_themeOffers[lessonIndices[i]];
+			ThemeOffer offer		 		 = m_themeOffers[themeOfferIndices[i]];
 			if (ExtensionsObject.NotNull (offer) && !offer.m_isFreePurchase)
 			{
 				ThemeTemplate theme = offer.m_theme;
