@@ -1885,7 +1885,7 @@ public class OfferManager : MonoBehaviour
 		int index = 0;
 		for (int i = 0; i < m_themeOffers.Count; i++)
 		{
-			if ((object)m_themeOffers[i] == (object)m_currentOffer
+			if (m_themeOffers[i] == m_currentOffer
 				|| (m_currentOffer == null && m_themeOffers[i].m_theme == Game.Inventory.CurrentTheme))
 			{
 				index = i;
