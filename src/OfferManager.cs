@@ -1305,7 +1305,7 @@ public class OfferManager : MonoBehaviour
 	{
 		if ( particleName.NotNullOrEmpty() )
 		{
-			EntityParticle		particle =  Game.Entities.SpawnParticle (particleName, new Vector3 (0, Game.Camera.BoundNorth + 1, 0)) as EntityParticle;
+			EntityParticle		particle =  Game.Entities.SpawnParticle (particleName, new Vector3 (0, Game.Camera.BoundNorth + 1, 0));
 			
 			if (ExtensionsObject.NotNull (particle))
 			{
