@@ -266,12 +266,12 @@ public class OfferManager : MonoBehaviour
 	
 	public string GetNextLockedThemePrize()
 	{
-		int[] lessonIndices = new int[m_themeOffers.Count];
-		Utils.RandomIndices (ref lessonIndices);
+		int[] themeOfferIndices = new int[m_themeOffers.Count];
+		Utils.RandomIndices (ref themeOfferIndices);
 		
-		for (int i = 0; i < lessonIndices.Length; ++i)
+		for (int i = 0; i < themeOfferIndices.Length; ++i)
 		{
-			ThemeOffer offer		 		 = m_themeOffers[lessonIndices[i]];
+			ThemeOffer offer		 		 = m_themeOffers[themeOfferIndices[i]];
 			if (ExtensionsObject.NotNull (offer) && !offer.m_isFreePurchase)
 			{
 				ThemeTemplate theme = offer.m_theme;
@@ -435,8 +435,7 @@ public class OfferManager : MonoBehaviour
 	
 	public DateTime GetNow()
 	{
-		DateTime foo = UnbiasedTime.Instance.Now();
-		return foo.AddSeconds(m_networkTimeOffset);
+		return UnbiasedTime.Instance.Now().AddSeconds(m_networkTimeOffset);
 	}
 	
 	public TimeSpan GetTimeTillRolloverNewPrizes()
@@ -1306,7 +1305,7 @@ public class OfferManager : MonoBehaviour
 	{
 		if ( particleName.NotNullOrEmpty() )
 		{
-			EntityParticle		particle =  Game.Entities.SpawnParticle (particleName, new Vector3 (0, Game.Camera.BoundNorth + 1, 0)) as EntityParticle;
+			EntityParticle		particle =  Game.Entities.SpawnParticle (particleName, new Vector3 (0, Game.Camera.BoundNorth + 1, 0));
 			
 			if (ExtensionsObject.NotNull (particle))
 			{
@@ -1355,8 +1354,8 @@ public class OfferManager : MonoBehaviour
 			{
 				if(m_dailyWinnableCharactersNext[i].NotNullOrEmpty())
 				{
-					CharacterTemplate foo = Game.Entities.GetTemplate<CharacterTemplate>("character", m_dailyWinnableCharactersNext[i]);
-					if(foo && foo.IsPlayable)
+					CharacterTemplate character = Game.Entities.GetTemplate<CharacterTemplate>("character", m_dailyWinnableCharactersNext[i]);
+					if(character && character.IsPlayable)
 					{
 						count++;
 					}
@@ -1377,11 +1376,11 @@ public class OfferManager : MonoBehaviour
 			{
 				if(m_dailyWinnableCharactersNext[i].NotNullOrEmpty())
 				{
-					CharacterTemplate foo = Game.Entities.GetTemplate<CharacterTemplate>("character", m_dailyWinnableCharactersNext[i]);
+					CharacterTemplate character = Game.Entities.GetTemplate<CharacterTemplate>("character", m_dailyWinnableCharactersNext[i]);
 					
-					if(foo && foo.m_prizeBonus == NonCharacterPrizes.THEME)
+					if(character && character.m_prizeBonus == NonCharacterPrizes.THEME)
 					{
-						rareChar = foo;
+						rareChar = character;
 						return true;
 					}
 				}
@@ -1467,12 +1466,12 @@ public class OfferManager : MonoBehaviour
 		
 		luckySlingEvent = NativeUtils.AdjustPushToReasonableTime(luckySlingEvent);
 		
-		NativeUtils.NotificationSet(1, StringTable.Localise("GAME/NOTE_LUCKY_SLING_MSG"), 
+		NativeUtils.NotificationSet(NotificationDefines.NOTIFY_ID_LUCKY_SLING, StringTable.Localise("GAME/NOTE_LUCKY_SLING_MSG"), 
 			StringTable.Localise("GAME/NOTE_LUCKY_SLING_TITLE"), "notify_sling",	
 		    "notify_icon", 1, luckySlingEvent, System.DateTime.Now);
 		
 		//give it another go in a week.
-		NativeUtils.NotificationSet(3, StringTable.Localise("GAME/NOTE_LUCKY_SLING_MSG"), 
+		NativeUtils.NotificationSet(NotificationDefines.NOTIFY_ID_LUCKY_SLING_WEEKLY, StringTable.Localise("GAME/NOTE_LUCKY_SLING_MSG"), 
 			StringTable.Localise("GAME/NOTE_LUCKY_SLING_TITLE"), "notify_sling",	
 		    "notify_icon", 1, luckySlingEvent.AddDays(7), System.DateTime.Now);
 
@@ -1488,7 +1487,7 @@ public class OfferManager : MonoBehaviour
 			
 			String notificationPrizeMessage = (GetNotificationTextPrizes());
 				
-			NativeUtils.NotificationSet(2, notificationPrizeMessage, 
+			NativeUtils.NotificationSet(NotificationDefines.NOTIFY_ID_PRIZES, notificationPrizeMessage, 
 			StringTable.Localise("GAME/NOTE_PRIZES_TITLE"), "notify_prizes",	
 		    "notify_icon", 1, newPrizes,	System.DateTime.Now);
 		}
@@ -1886,7 +1885,7 @@ public class OfferManager : MonoBehaviour
 		int index = 0;
 		for (int i = 0; i < m_themeOffers.Count; i++)
 		{
-			if ((object)m_themeOffers[i] == (object)m_currentOffer
+			if (m_themeOffers[i] == m_currentOffer
 				|| (m_currentOffer == null && m_themeOffers[i].m_theme == Game.Inventory.CurrentTheme))
 			{
 				index = i;
@@ -1896,15 +1895,15 @@ public class OfferManager : MonoBehaviour
 		
 		index = (index + direction).Wrap (0, m_themeOffers.Count);
 		
-		ThemeOffer foo = m_themeOffers[index];
+		ThemeOffer offer = m_themeOffers[index];
 		
 		// Skip Themes
-		if (!foo.IsOfferValid())
+		if (!offer.IsOfferValid())
 			return SelectNextThemeOffer (direction + direction.Sign());
 		
-		SelectThemeOffer (foo);
+		SelectThemeOffer (offer);
 		
-		return foo;
+		return offer;
 	}
 	
 	private void SelectThemeOffer(ThemeOffer offer)
@@ -1922,9 +1921,9 @@ public class OfferManager : MonoBehaviour
 	
 	public ThemeOffer SelectThemeBundleOffer()
 	{
-		ThemeOffer foo = GetThemeBundle();
-		SelectThemeOffer (foo);
-		return foo;
+		ThemeOffer bundle = GetThemeBundle();
+		SelectThemeOffer (bundle);
+		return bundle;
 	}
 	
 	public bool HasUnviewedThemes()
@@ -2529,9 +2528,7 @@ public class OfferManager : MonoBehaviour
 		
 		public bool IsFalse(Offer offer)
 		{
-			OfferConditionType foo = m_type;
-			
-			switch(foo)
+			switch(m_type)
 			{
 				case OfferConditionType.COINS_MIN:
 					return Game.Inventory.SessionCoins <	m_value;
