@@ -180,9 +180,9 @@ public class ResultsRender : MonoBehaviour
         {
             // Interpolation is turned off so the rendered position matches the physics position.
             character.Rigidbody.interpolation = RigidbodyInterpolation2D.None;
-            var helische = FindCauseOfDeath(killer);
+            var causeOfDeath = FindCauseOfDeath(killer);
 
-            SelectLayout(helische);
+            SelectLayout(causeOfDeath);
 
             m_character = character;
         }
