@@ -68,7 +68,7 @@ public class UIChallengeResults : UIScreen
     color.a = 0.5f;
     m_score.color = color;
     m_stopwatch.color = color;
-    m_scoreHolder.localScale = (Vector2)new Vector2(0.9f, 0.9f);
+    m_scoreHolder.localScale = new Vector2(0.9f, 0.9f);
   }
 
   internal void DoStarCollect()
