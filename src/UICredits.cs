@@ -29,7 +29,7 @@ public class UICredits : UIScreen
 		{
 			// A fresh instance is made on every Show, so Hide must release and destroy it to avoid
 			// stacking copies.
-			m_characterRender = (CreditsRender)GameObject.Instantiate(m_characterRenderPrefab);
+			m_characterRender = GameObject.Instantiate(m_characterRenderPrefab);
 		}
 
 		if(m_version.NotNull())
