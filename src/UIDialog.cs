@@ -72,8 +72,7 @@ public class UIDialog : MonoBehaviour
 
     public bool IsShowingDialog()
     {
-        bool shown = true;
-        return gameObject.activeSelf == shown;
+        return gameObject.activeSelf;
     }
 
     /// <summary>
