@@ -137,12 +137,12 @@ public class UIFriendProfile : MonoBehaviour
 			m_challengeInfo.SetActive(false);
 			if (rawScore != -1)
 			{
-				int kong2;
-				HatDefines.HatId hat2;
-				int score2;
-				CharacterDefines.DecodeScore(rawScore, out score2, out kong2, out hat2);
-				m_profileScore.text = UILeaderboard.FormatTime(score2);
-				Game.Level.FriendKongRender.Show(Game.Inventory.GetCharacterByIndex(kong2), hat2);
+				int kong;
+				HatDefines.HatId hat;
+				int score;
+				CharacterDefines.DecodeScore(rawScore, out score, out kong, out hat);
+				m_profileScore.text = UILeaderboard.FormatTime(score);
+				Game.Level.FriendKongRender.Show(Game.Inventory.GetCharacterByIndex(kong), hat);
 				Sound.Play(SoundDefines.DAILY_STAR_STING_0);
 				Game.Level.FriendKongRender.ExplodeKong();
 			}
@@ -176,12 +176,12 @@ public class UIFriendProfile : MonoBehaviour
 			}
 			if (rawScore != -1)
 			{
-				int kong3;
-				HatDefines.HatId hat3;
-				int score3;
-				CharacterDefines.DecodeScore(rawScore, out score3, out kong3, out hat3);
-				m_profileScore.text = UILeaderboard.FormatTime(score3);
-				Game.Level.FriendKongRender.Show(Game.Inventory.GetCharacterByIndex(kong3), hat3);
+				int kong;
+				HatDefines.HatId hat;
+				int score;
+				CharacterDefines.DecodeScore(rawScore, out score, out kong, out hat);
+				m_profileScore.text = UILeaderboard.FormatTime(score);
+				Game.Level.FriendKongRender.Show(Game.Inventory.GetCharacterByIndex(kong), hat);
 			}
 			else
 			{
@@ -195,10 +195,10 @@ public class UIFriendProfile : MonoBehaviour
 			// ahead. Otherwise the button stays disabled with the default label.
 			if (Game.DailyChallengeManager.IsCompleted() && flag)
 			{
-				string text2 = StringTable.Localise("GAME/CHALLENGE_WINNING");
-				if (text2.NotNullOrEmpty())
+				string text = StringTable.Localise("GAME/CHALLENGE_WINNING");
+				if (text.NotNullOrEmpty())
 				{
-					m_profileStatus.text = string.Format(text2, playerNameByPlayFabId);
+					m_profileStatus.text = string.Format(text, playerNameByPlayFabId);
 				}
 				global::UnityEngine.Debug.Log("Challenge State " + Game.Backend.FacebookChallenges.GetStateByPlayfabId(playfabId));
 				// If a challenge to this friend is already pending, the button shows the sent
@@ -216,10 +216,10 @@ public class UIFriendProfile : MonoBehaviour
 			}
 			else
 			{
-				string text3 = StringTable.Localise("GAME/TRY_BEAT_FRIEND");
-				if (text3.NotNullOrEmpty())
+				string text = StringTable.Localise("GAME/TRY_BEAT_FRIEND");
+				if (text.NotNullOrEmpty())
 				{
-					m_profileStatus.text = string.Format(text3, playerNameByPlayFabId);
+					m_profileStatus.text = string.Format(text, playerNameByPlayFabId);
 				}
 				m_sendChallengeButtonText.SetLocalisionTerm(CHALLENGE_STRING_DEFAULT);
 				m_sendChallengeButton.DisableButton();
