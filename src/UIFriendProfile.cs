@@ -190,10 +190,10 @@ public class UIFriendProfile : MonoBehaviour
 			// Scores here are compared as raw packed values, with a lower value counting as
 			// better. The flag is true when the friend has no score or when the player's best
 			// beats the friend's.
-			bool flag = rawScore == -1 || Game.DailyChallengeManager.GetBestScore() < rawScore;
+			bool isPlayerAhead = rawScore == -1 || Game.DailyChallengeManager.GetBestScore() < rawScore;
 			// A challenge can be sent only after today's challenge is completed and the player is
 			// ahead. Otherwise the button stays disabled with the default label.
-			if (Game.DailyChallengeManager.IsCompleted() && flag)
+			if (Game.DailyChallengeManager.IsCompleted() && isPlayerAhead)
 			{
 				string text = StringTable.Localise("GAME/CHALLENGE_WINNING");
 				if (text.NotNullOrEmpty())
