@@ -104,11 +104,11 @@ public class UIInGame : UIScreen
 		{
 			m_collectableCount.gameObject.SetActive(false);
 		}
-		bool flag = Game.LiveEvents.IsFrenzyActive();
+		bool isFrenzyActive = Game.LiveEvents.IsFrenzyActive();
 		// While frenzy is active, the timer takes the pause button's place, so pausing is
 		// unavailable.
-		m_frenzyTimer.SetActive(flag);
-		m_pauseButton.SetActive(!flag);
+		m_frenzyTimer.SetActive(isFrenzyActive);
+		m_pauseButton.SetActive(!isFrenzyActive);
 	}
 
 	internal void ShowBonusSlingText(bool show)
