@@ -79,8 +79,8 @@ public class UIGameServices : UIScreen
 		// is cleared by Update.
 		if (!m_switchingGameServicesState)
 		{
-			int num = (int)m_gameServiceToggle.value;
-			Game.GameServicesNative.EnabledPreference = ((num <= 0) ? GameServices.GameServicesPreference.DISABLED : GameServices.GameServicesPreference.ENABLED);
+			int toggleValue = (int)m_gameServiceToggle.value;
+			Game.GameServicesNative.EnabledPreference = ((toggleValue <= 0) ? GameServices.GameServicesPreference.DISABLED : GameServices.GameServicesPreference.ENABLED);
 			Sound.Play("uiButtonDown");
 			m_switchingGameServicesState = true;
 		}
