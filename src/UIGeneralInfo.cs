@@ -109,12 +109,9 @@ public class UIGeneralInfo : UIScreen
 		{
 			m_difficultyArrow.gameObject.SetActive(true);
 			m_difficultyUnknown.SetActive(false);
-			float to = 0f;
-			to = m_difficultyArrow.localRotation.z.ToDegrees() * 2f;
-			float num = 0f;
-			float? difficulty = m_difficulty;
+			float to = m_difficultyArrow.localRotation.z.ToDegrees() * 2f;
 			// The target angle maps difficulty 0 to +16°, 0.5 to 0° and 1 to -16°.
-			num = (0f - (difficulty.Value - 0.5f)) * m_maxDifficultyAngle * 2f;
+			float num = (0f - (m_difficulty.Value - 0.5f)) * m_maxDifficultyAngle * 2f;
 			// A spring toward the target plus small random jitter makes the needle wobble. When it
 			// exceeds the limit, the velocity is reversed at 40%.
 			m_difficultyArrowVelocity += (num - to) * 0.06f;
