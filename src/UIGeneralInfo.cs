@@ -111,13 +111,13 @@ public class UIGeneralInfo : UIScreen
 			m_difficultyUnknown.SetActive(false);
 			float to = m_difficultyArrow.localRotation.z.ToDegrees() * 2f;
 			// The target angle maps difficulty 0 to +16°, 0.5 to 0° and 1 to -16°.
-			float num = (0f - (m_difficulty.Value - 0.5f)) * m_maxDifficultyAngle * 2f;
+			float targetAngle = (0f - (m_difficulty.Value - 0.5f)) * m_maxDifficultyAngle * 2f;
 			// A spring toward the target plus small random jitter makes the needle wobble. When it
 			// exceeds the limit, the velocity is reversed at 40%.
-			m_difficultyArrowVelocity += (num - to) * 0.06f;
+			m_difficultyArrowVelocity += (targetAngle - to) * 0.06f;
 			m_difficultyArrowVelocity += global::UnityEngine.Random.Range(-0.05f, 0.05f);
 			to += m_difficultyArrowVelocity * 0.5f;
-			to = global::UnityEngine.Mathf.Lerp(to, num, 0.04f);
+			to = global::UnityEngine.Mathf.Lerp(to, targetAngle, 0.04f);
 			if (global::UnityEngine.Mathf.Abs(to) > m_maxDifficultyAngle)
 			{
 				m_difficultyArrowVelocity = 0f - m_difficultyArrowVelocity * 0.4f;
