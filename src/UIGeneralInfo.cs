@@ -153,12 +153,12 @@ public class UIGeneralInfo : UIScreen
 		if (Game.DailyChallengeManager.IsModeReady() && currentChallengeStats != null && currentChallengeStats.top > 0 && currentChallengeStats.entries > 0)
 		{
 			int score = CharacterDefines.DecodeScore(currentChallengeStats.top);
-			int score2 = CharacterDefines.DecodeScore(Game.DailyChallengeManager.GetBestScore());
+			int bestScore = CharacterDefines.DecodeScore(Game.DailyChallengeManager.GetBestScore());
 			// If the player's own best is lower than the reported top, it is shown instead. -1
 			// means the player has no score.
-			if (score2 != -1 && score2 < score)
+			if (bestScore != -1 && bestScore < score)
 			{
-				score = score2;
+				score = bestScore;
 			}
 			// Multiplying by 10000 converts the score to ticks, since a TimeSpan tick is 100 ns.
 			// This treats the score as milliseconds.
