@@ -109,18 +109,15 @@ public class UIGeneralInfo : UIScreen
 		{
 			m_difficultyArrow.gameObject.SetActive(true);
 			m_difficultyUnknown.SetActive(false);
-			float to = 0f;
-			to = m_difficultyArrow.localRotation.z.ToDegrees() * 2f;
-			float num = 0f;
-			float? difficulty = m_difficulty;
+			float to = m_difficultyArrow.localRotation.z.ToDegrees() * 2f;
 			// The target angle maps difficulty 0 to +16°, 0.5 to 0° and 1 to -16°.
-			num = (0f - (difficulty.Value - 0.5f)) * m_maxDifficultyAngle * 2f;
+			float targetAngle = (0f - (m_difficulty.Value - 0.5f)) * m_maxDifficultyAngle * 2f;
 			// A spring toward the target plus small random jitter makes the needle wobble. When it
 			// exceeds the limit, the velocity is reversed at 40%.
-			m_difficultyArrowVelocity += (num - to) * 0.06f;
+			m_difficultyArrowVelocity += (targetAngle - to) * 0.06f;
 			m_difficultyArrowVelocity += global::UnityEngine.Random.Range(-0.05f, 0.05f);
 			to += m_difficultyArrowVelocity * 0.5f;
-			to = global::UnityEngine.Mathf.Lerp(to, num, 0.04f);
+			to = global::UnityEngine.Mathf.Lerp(to, targetAngle, 0.04f);
 			if (global::UnityEngine.Mathf.Abs(to) > m_maxDifficultyAngle)
 			{
 				m_difficultyArrowVelocity = 0f - m_difficultyArrowVelocity * 0.4f;
@@ -156,12 +153,12 @@ public class UIGeneralInfo : UIScreen
 		if (Game.DailyChallengeManager.IsModeReady() && currentChallengeStats != null && currentChallengeStats.top > 0 && currentChallengeStats.entries > 0)
 		{
 			int score = CharacterDefines.DecodeScore(currentChallengeStats.top);
-			int score2 = CharacterDefines.DecodeScore(Game.DailyChallengeManager.GetBestScore());
+			int bestScore = CharacterDefines.DecodeScore(Game.DailyChallengeManager.GetBestScore());
 			// If the player's own best is lower than the reported top, it is shown instead. -1
 			// means the player has no score.
-			if (score2 != -1 && score2 < score)
+			if (bestScore != -1 && bestScore < score)
 			{
-				score = score2;
+				score = bestScore;
 			}
 			// Multiplying by 10000 converts the score to ticks, since a TimeSpan tick is 100 ns.
 			// This treats the score as milliseconds.
