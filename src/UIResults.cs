@@ -128,7 +128,7 @@ public abstract class UIResults : UIScreen
 		}
 		// Same delay as TIME_TILL_RESULTS_IN. The screenshot is read in SetupScreen, after this
 		// wait.
-		LeanTween.delayedCall(1.2f, new Action(SetupScreen));
+		LeanTween.delayedCall(TIME_TILL_RESULTS_IN, new Action(SetupScreen));
 	}
 
 	private void OnScreenieTaken(RenderTexture renderTex)
