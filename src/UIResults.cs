@@ -108,7 +108,7 @@ public abstract class UIResults : UIScreen
 		{
 			// Allocated once and reused across visits. SetupScreen copies the screenshot render
 			// texture into it by ref.
-			m_image = new Texture2D(512, 512, TextureFormat.RGB24, false);
+			m_image = new Texture2D(UI.SCREENSHOT_RESOLUTION, UI.SCREENSHOT_RESOLUTION, TextureFormat.RGB24, false);
 		}
 		Game.UI.ResultsRender.Show();
 		Game.UI.ResultsRender.TakeScreenie(new Action<RenderTexture>(OnScreenieTaken));
