@@ -190,7 +190,7 @@ public class UILeaderboard : MonoBehaviour
 		m_entries.Clear();
 
 		int worldScore = Game.DailyChallengeManager.GetCurrentWorldScore();
-		long worldRowScore = worldScore > 0 ? CharacterDefines.EncodeScore(worldScore, 0, HatDefines.HatId.NONE) : -1;
+		long worldRowScore = worldScore > 0 ? CharacterDefines.EncodeScore(worldScore, 0, HatDefines.HatId.NONE) : GameServicesDefines.SCORE_UNSET;
 		AddEntry(new GameServices.LeaderboardBase.GameServicesLeaderboardRow(0, null, StringTable.Localise(TermDefines.WORLD_AVERAGE), worldRowScore, null), false, true);
 
 		bool playerListed = false;

@@ -107,7 +107,7 @@ public class UILeaderboardEntry : MonoBehaviour
 
 		// A score of -1 marks a row with no score yet; any other value is packed and must be
 		// unpacked before only its time part is displayed.
-		if (row.Score != -1)
+		if (row.Score != GameServicesDefines.SCORE_UNSET)
 		{
 			int time;
 			int detail;
