@@ -108,7 +108,7 @@ public abstract class UIResults : UIScreen
 		{
 			// Allocated once and reused across visits. SetupScreen copies the screenshot render
 			// texture into it by ref.
-			m_image = new Texture2D(512, 512, TextureFormat.RGB24, false);
+			m_image = new Texture2D(UI.SCREENSHOT_RESOLUTION, UI.SCREENSHOT_RESOLUTION, TextureFormat.RGB24, false);
 		}
 		Game.UI.ResultsRender.Show();
 		Game.UI.ResultsRender.TakeScreenie(new Action<RenderTexture>(OnScreenieTaken));
@@ -128,7 +128,7 @@ public abstract class UIResults : UIScreen
 		}
 		// Same delay as TIME_TILL_RESULTS_IN. The screenshot is read in SetupScreen, after this
 		// wait.
-		LeanTween.delayedCall(1.2f, new Action(SetupScreen));
+		LeanTween.delayedCall(TIME_TILL_RESULTS_IN, new Action(SetupScreen));
 	}
 
 	private void OnScreenieTaken(RenderTexture renderTex)
