@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J17: a rewarded video for coins at the end of a run, music muted while it plays.</summary>
+/// <summary>A rewarded video for coins at the end of a run, music muted while it plays.</summary>
 public class AdsTests : RunTest
 {
 	/// <summary>Climbs, then, as a player past the first session and the first prize wheel, falls to the results and their offer.</summary>

@@ -3,7 +3,7 @@ using UnityEngine.Analytics;
 using Prime31;
 using Xunit;
 
-/// <summary>J28: a finished run and an accepted offer send their events with the parameters the code sets.</summary>
+/// <summary>A finished run and an accepted offer send their events with the parameters the code sets.</summary>
 public class AnalyticsTests : RunTest
 {
 	[Fact]

@@ -54,7 +54,7 @@ public abstract class OnlineTest : PlayerTest
 	}
 }
 
-/// <summary>J18: the PlayFab backend: guest account, sync both ways, title data, offline.</summary>
+/// <summary>The PlayFab backend: guest account, sync both ways, title data, offline.</summary>
 public class BackendTests : OnlineTest
 {
 	[Fact]

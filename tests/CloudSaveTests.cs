@@ -4,7 +4,7 @@ using PlayFab;
 using PlayFab.Json;
 using Xunit;
 
-/// <summary>J21: account records in the Play Games snapshot, and restoring an account from them.</summary>
+/// <summary>Account records in the Play Games snapshot, and restoring an account from them.</summary>
 public class CloudSaveTests : OnlineTest
 {
 	const string SNAPSHOT = "SlingKongCharacters";

@@ -6,7 +6,7 @@ using PlayFab;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J7: the daily challenge, from the title data to the leaderboard.</summary>
+/// <summary>The daily challenge, from the title data to the leaderboard.</summary>
 public class DailyChallengeTests : PlayerTest
 {
 	/// <summary>A player with five characters, on the server's day of "Quick Climb" (distance 80); logs in as a guest from the first-login prompt.</summary>

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J13: slinging a credits character in its code's directions turns the player into it.</summary>
+/// <summary>Slinging a credits character in its code's directions turns the player into it.</summary>
 public class EasterEggTests : RunTest
 {
 	/// <summary>Options, then credits: "jordan" and "casey" hang from their nodes.</summary>

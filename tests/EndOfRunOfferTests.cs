@@ -1,7 +1,7 @@
 using Prime31;
 using Xunit;
 
-/// <summary>J15: the offer after a run, chosen by its conditions, shown on the results and taken.</summary>
+/// <summary>The offer after a run, chosen by its conditions, shown on the results and taken.</summary>
 public class EndOfRunOfferTests : RunTest
 {
 	/// <summary>A returning player: one game played, the first lucky sling played, one game since the last special offer.</summary>

@@ -3,7 +3,7 @@ using PlayFab;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J19: Facebook from the options screen: link, friends, challenges, friend profile, logout.</summary>
+/// <summary>Facebook from the options screen: link, friends, challenges, friend profile, logout.</summary>
 public class FacebookTests : OnlineTest
 {
 	[Fact]

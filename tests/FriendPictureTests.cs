@@ -4,7 +4,7 @@ using PlayFab;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J19: the player's own and the friends' Facebook pictures, downloaded in the daily challenge and shown in the profiles.</summary>
+/// <summary>The player's own and the friends' Facebook pictures, downloaded in the daily challenge and shown in the profiles.</summary>
 public class FriendPictureTests : OnlineTest
 {
 	[Fact]

@@ -3,7 +3,7 @@ using Prime31;
 using PlayFab;
 using Xunit;
 
-/// <summary>J20: leaderboards and game services: Play Games, the PlayFab boards, the web leaderboard.</summary>
+/// <summary>Leaderboards and game services: Play Games, the PlayFab boards, the web leaderboard.</summary>
 public class GameServicesTests : OnlineTest
 {
 	const string PLAY_BOARD_DISTANCE = "CgkIkI2d8vcCEAIQBg";

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J12: collecting a hat in a run and cycling the hats worn.</summary>
+/// <summary>Collecting a hat in a run and cycling the hats worn.</summary>
 public class HatTests : RunTest
 {
 	static bool HatWorn()

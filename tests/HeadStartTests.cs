@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J4: the head start bonus on the first sling of a run.</summary>
+/// <summary>The head start bonus on the first sling of a run.</summary>
 public class HeadStartTests : RunTest
 {
 	[Fact]

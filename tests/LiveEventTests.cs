@@ -4,7 +4,7 @@ using PlayFab;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J16: a live event from the server's title data.</summary>
+/// <summary>A live event from the server's title data.</summary>
 public class LiveEventTests : RunTest
 {
 	/// <summary>A returning player (third session, tutorials and wheel done, five characters) who logs in as a guest; the server's event text edited by the given replacement, if any.</summary>

@@ -1,7 +1,7 @@
 using DarkTonic.MasterAudio;
 using Xunit;
 
-/// <summary>J27: the music follows the state and the height; sound effects play through MasterAudio.</summary>
+/// <summary>The music follows the state and the height; sound effects play through MasterAudio.</summary>
 public class MusicTests : RunTest
 {
 	[Fact]

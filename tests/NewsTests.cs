@@ -3,7 +3,7 @@ using PlayFab;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J26: news from the title data on the title.</summary>
+/// <summary>News from the title data on the title.</summary>
 public class NewsTests : PlayerTest
 {
 	static string News(int id, bool important, string url)

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>J3: the normal run through the player: sling, climb, coins, die, results, retry.</summary>
+/// <summary>The normal run through the player: sling, climb, coins, die, results, retry.</summary>
 public class NormalRunTests : RunTest
 {
 	[Fact]

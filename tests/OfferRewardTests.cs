@@ -4,7 +4,7 @@ using UnityEngine;
 using Object = UnityEngine.Object;
 using Xunit;
 
-/// <summary>J15: the bundles the title offers, a character with extras and a theme bundle, bought and applied; one owned is offered no more.</summary>
+/// <summary>The bundles the title offers, a character with extras and a theme bundle, bought and applied; one owned is offered no more.</summary>
 public class OfferRewardTests : RunTest
 {
 	const string RANDOM = "com.torlavan.sling.random";

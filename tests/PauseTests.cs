@@ -2,7 +2,7 @@ using DarkTonic.MasterAudio;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J6: pausing a run, from the in-game button or by leaving the app and coming back.</summary>
+/// <summary>Pausing a run, from the in-game button or by leaving the app and coming back.</summary>
 public class PauseTests : RunTest
 {
 	static bool PauseShowing()

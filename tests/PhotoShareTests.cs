@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J25: the prize machine's photo and the character set's photo show in the photo dialog and share as a PNG with their text.</summary>
+/// <summary>The prize machine's photo and the character set's photo show in the photo dialog and share as a PNG with their text.</summary>
 public class PhotoShareTests : PlayerTest
 {
 	/// <summary>Shares the open photo dialog's photo: the dialog shows it, the share holds a PNG and the text.</summary>

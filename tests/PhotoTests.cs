@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine.Analytics;
 using Xunit;
 
-/// <summary>J25: the results' death shot is shared as a PNG with its text through the native share helper.</summary>
+/// <summary>The results' death shot is shared as a PNG with its text through the native share helper.</summary>
 public class PhotoTests : RunTest
 {
 	[Fact]

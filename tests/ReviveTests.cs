@@ -2,7 +2,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J5: reviving after a death in a run.</summary>
+/// <summary>Reviving after a death in a run.</summary>
 public class ReviveTests : RunTest
 {
 	[Fact]
