@@ -5,7 +5,7 @@ using PlayFab;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Base of the online jobs' tests: the first login prompt, the game's own calls.</summary>
+/// <summary>Base of the online tests: the first login prompt, the game's own calls.</summary>
 public abstract class OnlineTest : PlayerTest
 {
 	/// <summary>Starts the player with the options given, as a new process.</summary>

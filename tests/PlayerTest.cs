@@ -7,7 +7,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Base of the job tests: starts the player's own start scene with a fresh data folder and server
+/// Base of the tests: starts the player's own start scene with a fresh data folder and server
 /// folder, and the player's options, and runs typed commands, as a person at the player would.
 /// </summary>
 public abstract class PlayerTest : IDisposable
