@@ -314,7 +314,7 @@ public class DailyChallengeManager {
 				var row = m_starLeaderboard.GetRow (index);
 				// The row's player must be this user and the score must be set before it
 				// overwrites the locally saved star total.
-				if (row.PlayerId == Game.Backend.UserId && row.Score != -1) {
+				if (row.PlayerId == Game.Backend.UserId && row.Score != GameServicesDefines.SCORE_UNSET) {
 					Game.Save.SetIntValue (GameSave.KeyInt.DAILY_TOTAL_STARS, (int)row.Score);
 				}
 			}

@@ -87,7 +87,7 @@ public class UIFriendProfile : MonoBehaviour
 		{
 			m_todayInfo.SetActive(false);
 			m_challengeInfo.SetActive(true);
-			if (rawScore != -1)
+			if (rawScore != GameServicesDefines.SCORE_UNSET)
 			{
 				int kong;
 				HatDefines.HatId hat;
@@ -135,7 +135,7 @@ public class UIFriendProfile : MonoBehaviour
 		{
 			m_todayInfo.SetActive(true);
 			m_challengeInfo.SetActive(false);
-			if (rawScore != -1)
+			if (rawScore != GameServicesDefines.SCORE_UNSET)
 			{
 				int kong;
 				HatDefines.HatId hat;
@@ -174,7 +174,7 @@ public class UIFriendProfile : MonoBehaviour
 			{
 				m_profileTotalStars.text = "???";
 			}
-			if (rawScore != -1)
+			if (rawScore != GameServicesDefines.SCORE_UNSET)
 			{
 				int kong;
 				HatDefines.HatId hat;
@@ -190,7 +190,7 @@ public class UIFriendProfile : MonoBehaviour
 			// Scores here are compared as raw packed values, with a lower value counting as
 			// better. The flag is true when the friend has no score or when the player's best
 			// beats the friend's.
-			bool isPlayerAhead = rawScore == -1 || Game.DailyChallengeManager.GetBestScore() < rawScore;
+			bool isPlayerAhead = rawScore == GameServicesDefines.SCORE_UNSET || Game.DailyChallengeManager.GetBestScore() < rawScore;
 			// A challenge can be sent only after today's challenge is completed and the player is
 			// ahead. Otherwise the button stays disabled with the default label.
 			if (Game.DailyChallengeManager.IsCompleted() && isPlayerAhead)
