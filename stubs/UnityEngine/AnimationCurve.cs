@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.AnimationCurve and Keyframe (written here for LeanTween's setEase(curve); the engine may take it over): a curve of keys, evaluated linearly between them; no keys evaluates to 0.
+// Stand-in for UnityEngine.AnimationCurve and Keyframe: a curve of keys, evaluated linearly between them; no keys evaluates to 0.
 using System;
 
 namespace UnityEngine
