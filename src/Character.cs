@@ -102,7 +102,7 @@ public class Character : EntityTemplated<CharacterTemplate>
 	bool m_forceJumping = false;
 	bool m_hasGotPastStart = false;
     float m_dislogeNudgeTimer = 0;
-    const float EAGLE_DEATH_TIME = 3f;
+    const float NUDGE_TIME = 3f;
     //Inits **************************************
 
     public bool BoostActive {  get { return m_boostActive; } }
@@ -597,7 +597,7 @@ public class Character : EntityTemplated<CharacterTemplate>
 					if (m_rigidbody.velocity.sqrMagnitude < NUDGE_DETECT_THRESHOLD)
 					{
 						m_dislogeNudgeTimer += Time.deltaTime;
-						if (m_dislogeNudgeTimer > EAGLE_DEATH_TIME)
+						if (m_dislogeNudgeTimer > NUDGE_TIME)
 						{
 							m_rigidbody.AddForce(new Vector2(NUDGE_FORCE * ExtensionsFloat.Sign(Transform.position.x) * -0.5f, NUDGE_FORCE), ForceMode2D.Impulse);
 							m_dislogeNudgeTimer = 0;
