@@ -62,14 +62,14 @@ public class CharacterPrizeRack : MonoBehaviour
 
         // When no prizes are available, the lights stop flashing and stay off. Otherwise,
         // alternate slots start lit and blink every 0.4 s.
-        bool flashing = Game.Offers.NumPrizesAvailable == 0;
+        bool noPrizesAvailable = Game.Offers.NumPrizesAvailable == 0;
         bool sound = false;
         // Prizes are validated before each slot reads its prize, and any old characters have
         // already been removed above.
         Game.Offers.ValidatePrizes();
         for (i = 0; i < m_slots.Length; i++)
         {
-          if (!flashing)
+          if (!noPrizesAvailable)
           {
             if ((i % 2) == 0)
             {
