@@ -1138,14 +1138,14 @@ public class Inventory : MonoBehaviour {
 	/// Index 0 is skipped, so the no-hat id is never offered as a locked hat.
 	/// </summary>
 	internal HatDefines.HatId GetRandomLockedHat(CharacterTemplate template) {
-		var unlockedList = new List<HatDefines.HatId>();
+		var lockedList = new List<HatDefines.HatId>();
 		for (int i = (int)HatDefines.HatId.FIRST_NON_NULL; i < (int)HatDefines.HatId.TOTAL; i++) {
 			if (template.HasHatSupport((HatDefines.HatId)i) && !HasCharacterGotHat(template, (HatDefines.HatId)i) && IsNaturallyOccuring((HatDefines.HatId)i)) {
-				unlockedList.Add((HatDefines.HatId)i);
+				lockedList.Add((HatDefines.HatId)i);
 			}
 		}
-		if (unlockedList.Count > 0) {
-			return unlockedList[UnityEngine.Random.Range(0, unlockedList.Count)];
+		if (lockedList.Count > 0) {
+			return lockedList[UnityEngine.Random.Range(0, lockedList.Count)];
 		}
 		return HatDefines.HatId.NONE;
 	}
