@@ -39,12 +39,12 @@ public class UICoinBuy : MonoBehaviour
 					// clears it.
 					if(extraText.NotNull() && coinOffer.m_percentExtra > 0)
 					{
-						string enabledString = StringTable.Localise("GAME/PERCENT_EXTRA");
+						string percentExtraFormat = StringTable.Localise("GAME/PERCENT_EXTRA");
 						// If the localised format is missing or empty, the label keeps whatever
 						// text it had.
-						if(enabledString.NotNullOrEmpty())
+						if(percentExtraFormat.NotNullOrEmpty())
 						{
-							extraText.text = string.Format(enabledString, coinOffer.m_percentExtra);
+							extraText.text = string.Format(percentExtraFormat, coinOffer.m_percentExtra);
 						}
 					}
 					else
