@@ -13,10 +13,10 @@ public class SocialBase
     /// <summary>
     /// Starts at NONE; TAKEN is only set in OnPostRender.
     /// </summary>
-    ScreenieState m_hasTakenScreenShot;
-    public bool HasTakenScreenShot { get { return m_hasTakenScreenShot == ScreenieState.TAKEN; } }
+    ScreenieState m_screenShotState;
+    public bool HasTakenScreenShot { get { return m_screenShotState == ScreenieState.TAKEN; } }
 
-    public void ClearScreenShotCheck() { m_hasTakenScreenShot = ScreenieState.NONE; }
+    public void ClearScreenShotCheck() { m_screenShotState = ScreenieState.NONE; }
 
     UnityEngine.Texture2D m_screenShot;
 
@@ -86,7 +86,7 @@ public class SocialBase
 
     public void TakeScreenShot()
     {
-        m_hasTakenScreenShot = ScreenieState.WAITING_TO_TAKE;
+        m_screenShotState = ScreenieState.WAITING_TO_TAKE;
     }
         
 	public void OnPostRender()
@@ -109,6 +109,6 @@ public class SocialBase
         // reads the file once it exists.
         m_screenshotNeedsReload = true;
 
-		m_hasTakenScreenShot = ScreenieState.TAKEN;
+		m_screenShotState = ScreenieState.TAKEN;
 	}
 }
