@@ -69,11 +69,11 @@ public class ServerCurrency
             
         }
 
-        var inventory = new ServerCurrency(code);
+        var currency = new ServerCurrency(code);
         // A missing or unreadable save starts from the initial amount with nothing unsynced.
-        inventory.OnInitialSync(initialAmount, false);
+        currency.OnInitialSync(initialAmount, false);
 
-        return inventory;
+        return currency;
     }
 
     internal int GetBalance()
