@@ -18,14 +18,14 @@ public class UISaleSwitch : MonoBehaviour
 
 	private void OnEnable()
 	{
-		bool flag = Game.LiveOps.IsCoinSaleActive();
+		bool isCoinSaleActive = Game.LiveOps.IsCoinSaleActive();
 		for (int i = 0; i < m_objectsToShow.Length; i++)
 		{
-			m_objectsToShow[i].SetActive(flag);
+			m_objectsToShow[i].SetActive(isCoinSaleActive);
 		}
 		for (int j = 0; j < m_objectsToHide.Length; j++)
 		{
-			m_objectsToHide[j].SetActive(!flag);
+			m_objectsToHide[j].SetActive(!isCoinSaleActive);
 		}
 		SetupBonusCoinText();
 	}
