@@ -110,10 +110,10 @@ public class UILeaderboardEntry : MonoBehaviour
 		if (row.Score != GameServicesDefines.SCORE_UNSET)
 		{
 			int time;
-			int detail;
+			int characterIndex;
 			HatDefines.HatId hat;
 
-			CharacterDefines.DecodeScore(row.Score, out time, out detail, out hat);
+			CharacterDefines.DecodeScore(row.Score, out time, out characterIndex, out hat);
 
 			m_score.text = UILeaderboard.FormatTime(time);
 		}
