@@ -63,11 +63,11 @@ public class UIResultsEndless : UIResults
 		LeanTween.scale(m_newBest.gameObject, Vector2.one, 0.5f).setFrom(new Vector2(1.5f, 1.5f)).setEase(LeanTweenType.easeOutBounce).setOnComplete(new Action(DelayTally));
 		m_newBestIncrease.gameObject.SetActive(true);
 		m_newBestIncrease.text = "+" + Game.Scoreboard.GetNewBestBonus();
-		float num = 2f;
+		float riseTime = 2f;
 		m_newBestIncrease.gameObject.transform.SetLocalScale(1f);
 		// The "+bonus" label rises over 2 s and shrinks away in its last 0.2 s.
-		LeanTween.moveLocalY(m_newBestIncrease.gameObject, 200f, num).setFrom(0f);
-		LeanTween.scale(m_newBestIncrease.gameObject, Vector3.zero, 0.2f).setDelay(num - 0.2f).setFrom(Vector3.one);
+		LeanTween.moveLocalY(m_newBestIncrease.gameObject, 200f, riseTime).setFrom(0f);
+		LeanTween.scale(m_newBestIncrease.gameObject, Vector3.zero, 0.2f).setDelay(riseTime - 0.2f).setFrom(Vector3.one);
 	}
 
 	private void DelayTally()
