@@ -90,13 +90,13 @@ public class UIResultsEndless : UIResults
 
 	private void CheckEventMultiplication()
 	{
-		float num;
-		if (Game.LiveEvents.IsModifierActive(LiveEventManager.EventDefinition.EventModifierType.MULTIPLY_GAME_COINS, out num) && Game.Inventory.SessionCoins > 0)
+		float multiplier;
+		if (Game.LiveEvents.IsModifierActive(LiveEventManager.EventDefinition.EventModifierType.MULTIPLY_GAME_COINS, out multiplier) && Game.Inventory.SessionCoins > 0)
 		{
 			if (m_coinMultiplierText != null)
 			{
 				// Cast truncates, so a 1.5 multiplier shows as "x1".
-				m_coinMultiplierText.text = "x" + (int)num;
+				m_coinMultiplierText.text = "x" + (int)multiplier;
 				LeanTween.alpha(m_coinMultiplierText.gameObject.GetComponent<RectTransform>(), 1f, 0.2f).setFrom(0f);
 				LeanTween.scale(m_coinMultiplierText.gameObject, new Vector3(1f, 1f, 1f), 1f).setFrom(new Vector3(0f, 0f, 0f)).setOnComplete(new Action(OnCoinMultiplierAnimationComplete))
 					.setEase(LeanTweenType.easeOutElastic);
