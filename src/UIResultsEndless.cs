@@ -118,8 +118,8 @@ public class UIResultsEndless : UIResults
 		// The multiplier applies to session coins including any new-best bonus already added. For
 		// example, 120 coins at x2 gives 240, so 120 is added. A multiplier below 1 makes the
 		// difference negative.
-		int num = (int)(Game.Inventory.SessionCoins * Game.LiveEvents.GetModifierParam(LiveEventManager.EventDefinition.EventModifierType.MULTIPLY_GAME_COINS));
-		Game.Inventory.AddSessionCoins(num - Game.Inventory.SessionCoins);
+		int multipliedCoins = (int)(Game.Inventory.SessionCoins * Game.LiveEvents.GetModifierParam(LiveEventManager.EventDefinition.EventModifierType.MULTIPLY_GAME_COINS));
+		Game.Inventory.AddSessionCoins(multipliedCoins - Game.Inventory.SessionCoins);
 		Game.Inventory.SaveSessionCoins();
 		m_coinsSession.SetTargetValue(Game.Inventory.SessionCoins, (int?)null);
 		m_coinsSession.StartTally(Game.UI.CoinTallyProps, new Action(OnCoinMultiplierEventTallied));
