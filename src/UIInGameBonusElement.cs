@@ -125,8 +125,8 @@ public class UIInGameBonusElement : MonoBehaviour
 				if (m_scaleIdleAnimation != null)
 				{
 					// Using the remainder of 1 loops the idle curve every m_scaleIdleTime seconds.
-					float num = m_scaleIdleAnimation.Evaluate(m_timer / m_scaleIdleTime % 1f);
-					m_icon.transform.localScale = new Vector3(num, num, 1f);
+					float scale = m_scaleIdleAnimation.Evaluate(m_timer / m_scaleIdleTime % 1f);
+					m_icon.transform.localScale = new Vector3(scale, scale, 1f);
 				}
 				m_timer += Time.deltaTime;
 				return;
@@ -139,8 +139,8 @@ public class UIInGameBonusElement : MonoBehaviour
 			{
 				if (m_scaleConsumeAnimation != null)
 				{
-					float num2 = m_scaleConsumeAnimation.Evaluate(m_timer / m_scaleConsumeTime % 1f);
-					m_icon.transform.localScale = new Vector3(num2, num2, 1f);
+					float scale = m_scaleConsumeAnimation.Evaluate(m_timer / m_scaleConsumeTime % 1f);
+					m_icon.transform.localScale = new Vector3(scale, scale, 1f);
 				}
 				m_timer += Time.deltaTime;
 				return;
