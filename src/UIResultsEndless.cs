@@ -63,11 +63,11 @@ public class UIResultsEndless : UIResults
 		LeanTween.scale(m_newBest.gameObject, Vector2.one, 0.5f).setFrom(new Vector2(1.5f, 1.5f)).setEase(LeanTweenType.easeOutBounce).setOnComplete(new Action(DelayTally));
 		m_newBestIncrease.gameObject.SetActive(true);
 		m_newBestIncrease.text = "+" + Game.Scoreboard.GetNewBestBonus();
-		float num = 2f;
+		float riseTime = 2f;
 		m_newBestIncrease.gameObject.transform.SetLocalScale(1f);
 		// The "+bonus" label rises over 2 s and shrinks away in its last 0.2 s.
-		LeanTween.moveLocalY(m_newBestIncrease.gameObject, 200f, num).setFrom(0f);
-		LeanTween.scale(m_newBestIncrease.gameObject, Vector3.zero, 0.2f).setDelay(num - 0.2f).setFrom(Vector3.one);
+		LeanTween.moveLocalY(m_newBestIncrease.gameObject, 200f, riseTime).setFrom(0f);
+		LeanTween.scale(m_newBestIncrease.gameObject, Vector3.zero, 0.2f).setDelay(riseTime - 0.2f).setFrom(Vector3.one);
 	}
 
 	private void DelayTally()
@@ -90,13 +90,13 @@ public class UIResultsEndless : UIResults
 
 	private void CheckEventMultiplication()
 	{
-		float num;
-		if (Game.LiveEvents.IsModifierActive(LiveEventManager.EventDefinition.EventModifierType.MULTIPLY_GAME_COINS, out num) && Game.Inventory.SessionCoins > 0)
+		float multiplier;
+		if (Game.LiveEvents.IsModifierActive(LiveEventManager.EventDefinition.EventModifierType.MULTIPLY_GAME_COINS, out multiplier) && Game.Inventory.SessionCoins > 0)
 		{
 			if (m_coinMultiplierText != null)
 			{
 				// Cast truncates, so a 1.5 multiplier shows as "x1".
-				m_coinMultiplierText.text = "x" + (int)num;
+				m_coinMultiplierText.text = "x" + (int)multiplier;
 				LeanTween.alpha(m_coinMultiplierText.gameObject.GetComponent<RectTransform>(), 1f, 0.2f).setFrom(0f);
 				LeanTween.scale(m_coinMultiplierText.gameObject, new Vector3(1f, 1f, 1f), 1f).setFrom(new Vector3(0f, 0f, 0f)).setOnComplete(new Action(OnCoinMultiplierAnimationComplete))
 					.setEase(LeanTweenType.easeOutElastic);
@@ -118,8 +118,8 @@ public class UIResultsEndless : UIResults
 		// The multiplier applies to session coins including any new-best bonus already added. For
 		// example, 120 coins at x2 gives 240, so 120 is added. A multiplier below 1 makes the
 		// difference negative.
-		int num = (int)(Game.Inventory.SessionCoins * Game.LiveEvents.GetModifierParam(LiveEventManager.EventDefinition.EventModifierType.MULTIPLY_GAME_COINS));
-		Game.Inventory.AddSessionCoins(num - Game.Inventory.SessionCoins);
+		int multipliedCoins = (int)(Game.Inventory.SessionCoins * Game.LiveEvents.GetModifierParam(LiveEventManager.EventDefinition.EventModifierType.MULTIPLY_GAME_COINS));
+		Game.Inventory.AddSessionCoins(multipliedCoins - Game.Inventory.SessionCoins);
 		Game.Inventory.SaveSessionCoins();
 		m_coinsSession.SetTargetValue(Game.Inventory.SessionCoins, (int?)null);
 		m_coinsSession.StartTally(Game.UI.CoinTallyProps, new Action(OnCoinMultiplierEventTallied));
